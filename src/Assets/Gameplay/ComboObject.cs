@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ComboObject {
+	
+	internal GameObject obj;
+	internal TrickMultType type;
+}

@@ -1,0 +1,15 @@
+public enum AnchorMode
+{
+    Top,
+    Bottom,
+    Left,
+    Right,
+    TopLeft,
+    BottomLeft,
+    TopRight,
+    BottomRight,
+    CenterX,
+    CenterY,
+	RootCenterX,
+	RootCenterY
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIImageSprite : UISprite
+{
+	public Rect texCoords;
+
+	public UIImageSprite()
+	{
+	}
+}

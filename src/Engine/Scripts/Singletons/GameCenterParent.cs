@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GameCenterParent : MonoBehaviour
+{
+	void Start()
+	{
+		DontDestroyOnLoad( this );
+	}
+
+	void Update()
+	{
+	}
+
+}

@@ -1,0 +1,13 @@
+using System;
+
+[Serializable]
+public class ParagraphStyle
+{
+	public ParagraphStyle ()
+	{
+	}
+
+	public int from;
+	public int to;
+	public int alignment;
+}

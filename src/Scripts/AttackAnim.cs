@@ -1,0 +1,20 @@
+public enum AttackAnim
+{
+	None = -1,
+	RifleFromHip,
+	RifleSighted,
+	ShootHeavyGun,
+	ShotgunFromHip, 
+	LaunchFromHip,
+	LaunchFromShoulder,
+	ShootPistol,
+	MeleeOneHanded,
+	MeleeTwoHanded,
+	JumpingAttack,
+	Slash,
+	Bite,
+	Spit,
+	Vomit,
+	Cast,
+	NumWeaponTypes,
+}

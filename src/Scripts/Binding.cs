@@ -1,0 +1,7 @@
+public enum Binding
+{
+	None,
+	OnEquip,
+	OnPickup,
+	GiftOnly,
+}

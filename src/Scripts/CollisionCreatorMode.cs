@@ -1,0 +1,5 @@
+public enum CollisionCreatorMode
+{
+    SolidCollision,
+    OutOfBoundsTriggers
+}

@@ -1,0 +1,9 @@
+public enum DifficultyRating
+{
+    Green,
+    Blue,
+    Black,
+    DoubleBlack,
+
+    NumDifficultyRatings
+}

@@ -1,0 +1,8 @@
+public enum EquipWeight
+{
+	Normal,
+	Light,
+	Medium,
+	Heavy,
+	Any,
+}

@@ -1,0 +1,7 @@
+public enum FailureReason
+{
+	None = -1,
+	OutOfTime,
+	OutOfBounds,
+	Sucking,
+}

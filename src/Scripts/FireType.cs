@@ -1,0 +1,9 @@
+public enum FireType
+{
+	Instant,
+	Beam,
+	Projectile,
+	Ballistic,
+	Melee,
+	Grenade,
+}

@@ -1,0 +1,6 @@
+public enum GateType
+{
+    Blue,
+    Red,
+    Black,
+}

@@ -1,0 +1,3 @@
+using System;
+
+public delegate void GenericCallback(params System.Object[] list);

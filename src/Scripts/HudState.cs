@@ -1,0 +1,10 @@
+/// <summary>
+/// List made for HudStack
+/// </summary>
+public enum HudState
+{
+    Visible,
+    Hidden,
+
+    NumStates
+}

@@ -1,0 +1,7 @@
+public enum LandingStyle
+{
+	Perfect,
+	Sloppy,
+	Danger,
+	None,
+}

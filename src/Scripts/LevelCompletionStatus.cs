@@ -1,0 +1,6 @@
+public enum LevelCompletionStatus
+{
+	Unknown = -1,
+	Victory = 0,
+	Failure
+}

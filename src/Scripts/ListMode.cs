@@ -1,0 +1,9 @@
+/// <summary>
+/// List made for GUI.Button
+/// </summary>
+public enum ListMode
+{
+    StepScroll,
+    SmoothScroll,
+    LinkedToWorld
+}

@@ -1,0 +1,9 @@
+public enum Medal
+{
+	None = -1,
+	Bronze,
+	Silver,
+	Gold,
+
+	NumMedals
+}

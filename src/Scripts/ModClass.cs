@@ -1,0 +1,5 @@
+public enum ModClass
+{
+	None,
+	DamageType,
+}

@@ -1,0 +1,22 @@
+public enum ItemLocation
+{
+	Player,
+	Armory,
+	Cargo,
+	Ship,
+	Shop,
+	Buff,
+	Duffle,
+	Buyback,
+	Mailbox,
+	Visual,
+	Talent,
+	CashShop,
+	CashBank,
+	PlayerGrabHandle,
+	FriendsList,
+	LongtermBuffs,
+	CraftResults,
+	SpecialTradeIns,
+	VariablePart
+}

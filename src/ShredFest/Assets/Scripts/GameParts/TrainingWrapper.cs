@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TrainingWrapper : ScriptableObject 
+{
+	public TrainingData trainingData;
+}

@@ -1,0 +1,5 @@
+public enum ShellSpawnPosition
+{
+    Default = 0,
+    TrickSelect = 1,
+}

@@ -1,0 +1,6 @@
+public enum SoundInfoRolloffMode
+{
+    Linear = 0,
+    Logarithmic = 1,
+    Custom = 2,
+}

@@ -1,0 +1,6 @@
+public enum SoundRolloffMode
+{
+    Linear = 0,
+    Logarithmic = 1,
+    Custom = 2,
+}

@@ -1,0 +1,1 @@
+public delegate bool UICallback(UIElement element, UIEvent ev);

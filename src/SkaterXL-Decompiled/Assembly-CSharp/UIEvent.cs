@@ -1,0 +1,20 @@
+public enum UIEvent
+{
+    Click = 0,
+    DoubleClick = 1,
+    MouseDown = 2,
+    MouseUp = 3,
+    MouseOver = 4,
+    MouseLeave = 5,
+    MouseMoveOver = 6,
+    Drag = 7,
+    ScrollUp = 8,
+    ScrollDown = 9,
+    ListChanged = 10,
+    DialogOK = 11,
+    DialogCancel = 12,
+    ButtonOnChanged = 13,
+    ListScrollIndexChanged = 14,
+    MomentumScrollStarted = 15,
+    MomentumScrollSettled = 16,
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ShipDetails {
+    public int placement;
+    public int zone;
+
+    public ShipDetails() {
+
+    }
+}
