@@ -35,5 +35,20 @@ public enum CharacterSlot
 	SubItem,
 	Trick,
 	BoardSkin,
-	All
+	All,
+	Bottom,
+	Body,
+	Weapon,
+	ArmsShort,
+	ArmsLong,
+	ArmsLongRed,
+	ArmsSilly,
+	LegsShort,
+	LegsLong,
+	LegsLongRed,
+	LegsSilly,
+	HandLeft,
+	HandRightOpen,
+	HandRightFist,
+	ShoeLeft
 }

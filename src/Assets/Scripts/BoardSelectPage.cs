@@ -347,7 +347,7 @@ public class BoardSelectPage : ShellPage{
 	public bool BoardSelectCallback( UIElement element, UIEvent ev ) {
 		if( ev == UIEvent.ButtonClicked && element == skinButton){
 			isSelectingSkin = true;
-			ShellManager.instance.ActivateShellScreen("SkinSelect");
+			ShellManager.instance.ActivateShellScreen("SkinSelect", string.Empty);
 			return true;
 		}
 		return false;

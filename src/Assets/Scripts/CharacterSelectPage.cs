@@ -74,7 +74,7 @@ public class CharacterSelectPage : ShellPage {
 				
 				if(item != null){
 					Material material = AssetManager.instance.GetMaterial(item.material);
-					GameObject model = AssetManager.instance.GetPrefab(item.model);
+					Transform model = AssetManager.instance.GetPrefab(item.model);
 				}
 			}
 		}

@@ -66,7 +66,9 @@ public class Skater : ActorBase
         GrabJapanAirTweaked,
         GrabSuitCaseTweaked,
         GrabSlobTweaked,
-        NumTricks
+        NumTricks,
+        VertFlip,
+        Task0
     }
 
     public bool debug;

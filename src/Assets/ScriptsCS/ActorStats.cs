@@ -26,7 +26,7 @@ public class ActorStats : MonoBehaviour {
 				continue;
 			}
 			
-			Item theItem = item.ToCompositeItem(0);
+			Item theItem = item.ToCompositeItem(0, null);
 			if (item.slot == (int)CharacterSlot.Board && signatureSkin != null) {
 				theItem.material = signatureSkin.material;
 			}

@@ -148,7 +148,7 @@ public class iOSMusicManager : MonoBehaviour
 		InitDelay();
 	}
 	
-	void LoadNewCue( AudioClip cue, string cueName )
+	internal void LoadNewCue( AudioClip cue, string cueName )
 	{		 
 		beginCueTimer = false;	
 		curCue = cue;
@@ -223,7 +223,7 @@ public class iOSMusicManager : MonoBehaviour
 		}	
 	}
 	
-	void RestartTrack()
+	internal void RestartTrack()
 	{
 		beginCueTimer = false;
 		

@@ -5,4 +5,5 @@ public enum ShellPageType
     ShellPage = 1,
     HudPage = 2,
     Persistent = 3,
+    InGameOnly = 4,
 }

@@ -9,4 +9,5 @@ public enum TerrainType
     Tree = 6,
     PlasticBarrel = 7,
     Banner = 8,
+    Unknown = -1,
 }

@@ -39,4 +39,5 @@ public enum TrickSlot
     Double_L3_R2_Tweaked = 35,
     Double_L3_R3_Tweaked = 36,
     TotalTrickSlots = 37,
+    Standard = 38,
 }

@@ -17,4 +17,8 @@ public enum UIEvent
     ListScrollIndexChanged = 14,
     MomentumScrollStarted = 15,
     MomentumScrollSettled = 16,
+    PressDown = MouseDown,
+    OnRelease = MouseUp,
+    Clicked = Click,
+    ButtonClicked = Click,
 }

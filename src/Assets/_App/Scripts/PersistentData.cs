@@ -11,7 +11,12 @@ public enum GameState
 	EndOfRun,
 	Paused,
 	PausedEndOfRun,
-	PhotoMode
+	PhotoMode,
+	Active,
+	PausedPlayback,
+	Profile,
+	Race = Active,
+	Goals = Active
 }
 
 public enum HudState 

@@ -2514,7 +2514,7 @@ public partial class UIElement : ScriptableObject
 		return false;
 	}
 
-	public UIElement GetAt (int screenx, int screeny, bool buttonOnly) {
+	public UIElement GetAt (int screenx, int screeny, bool buttonOnly = true) {
 		if (!this.enabled || this.disabled) {
 			return null;
 		}
@@ -2553,7 +2553,7 @@ public partial class UIElement : ScriptableObject
 	}
 
 	static List<UIElement> searchStack = new List<UIElement> ();
-	public UIElement GetNamed (string getname, bool warnOnMissing) {
+	public UIElement GetNamed (string getname, bool warnOnMissing = false) {
 		if (string.Compare (this.name, getname, true) == 0) {
 			return this;
 		}
@@ -4112,7 +4112,7 @@ public partial class UIElement : ScriptableObject
 		SetScrollValue (oldscrollvalue, false);
 	}
 
-	internal void SetScrollValue (float newScrollValue, bool sendDragEvent) {
+	internal void SetScrollValue (float newScrollValue, bool sendDragEvent = false) {
 		if (this.listInfo != null && this.listInfo.elemwidth != 0) {
 			newScrollValue = Mathf.Clamp01 (newScrollValue);
 			ScrollList (newScrollValue);

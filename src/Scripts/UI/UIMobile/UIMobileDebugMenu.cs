@@ -224,7 +224,7 @@ public class UIMobileDebugMenu : UIBase
                             }
                         }
                         else if (i == 0 && j == 1) {
-                            skater.riding.zakHatesSlopeRollInfluence = true;
+                            skater.riding.welnedexHatesSlopeRollInfluence = true;
                         }
                         else if (i == 0 && j == 2) {
                             Util.DebugLog("debug skater enabled");

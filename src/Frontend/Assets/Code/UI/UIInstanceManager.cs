@@ -10,7 +10,7 @@ public static class UIInstanceManager {
 	public const string TEMPLATE_UI_NAME = "UI/TemplateUI/TemplateUI";
 
 	static UIElement[] templateRoots = null;
-	static public bool InitRuntimeTemplateManager(int templateGroupIdx, AssetBundle fromBundle) {
+	static public bool InitRuntimeTemplateManager(int templateGroupIdx, AssetBundle fromBundle = null) {
 		if (templateRoots == null) {
 			if (UIOptions.instance.templateUIs.Count > 0) {
 				templateRoots = new UIElement[UIOptions.instance.templateUIs.Count];
