@@ -20,8 +20,6 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isWebPlayer { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isLoadingLevel { get { return s_pendingLevel != null; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string persistentDataPath
 		{
@@ -32,25 +30,14 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string temporaryCachePath { get { return Path.Combine(EngineLoop.DataPath, "cache"); } }
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		public static string absoluteURL { get { return ""; } }
-		public static string srcValue { get { return ""; } }
-		public static string unityVersion { get { return "4.3.4f1"; } }
-		public static string bundleIdentifier { get { return "com.galrarex.summitxsnowboard"; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
-		public static int levelCount { get { return Math.Max(1, s_levelNames.Count); } }
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static int loadedLevel { get { return s_loadedLevel; } }
-		public static int streamedBytes { get { return 0; } }
 
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { s_logCallback = handler; }
 
 		internal static void ClearLogCallback() { s_logCallback = null; }
 
@@ -94,12 +81,6 @@ namespace UnityEngine
 			s_pendingLevel = name;
 		}
 
-		public static void LoadLevel(int index)
-		{
-			if (index >= 0 && index < s_levelNames.Count) LoadLevel(s_levelNames[index]);
-			else Debug.LogError("Level " + index + " couldn't be loaded");
-		}
-
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			LoadLevel(name);
@@ -107,17 +88,8 @@ namespace UnityEngine
 			return s_pendingAsync;
 		}
 
-		public static AsyncOperation LoadLevelAsync(int index)
-		{
-			LoadLevel(index);
-			s_pendingAsync = new AsyncOperation();
-			return s_pendingAsync;
-		}
-
 		public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
-		public static bool CanStreamedLevelBeLoaded(int levelIndex) { return true; }
 		public static float GetStreamProgressForLevel(string levelName) { return 1f; }
-		public static float GetStreamProgressForLevel(int levelIndex) { return 1f; }
 
 		public static void Quit()
 		{
@@ -129,16 +101,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url) { Console.Out.WriteLine("Application.OpenURL " + url); }
 
-		public static void ExternalCall(string functionName, params object[] args) { }
-		public static void ExternalEval(string script) { }
-		public static void CaptureScreenshot(string filename) { }
 	}
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, Unknown = 42
-	}
 }

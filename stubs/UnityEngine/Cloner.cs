@@ -192,10 +192,11 @@ namespace UnityEngine
 				return root;
 			}
 			// an asset: new instance via its constructor, serialized data deep-copied, other Objects shared
-			Object copy = (Object)NewInstance(original.GetType());
+			Object copy = original is ScriptableObject ? ScriptableObject.CreateSilently(original.GetType()) : (Object)NewInstance(original.GetType());
 			CopyFields(original, copy, null, 0);
 			copy.m_name = original.m_name + "(Clone)";
 			try { copy.OnEngineCloned(original); } catch (Exception e) { Debug.LogException(e); }
+			if (copy is ScriptableObject) ((ScriptableObject)copy).SendMessageInternal("OnEnable");
 			return copy;
 		}
 
@@ -206,7 +207,6 @@ namespace UnityEngine
 			go.m_activeSelf = src.m_activeSelf;
 			go.m_tag = src.m_tag;
 			go.m_layer = src.m_layer;
-			go.isStatic = src.isStatic;
 			map[src] = go;
 			foreach (Component c in src.m_components)
 			{

@@ -94,7 +94,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return isActiveAndEnabledInternal; } }
 
 		internal override bool IsEnabledInternal { get { return m_enabled; } }
 	}

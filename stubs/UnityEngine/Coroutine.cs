@@ -15,7 +15,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	internal interface IAsyncWait { bool Done { get; } }
 
@@ -25,8 +24,6 @@ namespace UnityEngine
 		internal float m_progress;
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : m_progress; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		bool IAsyncWait.Done { get { return m_done; } }
 	}
 
@@ -135,7 +132,7 @@ namespace UnityEngine
 					co.m_async = aw;
 					return;
 				}
-				co.m_wait = Coroutine.Wait.NextFrame;   // null, 0, WaitForFixedUpdate and anything else
+				co.m_wait = Coroutine.Wait.NextFrame;   // null, 0 and anything else
 				return;
 			}
 		}

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public sealed class Debug
 	{
 		public static bool isDebugBuild { get { return true; } }
-		public static bool developerConsoleVisible { get; set; }
 
 		public static void Log(object message) { Application.EmitLog(Str(message), "", LogType.Log); }
 		public static void Log(object message, Object context) { Log(message); }
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void Break() { }
-		public static void ClearDeveloperConsole() { }
 
 		static string Str(object message) { return message == null ? "Null" : message.ToString(); }
 	}

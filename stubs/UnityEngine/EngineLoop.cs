@@ -52,7 +52,7 @@ namespace UnityEngine
 			Application.s_loadedLevelName = name;
 			Application.s_loadedLevel = Application.LevelIndex(name);
 			Time.s_levelLoadTime = Time.s_time;
-			SceneBuilder?.Invoke(name);
+			if (SceneBuilder != null) Guard(() => SceneBuilder(name));
 			foreach (GameObject go in GameObject.s_all.ToArray())
 				if (!go.m_destroyed) Messages.Send(go, "OnLevelWasLoaded", Application.s_loadedLevel, true);
 		}
@@ -81,7 +81,7 @@ namespace UnityEngine
 				Time.s_time = Time.s_fixedTime;
 				foreach (MonoBehaviour mb in MonoBehaviour.s_all.ToArray())
 					if (mb.m_started && mb.isActiveAndEnabledInternal) Messages.Lifecycle(mb, Messages.For(mb.GetType()).FixedUpdate);
-				Physics.Simulate(dt);
+				Guard(() => Physics.Simulate(dt));
 				Time.s_inFixed = false;
 			}
 			Time.s_deltaTime = frameDelta;
@@ -89,8 +89,8 @@ namespace UnityEngine
 
 			Call(s => s.Update);
 			Scheduler.RunUpdatePhase();
-			Animation.UpdateAll(Time.s_deltaTime);
-			AudioSource.UpdateAll(Time.s_deltaTime);
+			Guard(() => Animation.UpdateAll(Time.s_deltaTime));
+			Guard(() => AudioSource.UpdateAll(Time.s_deltaTime));
 			Call(s => s.LateUpdate);
 			Call(s => s.OnGUI);
 			Scheduler.RunEndOfFramePhase();
@@ -106,6 +106,12 @@ namespace UnityEngine
 				if (op != null) op.m_done = true;
 			}
 			Input.EndFrame();
+		}
+
+		static void Guard(Action a)
+		{
+			try { a(); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 
 		static void Call(Func<Messages.Set, System.Reflection.MethodInfo> pick)
@@ -167,6 +173,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Resources.ClearCache();
+			EngineWorld.Reset();
 			Application.s_pendingLevel = null;
 			Application.s_pendingAsync = null;
 			Application.s_loadedLevelName = "";

@@ -17,11 +17,7 @@ namespace UnityEngine
 
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-	public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
-
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
 	public enum iPhoneGeneration
 	{
@@ -33,10 +29,6 @@ namespace UnityEngine
 	public static class iPhoneSettings
 	{
 		public static iPhoneGeneration generation { get { return iPhoneGeneration.Unknown; } }
-		public static string name { get { return SystemInfo.deviceName; } }
-		public static string model { get { return SystemInfo.deviceModel; } }
-		public static string uniqueIdentifier { get { return SystemInfo.deviceUniqueIdentifier; } }
-		public static ScreenOrientation screenOrientation { get { return Screen.orientation; } }
 	}
 
 	public enum QualityLevel { Fastest = 0, Fast = 1, Simple = 2, Good = 3, Beautiful = 4, Fantastic = 5 }
@@ -44,17 +36,6 @@ namespace UnityEngine
 	public sealed class QualitySettings
 	{
 		public static QualityLevel currentLevel { get; set; } = QualityLevel.Good;
-		public static int pixelLightCount { get; set; } = 1;
-		public static int vSyncCount { get; set; }
-		public static int antiAliasing { get; set; }
-		public static float shadowDistance { get; set; } = 40f;
-		public static int masterTextureLimit { get; set; }
-		public static int GetQualityLevel() { return (int)currentLevel; }
-		public static void SetQualityLevel(int index) { currentLevel = (QualityLevel)index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { currentLevel = (QualityLevel)index; }
-		public static string[] names { get { return Enum.GetNames(typeof(QualityLevel)); } }
-		public static void IncreaseLevel() { if (currentLevel < QualityLevel.Fantastic) currentLevel++; }
-		public static void DecreaseLevel() { if (currentLevel > QualityLevel.Fastest) currentLevel--; }
 	}
 
 	// Plain stand-in for Unity's TrackedReference (base of AnimationState): == null like Object.

@@ -56,8 +56,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return m_tag == tag; }
 
-		public bool isStatic { get; set; }
-
 		internal bool IsPrefab
 		{
 			get
@@ -272,8 +270,6 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
-
-		public void SampleAnimation(AnimationClip animation, float time) { }
 
 		// ---- finding ----
 

@@ -22,12 +22,6 @@ namespace UnityEngine
 		static string s_inputString = "";
 
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool compensateSensors { get; set; } = true;
-		public static bool imeIsSelected { get { return false; } }
-		public static string compositionString { get { return ""; } }
-		public static Vector2 compositionCursorPos { get; set; }
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
 
 		// ---- host side ----
 
@@ -78,6 +72,7 @@ namespace UnityEngine
 
 		public static void SetAcceleration(Vector3 a) { s_accel = a; }
 
+		// the mouse pointer without a press (touch 0 moves it too)
 		public static void SetMousePosition(Vector3 p) { s_mouse = p; }
 
 		static char KeyChar(KeyCode k)
@@ -145,7 +140,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return s_mouse; } }
 
-		public static bool mousePresent { get { return false; } }
 
 		public static bool GetMouseButton(int button)
 		{
@@ -170,8 +164,6 @@ namespace UnityEngine
 
 		// ---- keys ----
 
-		public static bool anyKey { get { return s_keys.Count > 0 || s_fingers.Count > 0; } }
-		public static bool anyKeyDown { get { return s_down.Count > 0 || GetMouseButtonDown(0); } }
 		public static string inputString { get { return s_inputString; } }
 
 		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 ? GetMouseButton(0) : s_keys.Contains(key); }
@@ -250,12 +242,9 @@ namespace UnityEngine
 		public static bool GetButtonDown(string buttonName) { foreach (KeyCode k in ButtonKeys(buttonName)) if (GetKeyDown(k)) return true; return false; }
 		public static bool GetButtonUp(string buttonName) { foreach (KeyCode k in ButtonKeys(buttonName)) if (GetKeyUp(k)) return true; return false; }
 
-		public static void ResetInputAxes() { s_keys.Clear(); s_down.Clear(); s_up.Clear(); }
 
 		// ---- sensors ----
 
 		public static Vector3 acceleration { get { return s_accel; } }
-		public static int accelerationEventCount { get { return 1; } }
-		public static string[] GetJoystickNames() { return new string[0]; }
 	}
 }

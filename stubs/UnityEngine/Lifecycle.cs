@@ -47,7 +47,7 @@ namespace UnityEngine
 			if (s_methods.TryGetValue(key, out found)) return found;
 			found = null;
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			for (Type c = t; c != null && c != typeof(MonoBehaviour) && c != typeof(Behaviour) && c != typeof(Component) && c != typeof(Object) && c != typeof(object); c = c.BaseType)
+			for (Type c = t; c != null && c != typeof(MonoBehaviour) && c != typeof(ScriptableObject) && c != typeof(Behaviour) && c != typeof(Component) && c != typeof(Object) && c != typeof(object); c = c.BaseType)
 			{
 				MethodInfo zero = null, one = null;
 				foreach (MethodInfo m in c.GetMethods(flags))
@@ -279,13 +279,13 @@ namespace UnityEngine
 		internal static void DestroyGameObject(GameObject go)
 		{
 			if (go.m_destroyed) return;
+			DestroyTree(go);
 			Transform t = go.m_transform;
 			if ((object)t != null && (object)t.m_parent != null)
 			{
 				t.m_parent.m_children.Remove(t);
 				t.m_parent = null;
 			}
-			DestroyTree(go);
 		}
 
 		static void DestroyTree(GameObject go)

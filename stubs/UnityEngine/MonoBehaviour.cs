@@ -25,7 +25,6 @@ namespace UnityEngine
 			return StartCoroutineInternal(routine, null);
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null, false); }
 

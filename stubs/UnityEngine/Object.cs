@@ -49,8 +49,6 @@ namespace UnityEngine
 			set { m_name = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID() { return m_instanceId; }
 
 		public override string ToString()
@@ -97,9 +95,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			obj.DestroyNow();
 		}
-
-		public static void DestroyObject(Object obj) { Destroy(obj); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		internal virtual void DestroyNow()
 		{
@@ -161,8 +156,6 @@ namespace UnityEngine
 			return ToTypedArray(found, type);
 		}
 
-		public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
-
 		internal static List<Object> LiveAssets()
 		{
 			List<Object> list = new List<Object>();
@@ -197,13 +190,4 @@ namespace UnityEngine
 		internal virtual void OnEngineCloned(Object source) { }
 	}
 
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSave = 4,
-		NotEditable = 8,
-		HideAndDontSave = 13
-	}
 }

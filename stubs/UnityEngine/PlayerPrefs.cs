@@ -8,11 +8,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error) { }
-	}
-
 	public sealed class PlayerPrefs
 	{
 		// value: int, float or string
@@ -123,17 +118,5 @@ namespace UnityEngine
 			return key != null && Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
 		}
 
-		public static bool HasKey(string key) { return key != null && Values.ContainsKey(key); }
-
-		public static void DeleteKey(string key)
-		{
-			if (key != null && Values.Remove(key)) Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
 	}
 }

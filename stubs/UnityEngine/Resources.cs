@@ -78,7 +78,6 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
 
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		// ---- files ----
 
@@ -295,10 +294,12 @@ namespace UnityEngine
 
 		static object Create(Type type)
 		{
-			if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateSilently(type);
 			ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			if (ctor != null) return ctor.Invoke(null);
-			return RuntimeHelpers.GetUninitializedObject(type);
+			object o = RuntimeHelpers.GetUninitializedObject(type);
+			if (o is Object) typeof(Object).GetConstructor(Type.EmptyTypes).Invoke(o, null);   // instance id, registry
+			return o;
 		}
 
 		static FieldInfo FindField(Type t, string name)
@@ -482,6 +483,8 @@ namespace UnityEngine
 				catch (Exception ex) { Debug.LogWarning("Resources: field " + actual.Name + "." + p.Name + " at " + where + ": " + ex.Message); }
 			}
 			Cloner.Normalize(inst, depth);
+			ScriptableObject so = inst as ScriptableObject;
+			if (so != null) so.SendMessageInternal("OnEnable");
 		}
 
 		static string Str(JsonElement e, string key)

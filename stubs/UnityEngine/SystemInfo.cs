@@ -6,7 +6,6 @@ namespace UnityEngine
 		public static string deviceModel { get { return "SummitX Stand-in Phone"; } }
 		public static string deviceName { get { return "stand-in"; } }
 		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef"; } }
-		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
 		public static string processorType { get { return "ARMv7 VFPv3 NEON"; } }
 		public static int processorCount { get { return 4; } }
@@ -23,13 +22,5 @@ namespace UnityEngine
 		public static bool supportsRenderTextures { get { return true; } }
 		public static bool supportsImageEffects { get { return true; } }
 		public static bool supportsVertexPrograms { get { return true; } }
-		public static bool supportsAccelerometer { get { return true; } }
-		public static bool supportsGyroscope { get { return false; } }
-		public static bool supportsVibration { get { return true; } }
-		public static bool supportsLocationService { get { return false; } }
-		public static int supportedRenderTargetCount { get { return 1; } }
-		public static int maxTextureSize { get { return 2048; } }
 	}
-
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
 }

@@ -14,16 +14,10 @@ namespace UnityEngine
 
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
-		public static float unscaledTime { get { return s_unscaledTime; } }
-		public static float unscaledDeltaTime { get { return s_unscaledDelta; } }
-		public static float fixedTime { get { return s_fixedTime; } }
 		public static float smoothDeltaTime { get { return s_smoothDelta; } }
 		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static float realtimeSinceStartup { get { return s_unscaledTime; } }
 		public static int frameCount { get { return s_frameCount; } }
-		public static int renderedFrameCount { get { return s_frameCount; } }
-		public static int captureFramerate { get; set; }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		public static float fixedDeltaTime
 		{
