@@ -74,7 +74,7 @@ public class SaveData
 		P31Prefs.setString(LEVEL_SAVE_DATA_KEY, levelSaveDataString);
 		P31Prefs.setDictionary(INT_STATS_KEY, intStats);
 		P31Prefs.setDictionary(FLOAT_STATS_KEY, floatStats);
-		P31Prefs.setInt(MONEY_KEY, 9999);
+		P31Prefs.setInt(MONEY_KEY, money);
 		P31Prefs.setInt(MEDALS_KEY, medals);
 		P31Prefs.setInt(SELECTED_AREA_KEY, selectedArea);
 		P31Prefs.setInt(SELECTED_CHARACTER_KEY, selectedCharacter);

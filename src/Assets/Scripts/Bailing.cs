@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 // The rider's crash handler, beside Riding, Jumping and Grinding: bailing and getting back up,
 // bouncing off what the board hit, running out on foot and hopping back on.
@@ -18,6 +19,7 @@ public class Bailing : MonoBehaviour {
 	private Skater skater;
 	private Transform doll;
 	private Transform bailBoard;
+	private List<Renderer> hidden = new List<Renderer>();	// what ThrowDoll turned off, to turn back on
 	
 	private void Awake() {
 		skater = GetComponent<Skater>();
@@ -48,7 +50,8 @@ public class Bailing : MonoBehaviour {
 		if (skater.resetFX != null) {
 			skater.resetFX.Activate(ResetFXTypes.Bail);
 		}
-		Util.DebugLog("bail at " + velocity.magnitude + " m/s" + (inRagdoll ? " (ragdoll)" : (bailHardRightways ? " (slide FS)" : " (slide BS)")));
+		Util.DebugLog("bail at " + velocity.magnitude.ToString("0.0") + " m/s"
+			+ (bailHardRightways ? ", sliding frontside" : (bailHardLeftways ? ", sliding backside" : (inRagdoll ? ", ragdoll" : ""))));
 	}
 	
 	// Exit Bailing: get back on the board at the last safe spot
@@ -125,10 +128,12 @@ public class Bailing : MonoBehaviour {
 	}
 	
 	public void RevealSkaterAndBoard() {
-		SetRenderersEnabled(skater.transform, true);
-		if (skater.board != null) {
-			SetRenderersEnabled(skater.board.transform, true);
+		foreach (Renderer r in hidden) {
+			if (r != null) {
+				r.enabled = true;
+			}
 		}
+		hidden.Clear();
 	}
 	
 	// Called when the rider goes away
@@ -152,11 +157,11 @@ public class Bailing : MonoBehaviour {
 		inRagdoll = true;
 		Transform pelvis = skater.pelvis != null ? skater.pelvis : skater.myTransform;
 		doll = Place(doll, dollPrefab, pelvis.position, pelvis.rotation);
-		SetRenderersEnabled(skater.transform, false);
+		Hide(skater.transform);
 		
 		if (bailBoardPrefab != null && skater.board != null) {
 			bailBoard = Place(bailBoard, bailBoardPrefab, skater.board.myTransform.position, skater.board.myTransform.rotation);
-			SetRenderersEnabled(skater.board.transform, false);
+			Hide(skater.board.transform);
 		}
 	}
 	
@@ -180,9 +185,12 @@ public class Bailing : MonoBehaviour {
 		return instance;
 	}
 	
-	private static void SetRenderersEnabled(Transform root, bool on) {
+	private void Hide(Transform root) {
 		foreach (Renderer r in root.GetComponentsInChildren<Renderer>()) {
-			r.enabled = on;
+			if (r.enabled) {
+				r.enabled = false;
+				hidden.Add(r);
+			}
 		}
 	}
 }

@@ -1961,7 +1961,7 @@ public class Skater : ActorBase
 		this.state[(int)Skater.Loco.LandingBad] = new SkState(SkState.Flags.GROUND_SNAPPING |
 															SkState.Flags.LANDING);
 		this.state[(int)Skater.Loco.Ollie] = new SkState(SkState.Flags.NO_BOARD_ROT_FROM_COLL |
-															SkState.Flags.LAUNCHING);
+															SkState.Flags.LAUNCHING | SkState.Flags.IGNORE_GROUND_SNAP_COLLISION);
 		this.state[(int)Skater.Loco.Nollie] = new SkState(SkState.Flags.NO_BOARD_ROT_FROM_COLL |
 															SkState.Flags.LAUNCHING);
 		this.state[(int)Skater.Loco.OllieFromGrind] = new SkState(SkState.Flags.TORSO_TRACKING |

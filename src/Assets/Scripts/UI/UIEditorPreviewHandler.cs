@@ -408,7 +408,6 @@ public class UIEditorPreviewHandler : MonoBehaviour {
 					remainingChildren.Add(animPreviewParentElem.children[i]);
 				}
 			}
-			animPreviewParentElem.children = remainingChildren.ToArray();
 		}
 
 		if(animPreviewFromElem != null)

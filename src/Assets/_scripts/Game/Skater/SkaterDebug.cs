@@ -36,7 +36,7 @@ public class SkaterDebug : MonoBehaviour
 		GUI.depth = 90;
 		GUI.color = Color.black;
 		
-		Vector3 modelScreenPos = camera.WorldToScreenPoint( skater.gameObject.transform.position );
+		Vector3 modelScreenPos = Camera.main.WorldToScreenPoint( skater.gameObject.transform.position );
 		
 		Rect rec = new Rect( modelScreenPos.x-40, modelScreenPos.y-20, 80, 40 );
 

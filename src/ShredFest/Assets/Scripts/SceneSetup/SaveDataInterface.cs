@@ -78,6 +78,7 @@ public class SaveDataInterface : MonoBehaviour
             ProgressionInterface.Save();
 
             curSaveData.Save();
+            P31Prefs.setBool("HasValidSaveData", true);
         }
     }
 
