@@ -1,0 +1,75 @@
+// The jobs of [start] (issue 6), each through the host's scenes: boot to the Landing screen, the main menu, a second start.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StartJobsTests : IDisposable
+{
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "summitx-start-" + Guid.NewGuid().ToString("N"));
+	readonly string oldDataPath = EngineLoop.DataPath;
+
+	public StartJobsTests()
+	{
+		Directory.CreateDirectory(dataPath);
+		EngineLoop.DataPath = dataPath;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.DataPath = oldDataPath;
+		try { Directory.Delete(dataPath, true); } catch (IOException) { }
+	}
+
+	[Fact]
+	public void BootShowsPlayOnTheLandingScreenAndSavesANewGame()
+	{
+		Game.Boot();
+		string output = Game.Run("seconds 2\nscreen\nstate");
+
+		Assert.Contains("SaveDataInterface: Loading: Creating new save data since none exists.", output);
+		Assert.Contains("Loading EMPTY scene", output);
+		Assert.Contains("Loading level: Shell", output);
+		Assert.Contains("PLAY!", output);
+		Assert.Contains("scene=Shell_3gs page=LandingScreen", output);
+		Assert.Equal(3, P31Prefs.getInt("version"));
+	}
+
+	[Fact]
+	public void PlayOpensTheStartScreenWithItsFourButtonsAndBackReturns()
+	{
+		Game.Boot();
+		Game.Run("seconds 2");
+		string start = Game.Run("click PlayButton\nframes 5\nscreen\nstate");
+
+		Assert.Contains("page=StartScreen", start);
+		foreach (string label in new[] { "Board Shop", "Select Character", "Trick Shop", "PLAY!" })
+			Assert.Contains(label, start);
+
+		string back = Game.Run("click BackButton\nframes 5\nstate");
+		Assert.Contains("StartScreen: Back button clicked", back);
+		Assert.Contains("page=LandingScreen", back);
+	}
+
+	[Fact]
+	public void ASecondStartLoadsTheExistingSave()
+	{
+		Game.Boot();
+		Game.Run("seconds 2");
+		SaveData first = SaveDataInterface.curSaveData;
+
+		Game.Boot();
+		string output = Game.Run("seconds 2\nstate");
+		SaveData second = SaveDataInterface.curSaveData;
+
+		Assert.Contains("SaveDataInterface: Loading: Loading existing save data.", output);
+		Assert.DoesNotContain("Creating new save data", output);
+		Assert.Contains("page=LandingScreen", output);
+		Assert.NotSame(first, second);
+		Assert.Equal(first.money, second.money);
+		Assert.Equal(first.purchasedItems, second.purchasedItems);
+		Assert.Equal(first.purchasedMountains, second.purchasedMountains);
+		Assert.Equal(first.purchasedTricks, second.purchasedTricks);
+		Assert.Equal(first.selectedBoard, second.selectedBoard);
+	}
+}
