@@ -151,6 +151,7 @@ public class iOSMusicManager : MonoBehaviour
 	internal void LoadNewCue( AudioClip cue, string cueName )
 	{		 
 		beginCueTimer = false;	
+		lastCue = curCue;
 		curCue = cue;
 		curCueString = cueName;
 		
@@ -553,6 +554,7 @@ public class iOSMusicManager : MonoBehaviour
 		
 		
 		SoundManager.PlayAudioSource(gameObject.audio);
+		beginCueTimer = true;
 	}
 	
 	public void TriggerChange( AudioClip cue, float fadeOut, float fadeIn, float newVol, bool isLoop )

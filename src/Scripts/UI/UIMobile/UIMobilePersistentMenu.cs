@@ -9,7 +9,7 @@ using UnityEngine;
 // in a field and shown once the view is there.
 // Elements it looks up: Logo, ColdCash ({ColdCash}), BackButton, BuyButton ({BuyButtonText}), OptionsButton, PauseButton,
 // PauseMenu (ResumeButton, RestartButton, QuitButton), OptionsMenu (MusicToggle, SfxToggle, OptionsDoneButton),
-// MusicPlayer ({Artist}, {Song}).
+// MusicPlayer ({Artist}, {Song}; Prev/Pause/NextTrackButton, sent to iOSMusicManager).
 public class UIMobilePersistentMenu : UIBase
 {
 	public delegate void VoidHandler ();
@@ -56,7 +56,7 @@ public class UIMobilePersistentMenu : UIBase
 
 	private UIElement logo, coldCash, backButton, buyButton, optionsButton, pauseButton;
 	private UIElement pauseMenu, resumeButton, restartButton, quitButton;
-	private UIElement optionsMenu, musicToggle, sfxToggle, optionsDoneButton, musicPlayer;
+	private UIElement optionsMenu, musicToggle, sfxToggle, optionsDoneButton, musicPlayer, prevTrackButton, pauseTrackButton, nextTrackButton;
 
 	public override void Init () {
 		logo = rootElement["Logo"];
@@ -74,6 +74,7 @@ public class UIMobilePersistentMenu : UIBase
 		sfxToggle = rootElement["SfxToggle"];
 		optionsDoneButton = rootElement["OptionsDoneButton"];
 		musicPlayer = rootElement["MusicPlayer"];
+		prevTrackButton = rootElement["PrevTrackButton"]; pauseTrackButton = rootElement["PauseTrackButton"]; nextTrackButton = rootElement["NextTrackButton"];
 
 		if (SoundManager.instance != null) {
 			musicManager = (iOSMusicManager)SoundManager.instance.GetComponent(typeof(iOSMusicManager));
@@ -129,7 +130,7 @@ public class UIMobilePersistentMenu : UIBase
 		Show(pauseMenu, paused, ignoreAnimations);
 		Show(restartButton, state == PersistentMenuState.PauseScreen, ignoreAnimations);
 		Show(optionsMenu, state == PersistentMenuState.OptionsScreen, ignoreAnimations);
-		Show(musicPlayer, musicPlayerShown, ignoreAnimations);
+		Show(musicPlayer, musicPlayerShown || paused, ignoreAnimations);
 	}
 
 	private static void Show (UIElement elem, bool on, bool ignoreAnimations) {
@@ -419,6 +420,8 @@ public class UIMobilePersistentMenu : UIBase
 		} else if (element == musicToggle) {
 			musicToggle.SetOn(!musicToggle.on);
 			SetMusicOn(musicToggle.on);
+		} else if ((element == prevTrackButton || element == pauseTrackButton || element == nextTrackButton) && musicManager != null) {
+			musicManager.SendMessage(element == nextTrackButton ? "SkipTrack" : element == prevTrackButton ? "PlayPrevCue" : "PauseMusic");
 		} else if (element == sfxToggle) {
 			sfxToggle.SetOn(!sfxToggle.on);
 			SetSfxOn(sfxToggle.on);

@@ -53,6 +53,7 @@ public class MainStage : Stage
         }
 
         AudioListener.volume = PlayerPrefs.GetFloat("SFX Volume", 1.0f);
+        AudioListener.pause = false;
 
         PlayerPrefs.SetInt("AttemptingToLoadGame", 0);
 

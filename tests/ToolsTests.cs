@@ -1,0 +1,195 @@
+// The game's tools that compute something ([tools], issue 11), each through its own code on input made here:
+// the atlas packer, the bone table generator, the filter-width and hybrid distance-field textures, the cubemap alpha ramp,
+// the terrain splat sampler and the decal builder.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class ToolsTests
+{
+	public ToolsTests()
+	{
+		EngineLoop.Reset();
+	}
+
+	static Texture2D Solid(int w, int h, Color c)
+	{
+		Texture2D t = new Texture2D(w, h, TextureFormat.ARGB32, false);
+		Color[] px = new Color[w * h];
+		for (int i = 0; i < px.Length; i++) px[i] = c;
+		t.SetPixels(px);
+		return t;
+	}
+
+	[Fact]
+	public void AtlasRectsFitTheAtlasDoNotOverlapAndHoldTheirTextures()
+	{
+		int[,] sizes = { { 100, 50 }, { 64, 64 }, { 64, 64 }, { 200, 30 }, { 16, 16 }, { 120, 120 }, { 30, 90 } };
+		Texture2D[] textures = new Texture2D[sizes.GetLength(0)];
+		for (int i = 0; i < textures.Length; i++) textures[i] = Solid(sizes[i, 0], sizes[i, 1], new Color(i / 10f, 1f - i / 10f, 0.5f, 1f));
+
+		AtlasOutput output = Tools.PackAtlas(256, 256, textures);
+
+		Assert.Equal(textures.Length, output.textures.Length);
+		for (int i = 0; i < output.textures.Length; i++)
+		{
+			Rect r = output.texCoords[i];
+			Texture2D atlas = output.atlases[output.atlasPerTexture[i]];
+			Assert.Equal(output.textures[i].width, r.width);
+			Assert.Equal(output.textures[i].height, r.height);
+			Assert.True(r.xMin >= 0 && r.yMin >= 0 && r.xMax <= atlas.width && r.yMax <= atlas.height, "rect " + r + " outside " + atlas.width + "x" + atlas.height);
+			for (int j = 0; j < i; j++)
+				if (output.atlasPerTexture[j] == output.atlasPerTexture[i])
+					Assert.False(r.Overlaps(output.texCoords[j]), r + " overlaps " + output.texCoords[j]);
+			// texCoords count y from the top, the atlas's pixels from the bottom
+			Color inAtlas = atlas.GetPixel((int)(r.x + r.width / 2), atlas.height - 1 - (int)(r.y + r.height / 2));
+			Assert.Equal(output.textures[i].GetPixel(0, 0), inAtlas);
+		}
+	}
+
+	[Fact]
+	public void PackedTextureNodeIsFullWhenNothingMoreFits()
+	{
+		PackedTextureNode root = new PackedTextureNode(new Rect(0, 0, 64, 64));
+		PackedTextureNode a = root.Insert(new Texture2D(64, 30));
+		PackedTextureNode b = root.Insert(new Texture2D(64, 30));
+		Assert.NotNull(a);
+		Assert.NotNull(b);
+		Assert.Equal(new Rect(0, 33, 64, 30), b.rect);   // 3 px of padding below the first
+		Assert.Null(root.Insert(new Texture2D(8, 8)));
+	}
+
+	[Fact]
+	public void BoneTablePairsLeftAndRightLimbs()
+	{
+		GameObject rider = Tools.Skeleton("Rider");
+		BoneTable table = Tools.GenerateBoneTable(rider, Tools.Skeleton("BindingPose"));
+
+		HashSet<string> pairs = new HashSet<string>();
+		foreach (BoneMap m in table.GetAllElements())
+		{
+			pairs.Add(m.BoneLeftPath + "|" + m.BoneRightPath);
+			pairs.Add(m.BoneRightPath + "|" + m.BoneLeftPath);
+		}
+		Assert.Contains("Hips/Spine/LeftShoulder/LeftArm/LeftHand|Hips/Spine/RightShoulder/RightArm/RightHand", pairs);
+		Assert.Contains("Hips/LeftUpLeg/LeftLeg/LeftFoot|Hips/RightUpLeg/RightLeg/RightFoot", pairs);
+		Assert.Contains("Hips/LeftUpLeg|Hips/RightUpLeg", pairs);
+		Assert.Contains("Hips/Spine/Neck/Head|Hips/Spine/Neck/Head", pairs);   // a middle bone mirrors onto itself
+		Assert.DoesNotContain("Hips/LeftUpLeg|Hips/LeftUpLeg", pairs);
+		Assert.Equal(11, table.GetNumElements());   // 17 bones: the root, 4 middle bones, 6 left/right pairs
+	}
+
+	[Fact]
+	public void FilterWidthTextureHoldsSixteenStepsPerMipLevel()
+	{
+		Texture2D t = CreateFilterWidthTexture.CreateTexture();
+		Assert.Equal(512, t.width);
+		Assert.Equal(10, t.mipmapCount);
+		Assert.Equal(144f / 255f, t.GetPixels(0)[0].a, 4);
+		Assert.Equal(80f / 255f, t.GetPixels(4)[100].a, 4);
+		Assert.Equal(0f, t.GetPixels(9)[0].a, 4);
+	}
+
+	[Fact]
+	public void HybridDistanceTextureTakesTheFieldAsItsFirstLevel()
+	{
+		GameObject go = new GameObject("SDF");
+		go.SetActive(false);
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Hybrid SDF"));
+		CreateHybridSignedDistanceTexture c = go.AddComponent<CreateHybridSignedDistanceTexture>();
+		c.signedDistanceTexture = Tools.DiscField(128);
+		c.normalMippedTexture = Tools.GreyMips(128);
+		go.SetActive(true);
+		EngineLoop.Frame();
+
+		Texture2D main = c.normalMippedTexture;
+		Assert.Equal(1f, main.GetPixel(64, 64).a, 3);      // the disc's centre
+		Assert.Equal(0.5f, main.GetPixel(96, 64).a, 3);    // its edge, 32 texels out
+		Assert.Equal(0.1f, main.GetPixels(1)[0].a, 3);     // level 1 kept
+		Assert.Equal(1f, c.controlTex.GetPixels(0)[0].a);
+		Assert.Equal(0f, c.controlTex.GetPixels(3)[0].a);
+		Assert.Same(c.controlTex, go.GetComponent<Renderer>().material.GetTexture("_ControlTex"));
+	}
+
+	[Fact]
+	public void CubemapAlphaRisesSixteenStepsPerMipLevel()
+	{
+		Cubemap cube = new Cubemap(128, TextureFormat.ARGB32, true);
+		GameObject go = new GameObject("Cube");
+		go.SetActive(false);
+		RuntimeCubemapCreator c = go.AddComponent<RuntimeCubemapCreator>();
+		c.cubeToConvert = cube;
+		c.testMat = new Material(Shader.Find("Specular Test"));
+		go.SetActive(true);
+
+		Assert.Equal(0f, cube.GetPixels(CubemapFace.PositiveX, 0)[0].a, 4);
+		Assert.Equal(48f / 255f, cube.GetPixels(CubemapFace.NegativeY, 3)[5].a, 4);
+		Assert.Equal(112f / 255f, cube.GetPixels(CubemapFace.NegativeZ, 7)[0].a, 4);
+	}
+
+	[Fact]
+	public void TerrainAlphaSamplesTheSplatMapUnderAPoint()
+	{
+		TerrainData data = new TerrainData();
+		data.size = new Vector3(100f, 10f, 100f);
+		data.alphamapResolution = 16;
+		float[,,] map = new float[16, 16, 2];
+		for (int y = 0; y < 16; y++)
+			for (int x = 0; x < 16; x++)
+			{
+				map[y, x, 0] = x / 15f;
+				map[y, x, 1] = 1f - x / 15f;
+			}
+		data.SetAlphamaps(0, 0, map);
+		GameObject go = new GameObject("Terrain");
+		go.transform.position = new Vector3(1000f, 0f, 0f);
+		Terrain terrain = go.AddComponent<Terrain>();
+		terrain.terrainData = data;
+
+		float[] point = GetTerrainAlpha.Point(terrain, 1000f + 75f, 50f);   // splat x 12
+		Assert.Equal(12f / 15f, point[0], 4);
+		Assert.Equal(3f / 15f, point[1], 4);
+		float[] between = GetTerrainAlpha.Bilinear(terrain, 1000f + 76.25f, 50f);   // splat x 12.2
+		Assert.Equal(12.2f / 15f, between[0], 3);
+	}
+
+	[Fact]
+	public void DecalTesterClickPutsAQuadOnTheFloor()
+	{
+		GameObject floor = new GameObject("Floor");
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		floor.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 20f);
+		GameObject camGo = new GameObject("Main Camera");
+		camGo.tag = "MainCamera";
+		Camera cam = camGo.AddComponent<Camera>();
+		camGo.transform.position = new Vector3(0f, 10f, 0f);
+		camGo.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		GameObject go = new GameObject("Decals");
+		go.SetActive(false);
+		DecalSystem system = go.AddComponent<DecalSystem>();
+		Decal decal = new GameObject("Splat").AddComponent<Decal>();
+		decal.MinSize = decal.MaxSize = 2f;
+		DecalTester tester = go.AddComponent<DecalTester>();
+		tester.DecalSystem = system;
+		tester.LeftMouse_Decal = decal;
+		go.SetActive(true);
+
+		Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		Input.SetTouch(0, TouchPhase.Began, centre);
+		EngineLoop.Frame();
+		Input.SetTouch(0, TouchPhase.Ended, centre);
+		EngineLoop.Frame();
+
+		MeshFilter quad = GameObject.Find("Decal instance (Splat)").GetComponent<MeshFilter>();
+		Vector3[] v = quad.sharedMesh.vertices;
+		Assert.Equal(4, v.Length);
+		foreach (Vector3 p in v)
+		{
+			Assert.Equal(0.1f, p.y, 3);   // just above the floor's top
+			Assert.Equal(1f, Mathf.Abs(p.x), 3);
+			Assert.Equal(1f, Mathf.Abs(p.z), 3);
+		}
+	}
+}
