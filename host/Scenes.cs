@@ -82,6 +82,7 @@ static class Scenes
 		GUIStandards standards = ui.AddComponent<GUIStandards>();
 		standards.otherFonts = new Font[0];
 		ui.AddComponent<UIMobilePersistentMenu>();
+		Sound.AddToPreShell(ui);   // [sound-fx]: SoundManager, music channel, one-shot pool, UI sounds
 		ui.AddComponent<UIMobileDebugMenu>();
 		UILoader loader = ui.AddComponent<UILoader>();
 		loader.elementsToLoad = new string[] { "UI/PersistentMenus/PersistentMenu", "UI/PersistentMenus/Dialogs", "UI/PersistentMenus/DebugMenu" };
@@ -116,6 +117,7 @@ static class Scenes
 	{
 		MainCamera();
 		ShellScene.Build();   // [shell]: ShellCameraManager, ShellCharacterManager, the boarder and model prefabs
+		Sound.AddToShell();   // [sound-fx]: menu playlist, ambient loop
 	}
 
 	static void MainCamera()
@@ -170,7 +172,7 @@ static class Scenes
 	static void PersistentDataSpawnedPrefab()
 	{
 		GameObject root = Prefab("PersistentDataSpawned");
-		root.AddComponent<PersistentDataSpawned>().allTerrainSounds = new TerrainSounds[0];
+		root.AddComponent<PersistentDataSpawned>().allTerrainSounds = Sound.TerrainSounds(root);   // [sound-fx]
 	}
 
 	// ---- textures and materials ----
