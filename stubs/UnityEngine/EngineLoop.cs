@@ -89,6 +89,7 @@ namespace UnityEngine
 
 			Call(s => s.Update);
 			Scheduler.RunUpdatePhase();
+			RunDestroys();	// destruction comes after the Update loop: what Update destroyed gets no LateUpdate
 			Guard(() => Animation.UpdateAll(Time.s_deltaTime));
 			Guard(() => AudioSource.UpdateAll(Time.s_deltaTime));
 			Call(s => s.LateUpdate);
