@@ -129,8 +129,7 @@ static class Screens
 		Vector3 p = sk.transform.position;
 		sb.Append(" rider=").Append(sk.lState);
 		sb.Append(" pos=").Append(string.Format(Inv, "({0:F1},{1:F1},{2:F1})", p.x, p.y, p.z));
-		Rigidbody body = sk.GetComponent<Rigidbody>();
-		if (body != null) sb.Append(" speed=").Append(body.velocity.magnitude.ToString("F1", Inv));
+		sb.Append(" speed=").Append(sk.speed.ToString("F1", Inv));
 		if (sk.tracker != null)
 		{
 			sb.Append(" score=").Append(sk.tracker.GetTotalScore());
@@ -150,7 +149,7 @@ static class Screens
 			if (!a.isPlaying) continue;
 			sb.Append(Path(a.transform)).Append(": ").Append(a.clip != null ? a.clip.name : "-");
 			sb.Append(string.Format(Inv, " volume={0:F2} pitch={1:F2}", a.volume, a.pitch));
-			sb.Append(a.loop ? " loop" : "").Append('\n');
+			sb.Append(a.loop ? " loop" : "").Append(Sound.Filters(a)).Append('\n');   // [sound-fx] filters
 		}
 		string s = sb.ToString().TrimEnd('\n');
 		return s.Length > 0 ? s : "(no sound playing)";

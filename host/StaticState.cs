@@ -54,11 +54,16 @@ static class StaticState
 		}
 	}
 
-	// What must be remembered besides the reference: collection items, array elements, a plain object's fields.
+	// What must be remembered besides the reference: collection items, array elements (and theirs), a plain object's fields.
 	static object Copy(object v)
 	{
 		if (v == null || v is string || v is Type || v is Delegate || v is UnityEngine.Object || v.GetType().IsValueType) return null;
-		if (v is Array a) return a.Clone();
+		if (v is Array a)
+		{
+			List<object> inner = new List<object>();   // and the elements' own fields (e.g. SoundManager.soundDetails' counts)
+			foreach (object o in a) inner.Add(Copy(o));
+			return new object[] { a.Clone(), inner };
+		}
 		if (v is IDictionary d)
 		{
 			List<DictionaryEntry> items = new List<DictionaryEntry>();
@@ -84,7 +89,10 @@ static class StaticState
 		if (v == null || contents == null) return;
 		if (v is Array a)
 		{
-			Array.Copy((Array)contents, a, a.Length);
+			object[] c = (object[])contents;
+			Array.Copy((Array)c[0], a, a.Length);
+			int i = 0;
+			foreach (object o in a) Refill(o, ((List<object>)c[1])[i++]);
 		}
 		else if (v is IDictionary d)
 		{

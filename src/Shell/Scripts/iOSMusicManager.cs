@@ -174,6 +174,7 @@ public class iOSMusicManager : MonoBehaviour
 	/// </summary>
 	void PlayPrevCue()
 	{
+		if (prevCue != null) curCueString = prevCue.name;
 		PlayMusicCue(prevCue, waitTime);
 		prevCue = curCue;
 	}
