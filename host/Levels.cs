@@ -43,6 +43,7 @@ public static class Levels
 		MakePrefabs();
 		Register();
 		Course(Prefab(progression));
+		global::Course.Build(prefabs);   // [tricks]: the tricks lane, training tips, the tutorial level (Course.cs)
 		Sound.AddToLevel();   // [sound-fx]: playlist, ambience, surfaces, triggers, rendering helpers
 		return true;
 	}
@@ -147,6 +148,10 @@ public static class Levels
 		Boundary("GeneratedCollision_Left", root, new Vector3(-Width / 2f - 1f - side / 2f, (top + bottom) / 2f, far / 2f), sideSize);
 		Boundary("GeneratedCollision_Right", root, new Vector3(Width / 2f + 1f + side / 2f, (top + bottom) / 2f, far / 2f), sideSize);
 		Boundary("GeneratedCollision_End", root, new Vector3(0f, (top + bottom) / 2f, far + 1f + side / 2f), new Vector3(Width + 2f, top - bottom, side));
+		// and a floor well below the course, for a rider who falls past its edge between the course and the side boxes
+		// (on Ignore Raycast, so that no ground ray lands the rider on it)
+		float floor = bEnd.y - 10f;
+		Boundary("GeneratedCollision_Below", root, new Vector3(0f, (floor + bottom) / 2f, far / 2f), new Vector3(Width + 2f, floor - bottom, far + 2f * side)).layer = 2;
 
 		// the spawner, at the origin so that the progression's positions are the course's
 		GameObject spawner = new GameObject("ProgressionSpawner");
@@ -162,9 +167,7 @@ public static class Levels
 	static void Fill(ResourceReferencer refs)
 	{
 		List<Transform> all = new List<Transform>();
-		System.Reflection.FieldInfo table = typeof(Scenes).GetField("prefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		Dictionary<string, GameObject> boot = table != null ? (Dictionary<string, GameObject>)table.GetValue(null) : new Dictionary<string, GameObject>();
-		foreach (GameObject go in boot.Values) if (go != null && !prefabs.ContainsValue(go)) all.Add(go.transform);
+		foreach (Transform t in Scenes.AllPrefabs()) if (t != null && !prefabs.ContainsValue(t.gameObject)) all.Add(t);
 		foreach (GameObject go in prefabs.Values) all.Add(go.transform);
 		refs.allPrefabs = all.ToArray();
 		refs.allTextures = new Texture2D[0];
@@ -239,11 +242,12 @@ public static class Levels
 		go.AddComponent<BonusGate>().gateType = type;
 	}
 
-	static void Boundary(string name, Transform parent, Vector3 centre, Vector3 size)
+	static GameObject Boundary(string name, Transform parent, Vector3 centre, Vector3 size)
 	{
 		GameObject go = Box(name, parent, centre, Quaternion.identity, size, LayerMask.NameToLayer("Boundary Collision"));
 		go.collider.isTrigger = true;
 		go.AddComponent<TeleportToSpawnPoint>();
+		return go;
 	}
 
 	// ---- prefabs ----
@@ -369,10 +373,15 @@ public static class Levels
 		root.tag = "Player";
 		root.layer = SkaterLayer;
 
-		Rigidbody body = root.AddComponent<Rigidbody>();
+		// the body collider that meets the triggers (gates, finish line, bounds), with its kinematic Rigidbody on a child as
+		// the body-part colliders are (BodyCollision.cs): a Rigidbody on the root would make Skater.MoveIt's MovePosition
+		// (Skater.cs:3090) put the rider back, at the physics step, where the move left him, undoing the board's snap to the
+		// ground later in the tick (SkateBoard.cs:1781), so that a rider landing from a drop sinks through the snow
+		GameObject hullGo = Child(root, "Body", Vector3.zero);
+		Rigidbody body = hullGo.AddComponent<Rigidbody>();
 		body.isKinematic = true;
 		body.useGravity = false;
-		BoxCollider hull = root.AddComponent<BoxCollider>();
+		BoxCollider hull = hullGo.AddComponent<BoxCollider>();
 		hull.center = new Vector3(0f, 0.9f, 0f);
 		hull.size = new Vector3(0.5f, 1.6f, 0.5f);
 		root.AddComponent<AudioSource>();
@@ -384,6 +393,7 @@ public static class Levels
 		foreach (AnimationClip clip in RiderClips()) anim.AddClip(clip, clip.name);
 		doll.AddComponent<AnimMirrorData>().BoneTable = ScriptableObject.CreateInstance<BoneTable>();
 		Bones(doll);
+		root.AddComponent<DollPose>().doll = doll.transform;   // before Skater: it poses the doll ahead of the rider's tick
 
 		GameObject mesh = Child(root, "SkaterMesh", Vector3.zero);
 		SkinnedMeshRenderer smr = mesh.AddComponent<SkinnedMeshRenderer>();
@@ -595,5 +605,44 @@ public static class Levels
 		Animation anim = root.animation;
 		anim.playAutomatically = true;
 		anim.clip = Clip(name + "_Play", length, WrapMode.Once);
+	}
+}
+
+// What the rider's clips do to the doll in Unity: the animation update of every frame, and the Sample() the board calls just
+// before it reads SkaterBoardRoot in each physics tick (SkateBoard.cs:1048), pose the bones afresh. The stand-in's clips hold
+// no curves and pose nothing, so this puts the doll's bones back in their rest pose at those two points; without it
+// SkaterBoardRoot keeps the pose the last tick wrote into it (Skater.cs:3060, SkateBoard.cs:402) and the board, and the
+// velocity that follows it, creep sideways after any turn.
+public class DollPose : MonoBehaviour
+{
+	public Transform doll;
+	Transform[] bones;
+	Vector3[] positions;
+	Quaternion[] rotations;
+
+	void Awake()
+	{
+		bones = doll.GetComponentsInChildren<Transform>();
+		positions = new Vector3[bones.Length];
+		rotations = new Quaternion[bones.Length];
+		for (int i = 0; i < bones.Length; i++)
+		{
+			positions[i] = bones[i].localPosition;
+			rotations[i] = bones[i].localRotation;
+		}
+	}
+
+	void FixedUpdate() { Pose(); }
+
+	void Update() { Pose(); }
+
+	void Pose()
+	{
+		for (int i = 0; i < bones.Length; i++)
+		{
+			if (bones[i] == doll) continue;
+			bones[i].localPosition = positions[i];
+			bones[i].localRotation = rotations[i];
+		}
 	}
 }

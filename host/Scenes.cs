@@ -129,7 +129,7 @@ static class Scenes
 
 	// ---- prefabs ----
 
-	static Transform[] AllPrefabs()
+	public static Transform[] AllPrefabs()
 	{
 		List<Transform> list = new List<Transform>();
 		foreach (GameObject go in prefabs.Values) list.Add(go.transform);
@@ -144,6 +144,7 @@ static class Scenes
 		prefabs.Clear();
 		ShellManagerPrefab();
 		PersistentDataSpawnedPrefab();
+		ShellScene.MakePrefabs();   // [shell]: "skatermanshell" and the item models, handed out from boot as ResourceReferencer does
 	}
 
 	public static GameObject Prefab(string name)

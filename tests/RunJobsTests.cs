@@ -101,23 +101,35 @@ public class RunJobsTests : IDisposable
 	}
 
 	[Fact]
-	public void RidingCoastsDownhillTurnsBothWaysAndPushes()
+	public void RidingCoastsDownhillTurnsCarvesPowerSlidesAndPushes()
 	{
 		StartRun(1);
 		RunUntil("rider=Coasting", 15f);
 
-		// the left carve handle pushed up steers right (PlayerInput: leftCarve - rightCarve over the turn offset)
+		// the thumbs rest on the HUD's neutral line; the offset of one from it turns (PlayerInput: leftCarve - rightCarve
+		// against carveHandleMaxY * 2 * {0.5 turn, 0.75 carve, 1 slide})
+		PlayerInput input = Rider().input;
+		Assert.Equal(236, input.carveHandleY);
+		Assert.Equal(103, input.carveHandleMaxY);
+
+		// the left thumb pushed up steers right
 		float x0 = Rider().transform.position.x;
-		string right = Game.Run("touch 1 down 200 130\nframes 4\nstate\ntouch 1 up 200 130\nframes 12");
+		string right = Game.Run("touch 1 down 200 350\nframes 4\nstate\ntouch 1 up 200 350\nframes 12");
 		Assert.Contains("rider=TurningRight", right);
 		Assert.True(Rider().transform.position.x > x0, "turned to +x");
 		float heading = Rider().transform.forward.x;
 		Assert.True(heading > 0.02f, "facing to +x");
 
-		// and the right handle pushed up steers left
-		string left = Game.Run("touch 2 down 1080 130\nframes 4\nstate\ntouch 2 up 1080 130\nframes 2");
+		// and the right thumb pushed up steers left
+		string left = Game.Run("touch 2 down 1080 350\nframes 4\nstate\ntouch 2 up 1080 350\nframes 2");
 		Assert.True(left.Contains("rider=TurningLeft"), right + left);
 		Assert.True(Rider().transform.forward.x < heading, "turned back toward -x");
+
+		// with no thumb down the rider keeps his heading (no drift into a skid)
+		heading = Rider().transform.forward.x;
+		string straight = Game.Run("seconds 1\nstate");
+		Assert.DoesNotContain("rider=Skid", straight);
+		Assert.InRange(Rider().transform.forward.x, heading - 0.01f, heading + 0.01f);
 
 		// coasting down the fall line gains speed; the HUD shows it
 		float speed0 = Rider().speed;
@@ -126,9 +138,27 @@ public class RunJobsTests : IDisposable
 		Assert.True(Rider().speed > speed0, "coasting downhill speeds up");
 		Assert.True(Rider().transform.position.z > z0 + 10f, "the rider goes down the hill");
 		Assert.Contains("UI_Hud_MPH_ScreenEffect(Clone)/Text: " + (int)(Rider().speed * 2.2369363f) + " mph", coast);
+		Assert.Contains(" speed=" + Rider().speed.ToString("F1", System.Globalization.CultureInfo.InvariantCulture), coast);
 
-		// push: both carve handles up glides (Riding.KickUpdate); one finger off after the other (both at once is an ollie)
-		string push = Game.Run("touch 1 down 200 100\ntouch 2 down 1080 100\nframes 10\nstate\ntouch 2 up 1080 100\nframes 5\ntouch 1 up 200 100\nframes 10\nstate");
+		// a thumb pulled further down carves: left, then right
+		heading = Rider().transform.forward.x;
+		string carveLeft = Game.Run("touch 1 down 200 60\nframes 4\nstate\nframes 8\ntouch 1 up 200 60\nframes 2");
+		Assert.Contains("rider=CarvingLeft", carveLeft);
+		Assert.True(Rider().transform.forward.x < heading - 0.1f, "carved to -x");
+		heading = Rider().transform.forward.x;
+		string carveRight = Game.Run("touch 2 down 1080 60\nframes 4\nstate\nframes 8\ntouch 2 up 1080 60\nframes 2");
+		Assert.Contains("rider=CarvingRight", carveRight);
+		Assert.True(Rider().transform.forward.x > heading + 0.1f, "carved to +x");
+
+		// both thumbs spread past the slide offset: a power slide that brakes
+		Game.Run("seconds 1");
+		float fast = Rider().speed;
+		string slide = Game.Run("touch 1 down 200 60\ntouch 2 down 1080 340\nframes 4\nstate\nframes 26\nstate\ntouch 2 up 1080 340\nframes 5\ntouch 1 up 200 60\nframes 5");
+		Assert.Contains("rider=PowerCarvingLeft", slide);
+		Assert.True(Rider().speed < fast - 2f, "the power slide brakes: " + fast + " -> " + Rider().speed);
+
+		// push: both thumbs up glides (Riding.KickUpdate); one finger off after the other (both at once is an ollie)
+		string push = Game.Run("touch 1 down 200 300\ntouch 2 down 1080 300\nframes 10\nstate\ntouch 2 up 1080 300\nframes 5\ntouch 1 up 200 300\nframes 10\nstate");
 		Assert.Contains("rider=Gliding", push);
 		Assert.DoesNotContain("rider=Ollie", push);
 	}
