@@ -811,7 +811,6 @@ public class TrickTracker : MonoBehaviour {
 
         //if combo is active movement resets its timer
         //when not active that is when you have completed a trick, in the air and have most of the trick done
-        if( comboState != ComboState.Inactive ) 
         {
             ComboActivate();
             comboTimeRemaining = comboMaxTime;
@@ -885,7 +884,7 @@ public class TrickTracker : MonoBehaviour {
             {
                 if( skater.tracker.airTimer > 1.0f )
                 {
-                    comboList[ comboList.Count - 1 ].finalScore = skater.tracker.airTimer * grabScorePerSecond;
+                    comboList[ comboList.Count - 1 ].finalScore = skater.tracker.airTimer * grabScorePerSecond + comboList[ comboList.Count - 1 ].spinAngle / 180 * spin180BaseScore + comboList[ comboList.Count - 1 ].flipAngle * flipBaseScore + comboList[ comboList.Count - 1 ].rollAngle * rollBaseScore;
                 }
             }
         }
