@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The player's result on one level. Saved as "id:medal:score:newlyUnlocked:medalPoints",
 /// e.g. "3:2:15400:0:3" (medal None -1, Bronze 0, Silver 1, Gold 2; newlyUnlocked 0 or 1).

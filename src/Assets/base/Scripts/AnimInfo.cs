@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using UnityEngine;
 
 // One animation slot of a UIElement (fade, scale, pie, move, texture); UIElement.DoAnimation advances timer and applies from -> to.
 [Serializable]

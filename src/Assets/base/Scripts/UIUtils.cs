@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 // Ready-made UI callbacks. UIElement.SetupCallbacks finds the [UiEditorCallback] ones by name (GetMethod), so no name is overloaded.
 public static class UIUtils
