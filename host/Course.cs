@@ -62,12 +62,12 @@ public static class Course
 		Object.DestroyImmediate(run.gameObject, true);
 
 		Quaternion down = Quaternion.Euler(SlopeAngle, 0f, 0f);
-		Vector3 top = down * new Vector3(0f, 0.5f, 3f), park = down * new Vector3(Lane, 0.5f, 65f);   // the tricks lane: the rail, then the big kicker
-		Transform first = Step(root, "Step1_CarveLeft", TrainingAction.CarveLeft, top, 0f, true).transform;
-		Step(root, "Step2_CarveRight", TrainingAction.CarveRight, top, 0f, false);
-		Step(root, "Step3_Jump", TrainingAction.CrouchJump, top, 0f, false);
-		Step(root, "Step4_Grab", TrainingAction.GrabTrick, park, 17f, false);
-		Step(root, "Step5_Spin", TrainingAction.SpinTrick, park, 17f, false).isEndOfTraining = true;
+		Vector3 top = down * new Vector3(0f, 0.5f, 3f), lane = down * new Vector3(Lane, 0.5f, 65f);   // the tricks lane: the rail, then the big kicker
+		Step(root, "Step1_CarveLeft", TrainingAction.CarveLeft, top, 0f);
+		Step(root, "Step2_CarveRight", TrainingAction.CarveRight, top, 0f);
+		Step(root, "Step3_Jump", TrainingAction.CrouchJump, top, 0f);
+		Step(root, "Step4_Grab", TrainingAction.GrabTrick, lane, 17f);
+		Step(root, "Step5_Spin", TrainingAction.SpinTrick, lane, 17f);
 
 		GameObject stageGo = Child(root, "Step6_Run", Vector3.zero);
 		Stage stage = stageGo.AddComponent<Stage>();
@@ -85,7 +85,7 @@ public static class Course
 		item.subsequentSpawnPoints = new Transform[] { spawn };
 	}
 
-	static TutorialItem Step(GameObject root, string name, TrainingAction action, Vector3 at, float speed, bool first)
+	static void Step(GameObject root, string name, TrainingAction action, Vector3 at, float speed)
 	{
 		GameObject stageGo = Child(root, name, Vector3.zero);
 		Stage stage = stageGo.AddComponent<Stage>();
@@ -95,12 +95,10 @@ public static class Course
 		stage.spawnPointObject = spawn.transform;
 		TutorialItem item = Child(stageGo, "TutorialItem", Vector3.zero).AddComponent<TutorialItem>();
 		item.requiredAction = action;
-		item.isStartOfTraining = true;
-		item.isEndOfTraining = false;
+		// each step is a training of its own (the inspector defaults): it starts at its spawn point and ends on "GOOD JOB!"
 		item.spawnPoint = spawn.transform;
 		item.instructionFX = new string[] { "UI_Tutorial_" + action };
 		item.runActiveFX = new string[0];
-		return item;
 	}
 
 	static void Empty(Stage s)

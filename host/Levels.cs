@@ -2,9 +2,10 @@
 // and §4.1, skater.md §1.1 and §4, shell.md J9, boot.md §1.1). One plain course serves every level that the progression data
 // (Resources/mobileprogression.json.txt) names: a slope, a park with a kicker and a rail, a second slope with bonus gates, the
 // finish line and a run-out, boundary triggers on both sides, the camera with SkaterCam and the ProgressionSpawner.
-// The prefabs (each progression, "Start Run Stage", "End Run Stage", "skaterman" and its board, the screen effects, the
-// character models) go into the host's prefab table (Scenes.Prefab) and into AssetManager, as ResourceReferencer hands them
-// out. Loaded straight away (`--scene <level>`), the level also carries what ProgressionSpawner's debug start instantiates.
+// The prefabs (each progression, "Start Run Stage", "End Run Stage", "skaterman" and its board, the screen effects) go into
+// the host's prefab table (Scenes.Prefab) and into AssetManager, as ResourceReferencer hands them out; the character models
+// the rider wears are the boot's (ShellScene.MakePrefabs). Loaded straight away (`--scene <level>`), the level also carries
+// what ProgressionSpawner's debug start instantiates.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,17 +71,6 @@ public static class Levels
 		return m.Success ? m.Groups[1].Value : null;
 	}
 
-	// The character and board models named in the item data ("model"), which ActorStats combines into the rider's mesh.
-	static List<string> Models()
-	{
-		List<string> models = new List<string>();
-		string path = Path.Combine(EngineLoop.ResourcesRoot, "items.json.txt");
-		if (!File.Exists(path)) return models;
-		foreach (Match m in Regex.Matches(File.ReadAllText(path), "\"model\"\\s*:\\s*\"([^\"]+)\""))
-			if (!models.Contains(m.Groups[1].Value)) models.Add(m.Groups[1].Value);
-		return models;
-	}
-
 	// ---- the level scene ----
 
 	static void Course(GameObject progression)
@@ -97,11 +87,7 @@ public static class Levels
 		}
 
 		// the camera (ProgressionSpawner makes one from its prefab only when there is none)
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0f, 2f, -3f);
-		cam.AddComponent<Camera>();
-		cam.AddComponent(typeof(Skater).Assembly.GetType("SkaterCam"));
+		RiderCamera(new GameObject("Main Camera")).transform.position = new Vector3(0f, 2f, -3f);
 
 		// a flat terrain far below the course: the rider and camera ask Terrain.activeTerrain for its height
 		GameObject terrain = new GameObject("Terrain");
@@ -182,23 +168,8 @@ public static class Levels
 		GameObject persistent = NewPrefab("PersistentData");
 		persistent.AddComponent<ResourceReferencer>();
 		persistent.AddComponent<AssetManager>();
-		persistent.AddComponent<PersistentData>();
-		persistent.AddComponent<ItemManager>();
-		persistent.AddComponent<PurchaseManager>();
-		persistent.AddComponent<ProgressionInterface>();
-		persistent.AddComponent<AssetManagerLod>();
-		persistent.AddComponent<PreseedManager>();
-		persistent.AddComponent<QualityMonitor>();
-		persistent.AddComponent<SnowboardingLowMemoryLevelManager>();
-
-		GameObject ui = NewPrefab("UI System");
-		ui.AddComponent<UISystem>().isPersistent = true;
-		ui.AddComponent<GUIStandards>().otherFonts = new Font[0];
-		ui.AddComponent<UIMobilePersistentMenu>();
-		ui.AddComponent<UIMobileDebugMenu>();
-		UILoader loader = ui.AddComponent<UILoader>();
-		loader.elementsToLoad = new string[] { "UI/PersistentMenus/PersistentMenu", "UI/PersistentMenus/Dialogs", "UI/PersistentMenus/DebugMenu" };
-		loader.pvpElementsToLoad = new string[0];
+		Scenes.PersistentSingletons(persistent);
+		Scenes.UISystemComponents(NewPrefab("UI System"), false);
 	}
 
 	static Vector3 ParkEnd()
@@ -260,20 +231,12 @@ public static class Levels
 
 	static GameObject NewPrefab(string name)
 	{
-		GameObject go = Scenes.Prefab(name);
-		prefabs[name] = go;
-		return go;
+		return prefabs[name] = Scenes.Prefab(name);
 	}
 
-	// A part of a prefab: parented first, so it is an asset before its scripts are added.
 	static GameObject Child(GameObject parent, string name, Vector3 localPosition)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = localPosition;
-		go.transform.localRotation = Quaternion.identity;
-		go.layer = parent.layer;
-		return go;
+		return Scenes.Child(parent, name, localPosition);
 	}
 
 	// Built once per launch (EngineLoop.Reset destroys them with everything else).
@@ -289,7 +252,6 @@ public static class Levels
 		StartRunStage();
 		EndRunStage();
 		Rider();
-		foreach (string model in Models()) ModelPrefab(model);
 		Effects();
 		CameraPrefab();
 		DebugBootPrefabs();
@@ -357,10 +319,16 @@ public static class Levels
 	// What ProgressionSpawner instantiates when the level has no camera.
 	static void CameraPrefab()
 	{
-		GameObject root = NewPrefab("Main Camera");
-		root.tag = "MainCamera";
-		root.AddComponent<Camera>();
-		root.AddComponent(typeof(Skater).Assembly.GetType("SkaterCam"));
+		RiderCamera(NewPrefab("Main Camera"));
+	}
+
+	// The main camera with SkaterCam.
+	static GameObject RiderCamera(GameObject go)
+	{
+		go.tag = "MainCamera";
+		go.AddComponent<Camera>();
+		go.AddComponent(typeof(Skater).Assembly.GetType("SkaterCam"));
+		return go;
 	}
 
 	// ---- the rider ----
@@ -512,23 +480,7 @@ public static class Levels
 
 	static AnimationClip Clip(string name, float length, WrapMode wrap)
 	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = length;
-		clip.wrapMode = wrap;
-		return clip;
-	}
-
-	// A model part as ActorStats.AddModel takes it apart: a skinned mesh with one sub-mesh and a material (no art).
-	static void ModelPrefab(string name)
-	{
-		GameObject root = NewPrefab(name);
-		GameObject part = Child(root, name + "_mesh", Vector3.zero);
-		SkinnedMeshRenderer smr = part.AddComponent<SkinnedMeshRenderer>();
-		smr.sharedMesh = new Mesh();
-		smr.sharedMesh.subMeshCount = 1;
-		smr.sharedMaterial = new Material(Shader.Find("Diffuse"));
-		smr.sharedMaterial.name = name;
+		return Scenes.Clip(name, length, wrap);
 	}
 
 	// ---- screen effects (AssetManagerLod names; ScreenEffect + ScreenEffectText + Animation, BitmapTextRenderer children) ----

@@ -75,27 +75,8 @@ static class Scenes
 		refs.allMaterials = Materials();
 		refs.allSounds = new AudioClip[0];
 		persistent.AddComponent<AssetManager>();
-
-		GameObject ui = new GameObject("UI System");
-		UISystem system = ui.AddComponent<UISystem>();
-		system.isPersistent = true;
-		GUIStandards standards = ui.AddComponent<GUIStandards>();
-		standards.otherFonts = new Font[0];
-		ui.AddComponent<UIMobilePersistentMenu>();
-		Sound.AddToPreShell(ui);   // [sound-fx]: SoundManager, music channel, one-shot pool, UI sounds
-		ui.AddComponent<UIMobileDebugMenu>();
-		UILoader loader = ui.AddComponent<UILoader>();
-		loader.elementsToLoad = new string[] { "UI/PersistentMenus/PersistentMenu", "UI/PersistentMenus/Dialogs", "UI/PersistentMenus/DebugMenu" };
-		loader.pvpElementsToLoad = new string[0];
-
-		persistent.AddComponent<PersistentData>();
-		persistent.AddComponent<ItemManager>();
-		persistent.AddComponent<PurchaseManager>();
-		persistent.AddComponent<ProgressionInterface>();
-		persistent.AddComponent<AssetManagerLod>();
-		persistent.AddComponent<PreseedManager>();
-		persistent.AddComponent<QualityMonitor>();
-		persistent.AddComponent<SnowboardingLowMemoryLevelManager>();
+		UISystemComponents(new GameObject("UI System"), true);
+		PersistentSingletons(persistent);
 
 		GameObject bundles = new GameObject("BundleManager");
 		bundles.AddComponent<BundleManager>();
@@ -127,6 +108,32 @@ static class Scenes
 		go.AddComponent<Camera>();
 	}
 
+	// The persistent UI (PreShell's, and the level's debug-boot prefab, Levels.cs): with the boot's sounds when `withSound`.
+	public static void UISystemComponents(GameObject ui, bool withSound)
+	{
+		ui.AddComponent<UISystem>().isPersistent = true;
+		ui.AddComponent<GUIStandards>().otherFonts = new Font[0];
+		ui.AddComponent<UIMobilePersistentMenu>();
+		if (withSound) Sound.AddToPreShell(ui);   // [sound-fx]: SoundManager, music channel, one-shot pool, UI sounds
+		ui.AddComponent<UIMobileDebugMenu>();
+		UILoader loader = ui.AddComponent<UILoader>();
+		loader.elementsToLoad = new string[] { "UI/PersistentMenus/PersistentMenu", "UI/PersistentMenus/Dialogs", "UI/PersistentMenus/DebugMenu" };
+		loader.pvpElementsToLoad = new string[0];
+	}
+
+	// The persistent singletons after the prefab registry (ResourceReferencer, AssetManager) on the same object.
+	public static void PersistentSingletons(GameObject persistent)
+	{
+		persistent.AddComponent<PersistentData>();
+		persistent.AddComponent<ItemManager>();
+		persistent.AddComponent<PurchaseManager>();
+		persistent.AddComponent<ProgressionInterface>();
+		persistent.AddComponent<AssetManagerLod>();
+		persistent.AddComponent<PreseedManager>();
+		persistent.AddComponent<QualityMonitor>();
+		persistent.AddComponent<SnowboardingLowMemoryLevelManager>();
+	}
+
 	// ---- prefabs ----
 
 	public static Transform[] AllPrefabs()
@@ -153,6 +160,26 @@ static class Scenes
 		EngineLoop.MakePrefab(go);
 		prefabs[name] = go;
 		return go;
+	}
+
+	// A part of a prefab: parented first, so it is an asset before its scripts are added.
+	public static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = localPosition;
+		go.transform.localRotation = Quaternion.identity;
+		go.layer = parent.layer;
+		return go;
+	}
+
+	public static AnimationClip Clip(string name, float length, WrapMode wrap)
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.name = name;
+		clip.length = length;
+		clip.wrapMode = wrap;
+		return clip;
 	}
 
 	static void ShellManagerPrefab()

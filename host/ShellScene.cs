@@ -1,7 +1,8 @@
 // The shell's 3D scene, as Unity's editor held it (../shared/notes/shell.md J14 and §5): ShellCameraManager with a camera
 // position for each ShellCameraPosition, ShellCharacterManager with its spawn points, and the prefabs the shell pages ask
 // AssetManager for: "skatermanshell" (the boarder: ActorStats, an Animation with every clip ShellCharacterAnimManager
-// plays, a skinned mesh that ActorStats fills) and the models the item data names (heads, torsos, pants, the board).
+// plays, a skinned mesh that ActorStats fills) and the models the item data names (heads, torsos, pants, the board), which
+// the shell's boarder and the level's rider (Levels.cs) both wear.
 // No art: blank meshes; each model's material is named after the model, so the boarder's materials say how it is dressed.
 using System;
 using System.Collections.Generic;
@@ -129,26 +130,16 @@ static class ShellScene
 
 	static void AddClip(Animation anim, string name, float length, WrapMode wrap)
 	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = length;
-		clip.wrapMode = wrap;
-		anim.AddClip(clip, name);
+		anim.AddClip(Scenes.Clip(name, length, wrap), name);
 	}
 
 	static GameObject NewPrefab(string name)
 	{
-		GameObject go = Scenes.Prefab(name);
-		prefabs[name] = go;
-		return go;
+		return prefabs[name] = Scenes.Prefab(name);
 	}
 
-	// parented first, so that a prefab's part is an asset before its scripts are added
 	static GameObject Child(GameObject parent, string name, Vector3 localPosition)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = localPosition;
-		return go;
+		return Scenes.Child(parent, name, localPosition);
 	}
 }

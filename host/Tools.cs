@@ -205,7 +205,7 @@ public static class Tools
 		return atlas.EndAtlasGeneration(false);
 	}
 
-	static Texture2D Filled(string name, int w, int h, Color c)
+	public static Texture2D Filled(string name, int w, int h, Color c)
 	{
 		Texture2D t = new Texture2D(w, h, TextureFormat.ARGB32, false);
 		t.name = name;
@@ -268,10 +268,7 @@ public static class Tools
 
 	static Transform Bone(string name, Transform parent, Vector3 local)
 	{
-		Transform t = new GameObject(name).transform;
-		t.parent = parent;
-		t.localPosition = local;
-		return t;
+		return Scenes.Child(parent.gameObject, name, local).transform;
 	}
 
 	// ---- CreateFilterWidthTexture ----
@@ -418,7 +415,7 @@ public static class Tools
 		Cleanup();
 	}
 
-	static Terrain SplatTerrain()
+	public static Terrain SplatTerrain()
 	{
 		TerrainData data = new TerrainData();
 		data.size = new Vector3(100f, 10f, 100f);
@@ -521,8 +518,8 @@ public static class Tools
 		GameObject go = Temp(new GameObject("PrintedRider"));
 		go.transform.position = Site;
 		Animation anim = go.AddComponent<Animation>();
-		anim.AddClip(Clip("Idle", 2f, WrapMode.Loop), "Idle");
-		anim.AddClip(Clip("Ollie", 1f, WrapMode.Once), "Ollie");
+		anim.AddClip(Scenes.Clip("Idle", 2f, WrapMode.Loop), "Idle");
+		anim.AddClip(Scenes.Clip("Ollie", 1f, WrapMode.Once), "Ollie");
 		go.AddComponent<AnimationPrinter>();
 		anim.Play("Idle");
 		Frames(30);
@@ -534,15 +531,6 @@ public static class Tools
 				o.Append("  ").Append(s.name).Append(" time ").Append(s.time.ToString("n4", Inv)).Append(" / ").Append(s.length.ToString("n4", Inv))
 					.Append(" speed ").Append(s.speed.ToString("n4", Inv)).Append(" weight ").Append(s.weight.ToString("n4", Inv)).Append('\n');
 		Cleanup();
-	}
-
-	static AnimationClip Clip(string name, float length, WrapMode wrap)
-	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = length;
-		clip.wrapMode = wrap;
-		return clip;
 	}
 
 	// ---- BundleManagerDebug ----
@@ -595,12 +583,7 @@ public static class Tools
 			o.Append("no rider and no level 1 in the progression data\n");
 			return null;
 		}
-		MountainSelectPage.selectedLevelData = level;
-		PersistentData.instance.nextLevel = level.levelToLoad;
-		PersistentData.instance.nextProgression = level.progressionToLoad;
-		PersistentData.instance.nextArtIndex = level.levelArtIndex;
-		PersistentData.instance.nextLoadingScreen = level.loadingScreen;
-		PersistentData.instance.LoadNextLevel();
+		Ride(level);
 		for (int i = 0; i < 60 * 20; i++)
 		{
 			EngineLoop.Frame();
@@ -610,6 +593,17 @@ public static class Tools
 		if (s == null) o.Append("started level ").Append(level.levelToLoad).Append(" but no rider came in 20 s\n");
 		else o.Append("started level ").Append(level.levelToLoad).Append(" (").Append(Application.loadedLevelName).Append(") for the rider\n");
 		return s;
+	}
+
+	// Loads the level as the mountain select's Ride does (MountainSelectPage.cs:440-451).
+	public static void Ride(ProgressionLevelData level)
+	{
+		MountainSelectPage.selectedLevelData = level;
+		PersistentData.instance.nextLevel = level.levelToLoad;
+		PersistentData.instance.nextProgression = level.progressionToLoad;
+		PersistentData.instance.nextArtIndex = level.levelArtIndex;
+		PersistentData.instance.nextLoadingScreen = level.loadingScreen;
+		PersistentData.instance.LoadNextLevel();
 	}
 
 	static void SkaterDebugTool(StringBuilder o)

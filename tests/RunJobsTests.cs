@@ -1,32 +1,17 @@
 // The jobs of [run] (issue 8) through the host's scenes (Game.Boot/Game.Run), then the run's rules: medal thresholds,
 // the final score with the time left, SetLevelComplete keeping the best result and unlocking runs by medal points.
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class RunJobsTests : IDisposable
+public class RunJobsTests : TestGame
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "summitx-run-" + Guid.NewGuid().ToString("N"));
-
-	public RunJobsTests()
-	{
-		Directory.CreateDirectory(dataPath);
-		EngineLoop.DataPath = dataPath;
-	}
-
-	public void Dispose()
-	{
-		try { Directory.Delete(dataPath, true); } catch (IOException) { }
-	}
-
 	// ---- helpers ----
 
 	// Boots to the shell and rides the first run the way a player does: PLAY, PLAY, SELECT (the Tutorial area), the run.
 	static string StartFirstRun()
 	{
 		Game.Boot();
-		return Game.Run("seconds 2\nclick PlayButton\nframes 10\nclick MapSelectButton\nseconds 1\nclick BuyButton\nseconds 1\nclick IncompleteButton\nseconds 3");
+		return Game.Run(FirstRun + "seconds 3");
 	}
 
 	// Boots to the shell and rides a level as the mountain select's Ride does (MountainSelectPage.cs:440-451).
@@ -40,13 +25,7 @@ public class RunJobsTests : IDisposable
 
 	static string Ride(int levelId)
 	{
-		ProgressionLevelData level = ProgressionInterface.GetLevelDataById(levelId);
-		MountainSelectPage.selectedLevelData = level;
-		PersistentData.instance.nextLevel = level.levelToLoad;
-		PersistentData.instance.nextProgression = level.progressionToLoad;
-		PersistentData.instance.nextArtIndex = level.levelArtIndex;
-		PersistentData.instance.nextLoadingScreen = level.loadingScreen;
-		PersistentData.instance.LoadNextLevel();
+		Tools.Ride(ProgressionInterface.GetLevelDataById(levelId));
 		return Game.Run("seconds 3");
 	}
 

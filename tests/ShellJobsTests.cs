@@ -1,26 +1,11 @@
 // The jobs of [shell] (issue 7), each through the host's scenes from the Start screen, then the rules the pages rest on.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class ShellJobsTests : IDisposable
+public class ShellJobsTests : TestGame
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "summitx-shell-" + Guid.NewGuid().ToString("N"));
-
-	public ShellJobsTests()
-	{
-		Directory.CreateDirectory(dataPath);
-		EngineLoop.DataPath = dataPath;
-	}
-
-	public void Dispose()
-	{
-		try { Directory.Delete(dataPath, true); } catch (IOException) { }
-	}
-
 	// A fresh game on the Start screen, holding `money` cold cash.
 	static void Start(int money = 0)
 	{

@@ -1,29 +1,12 @@
 // The jobs of [sound-fx] (issue 10), each through the host's scenes (Game.Boot/Game.Run and what `audio`/`screen` print),
 // then the rules: roll pitch and volume from speed, the one-shot pool's category limits, the playlist not repeating a track.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class SoundJobsTests : IDisposable
+public class SoundJobsTests : TestGame
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "summitx-sound-" + Guid.NewGuid().ToString("N"));
-	readonly string oldDataPath = EngineLoop.DataPath;
-
-	public SoundJobsTests()
-	{
-		Directory.CreateDirectory(dataPath);
-		EngineLoop.DataPath = dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.DataPath = oldDataPath;
-		try { Directory.Delete(dataPath, true); } catch (IOException) { }
-	}
-
 	// ---- helpers ----
 
 	// Boots (with the high-quality graphics setting if asked) and starts the first run as a player does; returns at "GO".
@@ -35,7 +18,7 @@ public class SoundJobsTests : IDisposable
 			PlayerPrefs.Save();
 		}
 		Game.Boot();
-		return Game.Run("seconds 2\nclick PlayButton\nframes 10\nclick MapSelectButton\nseconds 1\nclick BuyButton\nseconds 1\nclick IncompleteButton\nseconds 9");
+		return Game.Run(FirstRun + "seconds 9");
 	}
 
 	static Skater Rider() { return MainStage.instance.GetLocalPlayer().GetComponent<Skater>(); }

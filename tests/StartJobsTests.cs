@@ -1,26 +1,9 @@
 // The jobs of [start] (issue 6), each through the host's scenes: boot to the Landing screen, the main menu, a second start.
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class StartJobsTests : IDisposable
+public class StartJobsTests : TestGame
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "summitx-start-" + Guid.NewGuid().ToString("N"));
-	readonly string oldDataPath = EngineLoop.DataPath;
-
-	public StartJobsTests()
-	{
-		Directory.CreateDirectory(dataPath);
-		EngineLoop.DataPath = dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.DataPath = oldDataPath;
-		try { Directory.Delete(dataPath, true); } catch (IOException) { }
-	}
-
 	[Fact]
 	public void BootShowsPlayOnTheLandingScreenAndSavesANewGame()
 	{

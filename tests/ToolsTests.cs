@@ -13,21 +13,12 @@ public class ToolsTests
 		EngineLoop.Reset();
 	}
 
-	static Texture2D Solid(int w, int h, Color c)
-	{
-		Texture2D t = new Texture2D(w, h, TextureFormat.ARGB32, false);
-		Color[] px = new Color[w * h];
-		for (int i = 0; i < px.Length; i++) px[i] = c;
-		t.SetPixels(px);
-		return t;
-	}
-
 	[Fact]
 	public void AtlasRectsFitTheAtlasDoNotOverlapAndHoldTheirTextures()
 	{
 		int[,] sizes = { { 100, 50 }, { 64, 64 }, { 64, 64 }, { 200, 30 }, { 16, 16 }, { 120, 120 }, { 30, 90 } };
 		Texture2D[] textures = new Texture2D[sizes.GetLength(0)];
-		for (int i = 0; i < textures.Length; i++) textures[i] = Solid(sizes[i, 0], sizes[i, 1], new Color(i / 10f, 1f - i / 10f, 0.5f, 1f));
+		for (int i = 0; i < textures.Length; i++) textures[i] = Tools.Filled("tex" + i, sizes[i, 0], sizes[i, 1], new Color(i / 10f, 1f - i / 10f, 0.5f, 1f));
 
 		AtlasOutput output = Tools.PackAtlas(256, 256, textures);
 
@@ -132,26 +123,13 @@ public class ToolsTests
 	[Fact]
 	public void TerrainAlphaSamplesTheSplatMapUnderAPoint()
 	{
-		TerrainData data = new TerrainData();
-		data.size = new Vector3(100f, 10f, 100f);
-		data.alphamapResolution = 16;
-		float[,,] map = new float[16, 16, 2];
-		for (int y = 0; y < 16; y++)
-			for (int x = 0; x < 16; x++)
-			{
-				map[y, x, 0] = x / 15f;
-				map[y, x, 1] = 1f - x / 15f;
-			}
-		data.SetAlphamaps(0, 0, map);
-		GameObject go = new GameObject("Terrain");
-		go.transform.position = new Vector3(1000f, 0f, 0f);
-		Terrain terrain = go.AddComponent<Terrain>();
-		terrain.terrainData = data;
+		Terrain terrain = Tools.SplatTerrain();   // 100 m, 16x16 splats: layer 0 = x / 15, layer 1 = 1 - layer 0
+		Vector3 at = terrain.transform.position;
 
-		float[] point = GetTerrainAlpha.Point(terrain, 1000f + 75f, 50f);   // splat x 12
+		float[] point = GetTerrainAlpha.Point(terrain, at.x + 75f, at.z + 50f);   // splat x 12
 		Assert.Equal(12f / 15f, point[0], 4);
 		Assert.Equal(3f / 15f, point[1], 4);
-		float[] between = GetTerrainAlpha.Bilinear(terrain, 1000f + 76.25f, 50f);   // splat x 12.2
+		float[] between = GetTerrainAlpha.Bilinear(terrain, at.x + 76.25f, at.z + 50f);   // splat x 12.2
 		Assert.Equal(12.2f / 15f, between[0], 3);
 	}
 

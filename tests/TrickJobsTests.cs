@@ -1,0 +1,258 @@
+// The jobs of [tricks] (issue 9) through the host (Game.Boot/Game.Run): ollie and landing, a HUD grab in the tricks lane's
+// kicker, the combo closing into the run's total, the rail grind, bail and recovery, out of bounds, a blue gate, the tutorial
+// steps and the training tip; then TrickTracker's and BonusGate's rules.
+using UnityEngine;
+using Xunit;
+
+public class TrickJobsTests : TestGame
+{
+	// ---- helpers ----
+
+	const float Lane = -2.5f;
+	static readonly Vector3 ParkStart = Quaternion.Euler(12f, 0f, 0f) * Vector3.forward * 100f - Vector3.up * 0.3f;
+	const string Ollie = "touch 1 down 200 236\ntouch 2 down 1080 236\nframes 10\ntouch 1 up 200 236\ntouch 2 up 1080 236\n";
+	const string GrabL1 = "touch 3 down 130 470\nframes 25\n";
+
+	// Boots, opens the level of that id as the mountain select does (with the Flip trick bought) and waits for the rider.
+	static void Ride(int levelId, string untilText = "rider=Coasting")
+	{
+		Game.Boot();
+		Game.Run("seconds 2");
+		SaveDataInterface.curSaveData.purchasedTricks.Add(5002);
+		ProgressionLevelData level = ProgressionInterface.GetLevelDataById(levelId);
+		MountainSelectPage.selectedLevelData = level;
+		PersistentData.instance.nextLevel = level.levelToLoad;
+		PersistentData.instance.nextProgression = level.progressionToLoad;
+		PersistentData.instance.LoadNextLevel();
+		Until(untilText, 40f);
+	}
+
+	static string Until(string text, float seconds)
+	{
+		string all = "";
+		for (int i = 0; i < seconds * 20f && !all.Contains(text); i++) all += Game.Run("frames 3\nstate\nscreen");
+		return all;
+	}
+
+	static Skater Rider() { return MainStage.instance.GetLocalPlayer().GetComponent<Skater>(); }
+
+	static void Put(Vector3 at, float speed)
+	{
+		GameObject spot = new GameObject("TestSpot");
+		spot.transform.position = at;
+		spot.AddComponent<SpawnPoint>().speed = speed;
+		Rider().Teleport(spot.transform);
+	}
+
+	static void RideTo(float z)
+	{
+		for (int i = 0; i < 1200 && Rider().transform.position.z < z; i++) Game.Run("frames 1");
+	}
+
+	// ---- jobs ----
+
+	[Fact]
+	public void AnOllieTakesOffAndLandsGood()
+	{
+		Ride(1);
+		string o = Game.Run("frames 30\n" + Ollie + "frames 3\nstate") + Until("rider=LandingGood", 3f);
+		Assert.Contains("rider=Ollie", o);
+		Assert.Contains("rider=LandingGood", o);
+	}
+
+	[Fact]
+	public void AGrabFromTheHudOffTheKickerIsNamedScoredAndItsComboClosesIntoTheTotal()
+	{
+		Ride(1);
+		Put(ParkStart + new Vector3(Lane, 0.5f, 10f), 17f);
+		Until("rider=Falling", 5f);
+		string air = Game.Run("frames 40\n" + GrabL1 + "screen\nstate\ntouch 3 up 130 470");
+		Assert.Contains("TrickText: Mute", air);
+		Assert.Contains("MultiplierText: 2.0", air);                       // the red gate at the kicker's lip
+		int combo = Rider().tracker.GetComboScore();
+		Assert.InRange(combo, 300, 2000);
+		Until("rider=LandingGood", 3f);
+		Game.Run("seconds 9");
+		Assert.Equal(TrickTracker.ComboState.Inactive, Rider().tracker.comboState);
+		Assert.InRange(Rider().tracker.GetTotalScore(), 2 * combo, 2 * combo + 400);   // blue gates may add 100 each
+	}
+
+	[Fact]
+	public void AnOllieOffSlopeAGrindsTheRailToItsEnd()
+	{
+		Ride(1);
+		Put(Quaternion.Euler(12f, 0f, 0f) * new Vector3(Lane, 0.5f, 65f), 17f);
+		RideTo(89f);
+		Game.Run(Ollie);
+		string o = Until("rider=Grinding", 3f);
+		Assert.Contains("rider=Grinding", o);
+		o = Until("rider=Dismounting", 3f);
+		Assert.InRange(Rider().transform.position.z, ParkStart.z + 14f, ParkStart.z + 18f);
+	}
+
+	[Fact]
+	public void AnOverturnedFlipBailsDropsTheComboAndTheRiderRecovers()
+	{
+		Ride(1);
+		Rider().tracker.AddTrick(Skater.TrickType.GrabMute);
+		Game.Run("frames 20\ntouch 1 down 200 200\ntouch 2 down 1080 200\nframes 3\n" +
+			"touch 1 move 200 230\ntouch 2 move 1080 230\nframes 1\ntouch 1 move 200 260\ntouch 2 move 1080 260\nframes 1\n" +
+			"touch 1 up 200 260\ntouch 2 up 1080 260");
+		string o = Until("rider=Bailing", 3f);
+		Assert.Contains("YOU BAILED", Until("YOU BAILED", 2f) + o);
+		Game.Run("seconds 2");
+		Assert.Empty(Rider().tracker.comboList);
+		Assert.Contains("rider=Coasting", Until("rider=Coasting", 5f));
+	}
+
+	[Fact]
+	public void LeavingTheCourseShowsOutOfBoundsAndTeleportsBackUp()
+	{
+		Ride(1);
+		Game.Run("touch 2 down 1080 60\nframes 15\ntouch 2 up 1080 60");   // a hard carve right, off the course
+		Assert.Contains("OUT OF BOUNDS", Until("OUT OF BOUNDS", 10f));
+		Assert.Contains("rider=Coasting", Game.Run("seconds 2.5\nstate"));
+		Assert.InRange(Rider().transform.position.x, -1f, 1f);   // back at the spawn point on top
+		Assert.True(Rider().transform.position.z < 10f);
+	}
+
+	[Fact]
+	public void ABlueGateAddsPointsAndTime()
+	{
+		Ride(1);
+		int before = PersistentData.instance.currentRunItem.GetRunTimer();
+		Put(Levels_BStart() + Quaternion.Euler(12f, 0f, 0f) * new Vector3(0f, 0.5f, 25f), 15f);
+		string o = Until("BLUE GATE", 3f);
+		Assert.Contains("BLUE GATE", o);
+		Assert.Equal(100, (int)Rider().tracker.GetTotalScore());
+		Assert.True(PersistentData.instance.currentRunItem.GetRunTimer() > before);
+	}
+
+	static Vector3 Levels_BStart()
+	{
+		return ParkStart + Vector3.forward * 50f + Quaternion.Euler(6f, 0f, 0f) * Vector3.forward * 12f;
+	}
+
+	[Fact]
+	public void TheTutorialTeachesStepByStepAndTheCarvingTipCompletes()
+	{
+		Ride(3, "TRY IT NOW");
+		string o = Until("rider=Coasting", 3f) + Game.Run("touch 2 down 1080 342\nframes 30\ntouch 2 up 1080 342");
+		o += Until("TURN RIGHT", 5f);
+		Assert.Contains("TURN RIGHT: push the left thumb up", o);
+		Assert.Contains("TIP: CARVING", o);
+		Until("TRY IT NOW", 5f);
+		Until("rider=Coasting", 3f);
+		Game.Run("touch 1 down 200 342\nframes 30\ntouch 1 up 200 342");
+		Until("JUMP", 5f);
+		Until("TRY IT NOW", 5f);
+		Until("rider=Coasting", 3f);
+		o = Game.Run("touch 2 down 1080 342\nframes 30\ntouch 2 up 1080 342\nframes 30\ntouch 1 down 200 342\nframes 30\ntouch 1 up 200 342\nframes 10\nscreen");
+		Assert.DoesNotContain("TIP: CARVING", o);
+		Assert.Contains((int)TrainingEvent.Carving, SaveDataInterface.curSaveData.completedTraining);
+		o = Game.Run(Ollie) + Until("GRAB:", 5f);
+		Assert.Contains("GRAB: jump the kicker", o);
+	}
+
+	// ---- rules: TrickTracker (TrickTracker.cs:765-1184) and BonusGate (BonusGate.cs:20-160) ----
+
+	static TrickTracker Tracker()
+	{
+		Ride(1, "rider=StartRun");
+		TrickTracker t = Rider().tracker;
+		t.enabled = false;   // driven by hand below
+		return t;
+	}
+
+	// Holds a grab for `seconds` of 0.02 s ticks, as TrickTracker.UpdateTrick sees it.
+	static float Hold(TrickTracker t, Skater.TrickType grab, float seconds)
+	{
+		Skater s = Rider();
+		s.trickType = grab;
+		s.dT = 0.02f;
+		t.ChangeTrick();
+		for (int i = 0; i < Mathf.RoundToInt(seconds / 0.02f); i++) t.UpdateTrick();
+		s.trickType = Skater.TrickType.NumTricks;
+		return t.comboList[t.comboList.Count - 1].finalScore;
+	}
+
+	static void Near(float expected, float actual) { Assert.InRange(actual, expected - 1f, expected + 1f); }
+
+	[Fact]
+	public void GrabPointsGrowWithHoldTimeAndARepeatScoresLess()
+	{
+		TrickTracker t = Tracker();
+		float m = Rider().stats.TrickStatScoringmultiplier();
+		Near((0.5f + Mathf.Sqrt(0.5f)) * 0.8f * 2000f * m, Hold(t, Skater.TrickType.GrabMelon, 1f));   // 1931: 0.5 s + the root of the rest, x 4/(4+1)
+		Near(0.5f * 0.8f * 2000f * m, Hold(t, Skater.TrickType.GrabMute, 0.5f));
+		Near((0.5f + Mathf.Sqrt(0.5f)) * 4f / (4f + Mathf.Sqrt(2f)) * 1000f * m, Hold(t, Skater.TrickType.GrabMelon, 1f));   // the second: half the rate, 4/(4+√2)
+		Assert.Equal("Melon", t.GetTrickName());
+	}
+
+	[Fact]
+	public void SpinsFlipsAndRollsAddTheirPointsAndMultiplier()
+	{
+		TrickTracker t = Tracker();
+		t.SetSpin(190f, 0f, 0f);                              // the first count of a jump opens its Air item
+		Assert.Equal(180, t.adjustedSpinAngle);
+		Assert.Equal(1.25f, t.GetComboMultiplier());
+		Rider().dT = 0.02f;
+		t.airTimer = 1.01f;
+		t.UpdateTrick();                                      // past 1 s of air: 100 a second of it, on top of the spin's 200
+		t.airTimer = 1.03f;
+		t.UpdateTrick();
+		Near(303f, t.comboList[t.comboList.Count - 1].finalScore);
+		t.airTimer = 0f;
+		t.SetSpin(190f, 360f, 0f);
+		Assert.Equal(2.25f, t.GetComboMultiplier());
+		t.SetSpin(190f, 360f, -360f);
+		Assert.Equal(3.25f, t.GetComboMultiplier());
+		Assert.Equal(303 + 400 + 600, t.GetComboScore());
+		Assert.Equal(1, t.GetCurrentFlipAngle());
+		Assert.Equal(1, t.GetCurrentRollAngle());
+	}
+
+	[Fact]
+	public void AClosedComboAddsScoreTimesMultiplierToTheTotalAndABailDropsIt()
+	{
+		TrickTracker t = Tracker();
+		Hold(t, Skater.TrickType.GrabMute, 0.5f);
+		t.SetSpin(190f, 0f, 0f);
+		int combo = t.GetComboScore();
+		Assert.Equal(TrickTracker.ComboState.Active, t.comboState);
+		t.CloseCombo();
+		Assert.Equal((int)(combo * 1.25f), (int)t.GetTotalScore());
+
+		t.InstantComboReset(false);
+		Hold(t, Skater.TrickType.GrabMute, 0.5f);
+		t.ResetComboFromBail();
+		Assert.Equal(TrickTracker.ComboState.ResettingFromBail, t.comboState);
+		for (int i = 0; i < 70; i++) t.FixedUpdate();   // 1 s of resetting
+		Assert.Empty(t.comboList);
+		Assert.Equal((int)(combo * 1.25f), (int)t.GetTotalScore());
+	}
+
+	[Fact]
+	public void GatesGiveTimeAndPointsOrAMultiplierByColour()
+	{
+		TrickTracker t = Tracker();
+		Skater s = Rider();
+		foreach (GateType type in new[] { GateType.Blue, GateType.Red, GateType.Black })
+		{
+			GameObject go = new GameObject("TestGate" + type);
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.AddComponent<BonusGate>().gateType = type;
+		}
+		Game.Run("frames 1");
+		s.lState = Skater.Loco.Falling;   // the take-off tick
+		s.lastFrameLstate = Skater.Loco.Coasting;
+		Collider body = s.GetComponentInChildren<Collider>();
+		GameObject.Find("TestGateBlue").SendMessage("OnTriggerStay", body);
+		Assert.Equal(3f, t.flagBonusTime);
+		Assert.Equal(100, (int)t.GetTotalScore());
+		GameObject.Find("TestGateRed").SendMessage("OnTriggerStay", body);
+		Assert.Equal(2f, t.GetComboMultiplier());
+		GameObject.Find("TestGateBlack").SendMessage("OnTriggerStay", body);
+		Assert.Equal(5f, t.GetComboMultiplier());
+	}
+}
