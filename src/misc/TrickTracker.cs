@@ -884,7 +884,7 @@ public class TrickTracker : MonoBehaviour {
             {
                 if( skater.tracker.airTimer > 1.0f )
                 {
-                    comboList[ comboList.Count - 1 ].finalScore = skater.tracker.airTimer * grabScorePerSecond + comboList[ comboList.Count - 1 ].spinAngle / 180 * spin180BaseScore + comboList[ comboList.Count - 1 ].flipAngle * flipBaseScore + comboList[ comboList.Count - 1 ].rollAngle * rollBaseScore;
+                    comboList[ comboList.Count - 1 ].finalScore += ( skater.tracker.airTimer - skater.dT > 1.0f ? skater.dT : skater.tracker.airTimer ) * grabScorePerSecond;
                 }
             }
         }
@@ -1116,7 +1116,7 @@ public class TrickTracker : MonoBehaviour {
 
         if( lastSpin < adjustedSpinAngle || lastFlip < adjustedFlipAngle || lastRoll < adjustedRollAngle )
         {
-            if( comboState != ComboState.Inactive )
+            if( comboState != ComboState.Inactive || comboList.Count == 0 )
             {
                 comboTimeRemaining = comboMaxTime; //reset combo time when completing a trick
                 AddTrick( Skater.TrickType.Air );
