@@ -52,12 +52,14 @@ public class TrickJobsTests : TestGame
 	// ---- jobs ----
 
 	[Fact]
-	public void AnOllieTakesOffAndLandsGood()
+	public void AnOllieLandsGoodAndAHardLandingLandsBad()
 	{
 		Ride(1);
 		string o = Game.Run("frames 30\n" + Ollie + "frames 3\nstate") + Until("rider=LandingGood", 3f);
 		Assert.Contains("rider=Ollie", o);
 		Assert.Contains("rider=LandingGood", o);
+		Put(ParkStart + new Vector3(Lane, 0.5f, 10f), 32f);   // the big kicker fast: 14 m/s into the roll-over, a bad landing
+		Assert.Contains("rider=LandingBad", Until("rider=LandingBad", 6f));
 	}
 
 	[Fact]

@@ -1894,7 +1894,7 @@ public class Skater : ActorBase
         }
         else if(lState != Loco.Prelanding || iVert)
         {
-            if (impact > 10)
+            if (-impact > 10)
             {
                 return Skater.Loco.LandingBad;
             }
