@@ -510,6 +510,7 @@ public class ProgressionInterface : MonoBehaviour
 						if(isNewBoard)
 						{
 							SaveDataInterface.curSaveData.purchasedItems.Add(currLevelData.rewardBoard);
+							hasUnlockedNewLevel = true;
 						}
 					}
 					

@@ -299,5 +299,12 @@ public class RunJobsTests : TestGame
 		Assert.Equal(Medal.Gold, ProgressionInterface.GetLevelSaveDataById(1).medal);
 		Assert.Equal(6000, ProgressionInterface.GetLevelSaveDataById(1).score);
 		Assert.Equal(3, SaveDataInterface.curSaveData.medals);
+
+		// a first gold on a run with a reward board unlocks the board once (the results screen's award)
+		ProgressionLevelData reward = ProgressionInterface.GetLevelDataById(3);
+		Assert.False(ProgressionInterface.SetLevelComplete(reward, Medal.Silver, 4000));
+		Assert.True(ProgressionInterface.SetLevelComplete(reward, Medal.Gold, 6000));
+		Assert.Contains(reward.rewardBoard, SaveDataInterface.curSaveData.purchasedItems);
+		Assert.False(ProgressionInterface.SetLevelComplete(reward, Medal.Gold, 7000));
 	}
 }
