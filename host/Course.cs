@@ -63,11 +63,17 @@ public static class Course
 
 		Quaternion down = Quaternion.Euler(SlopeAngle, 0f, 0f);
 		Vector3 top = down * new Vector3(0f, 0.5f, 3f), lane = down * new Vector3(Lane, 0.5f, 65f);   // the tricks lane: the rail, then the big kicker
-		Step(root, "Step1_CarveLeft", TrainingAction.CarveLeft, top, 0f);
-		Step(root, "Step2_CarveRight", TrainingAction.CarveRight, top, 0f);
-		Step(root, "Step3_Jump", TrainingAction.CrouchJump, top, 0f);
-		Step(root, "Step4_Grab", TrainingAction.GrabTrick, lane, 17f);
-		Step(root, "Step5_Spin", TrainingAction.SpinTrick, lane, 17f);
+		// Three trainings, as TutorialItem reads its two flags: a step that starts a training puts the rider on its spawn point
+		// (TutorialItem.cs:45-48, 104-107) and shows TRY IT NOW (L331-334); a step that does not end its training completes
+		// on success at once, no GOOD JOB, and the next step carries on as he rides (L205-209); only the end of a training
+		// runs EndRun, and only there does the grab step mark grabs taught (L300-303). The steps after an untaught grab
+		// force the HUD's grab buttons off (L57-62) and nothing turns them on again, so the grab step ends its training.
+		// Carving and the jump: one training from the top; the grab, then the spin: one each, from the tricks lane.
+		Step(root, "Step1_CarveLeft", TrainingAction.CarveLeft, top, 0f, true, false);
+		Step(root, "Step2_CarveRight", TrainingAction.CarveRight, top, 0f, false, false);
+		Step(root, "Step3_Jump", TrainingAction.CrouchJump, top, 0f, false, true);
+		Step(root, "Step4_Grab", TrainingAction.GrabTrick, lane, 17f, true, true);
+		Step(root, "Step5_Spin", TrainingAction.SpinTrick, lane, 17f, true, true);
 
 		GameObject stageGo = Child(root, "Step6_Run", Vector3.zero);
 		Stage stage = stageGo.AddComponent<Stage>();
@@ -85,7 +91,7 @@ public static class Course
 		item.subsequentSpawnPoints = new Transform[] { spawn };
 	}
 
-	static void Step(GameObject root, string name, TrainingAction action, Vector3 at, float speed)
+	static void Step(GameObject root, string name, TrainingAction action, Vector3 at, float speed, bool startsTraining, bool endsTraining)
 	{
 		GameObject stageGo = Child(root, name, Vector3.zero);
 		Stage stage = stageGo.AddComponent<Stage>();
@@ -95,8 +101,9 @@ public static class Course
 		stage.spawnPointObject = spawn.transform;
 		TutorialItem item = Child(stageGo, "TutorialItem", Vector3.zero).AddComponent<TutorialItem>();
 		item.requiredAction = action;
-		// each step is a training of its own (the inspector defaults): it starts at its spawn point and ends on "GOOD JOB!"
-		item.spawnPoint = spawn.transform;
+		item.isStartOfTraining = startsTraining;
+		item.isEndOfTraining = endsTraining;   // ends on "GOOD JOB!"
+		item.spawnPoint = spawn.transform;     // where a failed try starts again
 		item.instructionFX = new string[] { "UI_Tutorial_" + action };
 		item.runActiveFX = new string[0];
 	}

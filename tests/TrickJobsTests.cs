@@ -34,6 +34,11 @@ public class TrickJobsTests : TestGame
 		return all;
 	}
 
+	static void While(string text, float seconds)
+	{
+		for (int i = 0; i < seconds * 20f && Game.Run("frames 3\nscreen").Contains(text); i++) { }
+	}
+
 	static Skater Rider() { return MainStage.instance.GetLocalPlayer().GetComponent<Skater>(); }
 
 	static void Put(Vector3 at, float speed)
@@ -138,22 +143,34 @@ public class TrickJobsTests : TestGame
 	[Fact]
 	public void TheTutorialTeachesStepByStepAndTheCarvingTipCompletes()
 	{
+		const string CarveLeft = "touch 2 down 1080 342\nframes 30\ntouch 2 up 1080 342\n", CarveRight = "touch 1 down 200 342\nframes 30\ntouch 1 up 200 342\n";
 		Ride(3, "TRY IT NOW");
-		string o = Until("rider=Coasting", 3f) + Game.Run("touch 2 down 1080 342\nframes 30\ntouch 2 up 1080 342");
-		o += Until("TURN RIGHT", 5f);
+		string o = Until("rider=Coasting", 3f) + Game.Run(CarveLeft);
+		o += Until("TURN RIGHT", 5f);                        // carving and jumping are one training: the next step follows as he rides
 		Assert.Contains("TURN RIGHT: push the left thumb up", o);
 		Assert.Contains("TIP: CARVING", o);
-		Until("TRY IT NOW", 5f);
-		Until("rider=Coasting", 3f);
-		Game.Run("touch 1 down 200 342\nframes 30\ntouch 1 up 200 342");
+		While("TURN RIGHT", 3f);
+		Game.Run(CarveRight);
 		Until("JUMP", 5f);
-		Until("TRY IT NOW", 5f);
-		Until("rider=Coasting", 3f);
-		o = Game.Run("touch 2 down 1080 342\nframes 30\ntouch 2 up 1080 342\nframes 30\ntouch 1 down 200 342\nframes 30\ntouch 1 up 200 342\nframes 10\nscreen");
+		o = Game.Run("frames 10\n" + CarveRight.Replace("30", "20") + "frames 20\n" + CarveLeft.Replace("30", "20") + "frames 5\nscreen");
 		Assert.DoesNotContain("TIP: CARVING", o);
 		Assert.Contains((int)TrainingEvent.Carving, SaveDataInterface.curSaveData.completedTraining);
-		o = Game.Run(Ollie) + Until("GRAB:", 5f);
+		While("JUMP", 3f);
+		o = Game.Run(Ollie) + Until("GRAB:", 8f);
+		Assert.Contains("GOOD JOB", o);
 		Assert.Contains("GRAB: jump the kicker", o);
+
+		// the grab (a training of its own) ends on GOOD JOB, which teaches grabs: the later steps leave the grab buttons on
+		Until("TRY IT NOW", 5f);
+		Put(ParkStart + new Vector3(Lane, 0.5f, 10f), 17f);
+		Until("rider=Falling", 5f);
+		Game.Run("frames 40\n" + GrabL1 + "touch 3 up 130 470");
+		Assert.Contains("SPIN:", Until("SPIN:", 8f));
+		Until("TRY IT NOW", 5f);
+		Put(ParkStart + new Vector3(Lane, 0.5f, 10f), 17f);
+		Until("rider=Falling", 5f);
+		Game.Run("frames 40\n" + GrabL1);
+		Assert.True(Rider().GrabTrick(Rider().trickType));   // the grab button held in the air grabs
 	}
 
 	// ---- rules: TrickTracker (TrickTracker.cs:765-1184) and BonusGate (BonusGate.cs:20-160) ----
