@@ -124,6 +124,20 @@ public class TrickJobsTests : TestGame
 	}
 
 	[Fact]
+	public void OutOfBoundsStillTeleportsAfterTheRiderLeftABoxEarly()
+	{
+		Ride(1);
+		const string offTheCourse = "touch 2 down 1080 60\nframes 15\ntouch 2 up 1080 60";   // a hard carve right
+		Game.Run(offTheCourse);
+		Until("OUT OF BOUNDS", 10f);
+		Put(new Vector3(0f, 0f, 10f), 10f);   // back on the course before the 2 s teleport: the box is left early
+		Game.Run("seconds 3\n" + offTheCourse);
+		Assert.Contains("OUT OF BOUNDS", Until("OUT OF BOUNDS", 10f));
+		Game.Run("seconds 2.5");
+		Assert.InRange(Rider().transform.position.x, -1f, 1f);   // teleported back to the spawn point
+	}
+
+	[Fact]
 	public void ABlueGateAddsPointsAndTime()
 	{
 		Ride(1);

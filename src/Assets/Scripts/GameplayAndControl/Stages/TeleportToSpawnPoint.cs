@@ -29,6 +29,8 @@ public class TeleportToSpawnPoint : MonoBehaviour
 
 	void OnTriggerExit()
 	{
+        if (hasEntered)
+            isOutOfBounds = false;
         hasEntered = false;
         skater = null;
 	}
