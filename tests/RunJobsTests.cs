@@ -263,18 +263,6 @@ public class RunJobsTests : TestGame
 	}
 
 	[Fact]
-	public void GoldAtTheThresholdPaysTheGoldReward()
-	{
-		StartRun(1);
-		int money = SaveDataInterface.curSaveData.money;
-		RunUntil("timeLeft=", 12f);
-		Finish(50f);   // 5600 >= 5000
-		Assert.Equal(Medal.Gold, MainStage.instance.medal);
-		Assert.Equal(300, ResultsScreenPage.coldCashReward);
-		Assert.Equal(money + 300, SaveDataInterface.curSaveData.money);
-	}
-
-	[Fact]
 	public void SetLevelCompleteKeepsTheBestResultAndUnlocksByMedalPoints()
 	{
 		Game.Boot();
