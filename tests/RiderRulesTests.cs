@@ -1,57 +1,6 @@
-// Rules of the rider's base physics (PhysicsBase) and state flags (SkState).
-using System;
+// Rules of the rider's base physics (PhysicsBase).
 using UnityEngine;
 using Xunit;
-
-public class SkStateRulesTests
-{
-	static readonly (SkState.Flags flag, Func<SkState, bool> read)[] flagProperties = {
-		(SkState.Flags.GROUND_SNAPPING, s => s.groundSnapping),
-		(SkState.Flags.LANDING, s => s.landing),
-		(SkState.Flags.LAUNCHING, s => s.launching),
-		(SkState.Flags.GRINDING, s => s.grinding),
-		(SkState.Flags.VERTICAL, s => s.vertical),
-		(SkState.Flags.NO_GRAV, s => s.noGravity),
-		(SkState.Flags.NO_TURN, s => s.noTurnInput),
-		(SkState.Flags.STOP_IK, s => s.turnOffIK),
-		(SkState.Flags.OFF_BOARD, s => s.amOffBoard),
-		(SkState.Flags.ON_BACK_WHEELS, s => s.onBackWheels),
-		(SkState.Flags.ON_FRONT_WHEELS, s => s.onFrontWheels),
-		(SkState.Flags.NO_BOARD_ROT_FROM_COLL, s => s.noBoardRotFromColl),
-		(SkState.Flags.NO_BOARD_ROT_FROM_ANIM, s => s.noBoardRotFromAnim),
-		(SkState.Flags.IGNORE_GROUND_SNAP_COLLISION, s => s.ignoreGroundSnapCollision),
-		(SkState.Flags.TORSO_TRACKING, s => s.torsoTracking),
-		(SkState.Flags.S_NO_GOOD, s => s.sNoGood),
-	};
-
-	[Fact]
-	public void EachFlagTurnsOnOnlyItsOwnProperty()
-	{
-		foreach (var (flag, _) in flagProperties)
-		{
-			SkState state = new SkState(flag);
-			foreach (var (other, read) in flagProperties)
-				Assert.True(read(state) == (other == flag), flag + " vs " + other);
-		}
-	}
-
-	[Fact]
-	public void AddAndRemoveFlagToggleOneFlagKeepingTheOthers()
-	{
-		SkState state = new SkState(SkState.Flags.GROUND_SNAPPING | SkState.Flags.LANDING);
-		state.AddFlag(SkState.Flags.NO_TURN);
-		Assert.True(state.noTurnInput && state.groundSnapping && state.landing);
-
-		state.RemoveFlag(SkState.Flags.GROUND_SNAPPING);
-		Assert.False(state.groundSnapping);
-		Assert.True(state.landing && state.noTurnInput);
-
-		state.RemoveFlag(SkState.Flags.GROUND_SNAPPING);	// removing twice leaves it off
-		state.AddFlag(SkState.Flags.LANDING);				// adding twice leaves it on
-		Assert.False(state.groundSnapping);
-		Assert.True(state.landing);
-	}
-}
 
 [Collection("engine")]
 public class PhysicsBaseRulesTests

@@ -38,7 +38,7 @@ public class StartJobsTests : TestGame
 	public void ASecondStartLoadsTheExistingSave()
 	{
 		Game.Boot();
-		Game.Run("seconds 2");
+		Game.Run("seconds 2\nclick PlayButton\nframes 5\nclick CharacterSelectButton\nframes 10\nclick FemaleButton\nframes 30\nclick BackButton\nframes 5");
 		SaveData first = SaveDataInterface.curSaveData;
 
 		Game.Boot();
@@ -54,5 +54,6 @@ public class StartJobsTests : TestGame
 		Assert.Equal(first.purchasedMountains, second.purchasedMountains);
 		Assert.Equal(first.purchasedTricks, second.purchasedTricks);
 		Assert.Equal(first.selectedBoard, second.selectedBoard);
+		Assert.Equal(1, second.selectedCharacter);
 	}
 }

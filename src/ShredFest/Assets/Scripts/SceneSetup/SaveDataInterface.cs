@@ -78,7 +78,6 @@ public class SaveDataInterface : MonoBehaviour
             ProgressionInterface.Save();
 
             curSaveData.Save();
-            P31Prefs.setBool("HasValidSaveData", true);
         }
     }
 
