@@ -95,12 +95,19 @@ public static class Game
 		EngineLoop.Frame();
 	}
 
-	static void Click(string name)
+	public static void Click(string name)
 	{
 		Vector2? p = Screens.CentreOf(name);
+		if (p == null && Array.IndexOf(GUI.DrawnTexts(), name) >= 0)
+		{
+			// a GUI button of that text: pressed in the next frame's OnGUI
+			GUI.SetButtonPress(name);
+			EngineLoop.Frame();
+			return;
+		}
 		if (p == null)
 		{
-			Print("click: no enabled UI element named \"" + name + "\"");
+			Print("click: no enabled UI element or GUI text \"" + name + "\"");
 			return;
 		}
 		Tap(p.Value);

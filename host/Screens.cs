@@ -59,6 +59,7 @@ static class Screens
 			string t = Shown(e);
 			if (t.Length > 0) sb.Append(e.name).Append(": ").Append(t).Append('\n');
 		}
+		GuiTexts(sb);   // [tools-fix] the immediate-mode GUI
 		foreach (BitmapTextRenderer r in (BitmapTextRenderer[])UnityEngine.Object.FindObjectsOfType(typeof(BitmapTextRenderer)))
 		{
 			if (string.IsNullOrEmpty(r.text)) continue;
@@ -66,6 +67,12 @@ static class Screens
 		}
 		string s = sb.ToString().TrimEnd('\n');
 		return s.Length > 0 ? s : "(nothing on screen)";
+	}
+
+	// The texts that the last frame's OnGUI drew (GUI Label, Box, Button, Window), in the order drawn.
+	public static void GuiTexts(StringBuilder sb)
+	{
+		foreach (string t in GUI.DrawnTexts()) sb.Append("GUI: ").Append(t.Replace("\n", "\\n")).Append('\n');
 	}
 
 	static string Path(Transform t)

@@ -93,7 +93,9 @@ namespace UnityEngine
 			Guard(() => Animation.UpdateAll(Time.s_deltaTime));
 			Guard(() => AudioSource.UpdateAll(Time.s_deltaTime));
 			Call(s => s.LateUpdate);
+			GUI.s_drawn.Clear();
 			Call(s => s.OnGUI);
+			GUI.s_press = null;   // a press goes to this frame's OnGUI only
 			Scheduler.RunEndOfFramePhase();
 			RunDestroys();
 
@@ -173,6 +175,7 @@ namespace UnityEngine
 			Scheduler.Reset();
 			Time.Reset();
 			Input.Reset();
+			GUI.s_drawn.Clear();
 			Resources.ClearCache();
 			EngineWorld.Reset();
 			Application.s_pendingLevel = null;

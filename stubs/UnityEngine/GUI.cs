@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's immediate-mode GUI, GUI text/texture elements, Gizmos, Graphics, GL and Font (no drawing: calls return their inputs), written from the game's calls.
+// Plain stand-in for Unity's immediate-mode GUI, GUI text/texture elements, Gizmos, Graphics, GL and Font (no drawing: calls return their inputs; Label, Box, Button and Window keep their texts for the host, and a button answers the host's press), written from the game's calls.
 using System;
 using System.Collections.Generic;
 
@@ -137,30 +137,51 @@ namespace UnityEngine
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static string tooltip { get; set; } = "";
 
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		// What the frame's OnGUI drew: the texts given to Label, Box, Button and Window, in call order (the player loop clears
+		// them before its OnGUI calls); and the text of the GUI button that the host presses, answered true in the next OnGUI.
+		internal static readonly List<string> s_drawn = new List<string>();
+		internal static string s_press;
+		public static string[] DrawnTexts() => s_drawn.ToArray();
+		public static void SetButtonPress(string text) { s_press = text; }
+		internal static void Draw(string text) { if (!string.IsNullOrEmpty(text)) s_drawn.Add(text); }
+		internal static bool Pressed(string text)
+		{
+			Draw(text);
+			if (string.IsNullOrEmpty(text) || text != s_press) return false;
+			s_press = null;   // one button takes the press
+			return true;
+		}
+		// the window's title, then its contents: the window function runs in the OnGUI that calls Window
+		internal static Rect DrawWindow(int id, Rect rect, WindowFunction func, string title)
+		{
+			Draw(title);
+			func(id);
+			return rect;
+		}
+
+		public static void Label(Rect position, string text) { Draw(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { Draw(text); }
 		public static void Label(Rect position, Texture image) { }
 		public static void Label(Rect position, Texture image, GUIStyle style) { }
-		public static void Label(Rect position, GUIContent content) { }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
-		public static void Box(Rect position, string text, GUIStyle style) { }
+		public static void Label(Rect position, GUIContent content) { Draw(content?.text); }
+		public static void Label(Rect position, GUIContent content, GUIStyle style) { Draw(content?.text); }
+		public static void Box(Rect position, string text) { Draw(text); }
+		public static void Box(Rect position, string text, GUIStyle style) { Draw(text); }
 		public static void Box(Rect position, Texture image) { }
-		public static void Box(Rect position, GUIContent content) { }
-		public static void Box(Rect position, GUIContent content, GUIStyle style) { }
+		public static void Box(Rect position, GUIContent content) { Draw(content?.text); }
+		public static void Box(Rect position, GUIContent content, GUIStyle style) { Draw(content?.text); }
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { }
-		// nothing is pressed in a GUI that is not drawn
-		public static bool Button(Rect position, string text) => false;
-		public static bool Button(Rect position, string text, GUIStyle style) => false;
+		public static bool Button(Rect position, string text) => Pressed(text);
+		public static bool Button(Rect position, string text, GUIStyle style) => Pressed(text);
 		public static bool Button(Rect position, Texture image) => false;
 		public static bool Button(Rect position, Texture image, GUIStyle style) => false;
-		public static bool Button(Rect position, GUIContent content) => false;
-		public static bool Button(Rect position, GUIContent content, GUIStyle style) => false;
+		public static bool Button(Rect position, GUIContent content) => Pressed(content?.text);
+		public static bool Button(Rect position, GUIContent content, GUIStyle style) => Pressed(content?.text);
 		public static bool RepeatButton(Rect position, string text) => false;
 		public static bool RepeatButton(Rect position, string text, GUIStyle style) => false;
 		public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) => false;
@@ -198,11 +219,11 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void EndScrollView(bool handleScrollWheel) { }
 		public static void ScrollTo(Rect position) { }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) => clientRect;
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image) => clientRect;
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) => clientRect;
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) => clientRect;
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent title, GUIStyle style) => clientRect;
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) => DrawWindow(id, clientRect, func, text);
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image) => DrawWindow(id, clientRect, func, null);
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) => DrawWindow(id, clientRect, func, content?.text);
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) => DrawWindow(id, clientRect, func, text);
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent title, GUIStyle style) => DrawWindow(id, clientRect, func, title?.text);
 		public static void DragWindow() { }
 		public static void DragWindow(Rect position) { }
 		public static void FocusWindow(int windowID) { }
@@ -225,19 +246,19 @@ namespace UnityEngine
 		public static GUILayoutOption MaxHeight(float maxHeight) => O();
 		public static GUILayoutOption ExpandWidth(bool expand) => O();
 		public static GUILayoutOption ExpandHeight(bool expand) => O();
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw(text); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Draw(text); }
 		public static void Label(Texture image, params GUILayoutOption[] options) { }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Box(string text, params GUILayoutOption[] options) { }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) => false;
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
+		public static void Label(GUIContent content, params GUILayoutOption[] options) { GUI.Draw(content?.text); }
+		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Draw(content?.text); }
+		public static void Box(string text, params GUILayoutOption[] options) { GUI.Draw(text); }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Draw(text); }
+		public static void Box(GUIContent content, params GUILayoutOption[] options) { GUI.Draw(content?.text); }
+		public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(text);
 		public static bool Button(Texture image, params GUILayoutOption[] options) => false;
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
-		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => false;
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) => GUI.Pressed(content?.text);
+		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(content?.text);
 		public static bool RepeatButton(string text, params GUILayoutOption[] options) => false;
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) => value;
@@ -272,9 +293,9 @@ namespace UnityEngine
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) => scrollPosition;
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) => scrollPosition;
 		public static void EndScrollView() { }
-		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) => screenRect;
-		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, GUIContent content, params GUILayoutOption[] options) => screenRect;
-		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, GUIStyle style, params GUILayoutOption[] options) => screenRect;
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) => GUI.DrawWindow(id, screenRect, func, text);
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, GUIContent content, params GUILayoutOption[] options) => GUI.DrawWindow(id, screenRect, func, content?.text);
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DrawWindow(id, screenRect, func, text);
 	}
 
 	public class GUIElement : Behaviour
