@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Which element of the previewed UI is under the pointer: RenderSelectionUI notes every enabled element's place each frame,
-// GetElementIDAtCoords answers from those notes (the front-most, i.e. smallest depth, wins).
+// GetElementIDAtCoords answers from those notes (the front-most, i.e. smallest depth, wins). A pick is an element that the
+// handler can show and animate within its parent, so the view's root is never picked.
 public static class UIEditorPreviewSelection
 {
 	private struct Selectable
@@ -46,7 +47,9 @@ public static class UIEditorPreviewSelection
 		selectable.id = elem.id;
 		selectable.depth = elem.depth;
 		selectable.rect = new Rect (parentX + elem.x, parentY + elem.y, elem.w, elem.h);
-		selectables.Add (selectable);
+		if (elem.parent != null) {	// not the view's root
+			selectables.Add (selectable);
+		}
 		if (elem.children != null) {
 			for (int i = 0; i < elem.children.Length; i++) {
 				AddEnabled (elem.children [i], selectable.rect.x, selectable.rect.y);
