@@ -389,6 +389,7 @@ public static class Levels
 		root.AddComponent<ResetFX>();
 		root.AddComponent<SnowboardEffects>().trailBones = new Transform[0];
 		root.AddComponent<DebugSkater>().debugAnimNames = new string[0];
+		root.GetComponent<DebugSkater>().enabled = false;   // off until the debug menu's key turns it on
 		root.AddComponent<AudioDistortionFilter>();
 		root.AddComponent<ActorStats>();
 		root.AddComponent<BoardSoundMachine>();
