@@ -497,17 +497,28 @@ public static class Tools
 	{
 		Material shared = new Material(Shader.Find("Diffuse"));
 		shared.name = "SharedMat";
+		shared.color = Color.grey;
+		Renderer[] boxes = new Renderer[3];
 		for (int i = 0; i < 3; i++)
 		{
 			GameObject r = Temp(new GameObject("Box" + i));
 			r.transform.position = Site + new Vector3(i * 2f, 0f, 0f);
 			r.AddComponent<MeshFilter>();
-			r.AddComponent<MeshRenderer>().sharedMaterial = shared;
+			boxes[i] = r.AddComponent<MeshRenderer>();
+			boxes[i].sharedMaterial = shared;
 		}
 		GameObject go = Temp(new GameObject("materialInstanceTest"));
 		go.AddComponent<materialInstanceTest>().mat = shared;
 		Frames(2);   // Start logs the renderers it found
-		o.Append("materialInstanceTest: OnGUI ran 2 frames; its buttons are never pressed (the GUI stand-in's buttons return false), so neither material change runs\n");
+		o.Append("materialInstanceTest's OnGUI drew:\n");
+		Screens.GuiTexts(o);
+		foreach (string button in GUI.DrawnTexts())
+		{
+			Game.Click(button);   // the script's `click TEXT`
+			o.Append("press \"").Append(button).Append("\":");
+			foreach (Renderer r in boxes) o.Append(' ').Append(r.name).Append(' ').Append(r.sharedMaterial.name).Append(" _Color ").Append(r.sharedMaterial.color);
+			o.Append('\n');
+		}
 		Cleanup();
 	}
 
@@ -525,11 +536,8 @@ public static class Tools
 		Frames(30);
 		anim.CrossFade("Ollie", 0.5f);
 		Frames(15);
-		o.Append("AnimationPrinter.OnGUI ran 45 frames on ").Append(go.name).Append("; the GUI stand-in keeps no labels. The states it labels:\n");
-		foreach (AnimationState s in anim)
-			if (anim.IsPlaying(s.name))
-				o.Append("  ").Append(s.name).Append(" time ").Append(s.time.ToString("n4", Inv)).Append(" / ").Append(s.length.ToString("n4", Inv))
-					.Append(" speed ").Append(s.speed.ToString("n4", Inv)).Append(" weight ").Append(s.weight.ToString("n4", Inv)).Append('\n');
+		o.Append("AnimationPrinter on ").Append(go.name).Append(", 45 frames; its OnGUI drew:\n");
+		Screens.GuiTexts(o);
 		Cleanup();
 	}
 
@@ -539,28 +547,16 @@ public static class Tools
 	{
 		BundleManager bm = (BundleManager)UnityEngine.Object.FindObjectOfType(typeof(BundleManager));
 		if (bm == null) bm = Temp(new GameObject("BundleManager")).AddComponent<BundleManager>();
+		// the run's own directory (the shipped one lists nothing), in the text form BundleDirectory reads: type, name, version, assets
+		BundleDirectory kept = bm.dir;
+		bm.dir = new BundleDirectory();
+		bm.dir.LoadDirectory("Level\tTutorial_New\t2\nAssets\tBoards\t3\tboard01@Assets/legos/boards\tboard02\nMusic\tHelp Computer\t1\n", false);
 		GameObject go = Temp(new GameObject("BundleManagerDebug"));
 		BundleManagerDebug debug = go.AddComponent<BundleManagerDebug>();
 		EngineLoop.Frame();
-		o.Append("BundleManagerDebug found ").Append(debug.bm == null ? "no BundleManager" : debug.bm.name).Append('\n');
-		if (debug.bm == null || debug.bm.dir == null)
-		{
-			Cleanup();
-			return;
-		}
-		// GUI.Window draws the window through its function; the stand-in's does not call it, so the host does, as Unity's would.
-		debug.WindowFunc(1);
-		o.Append("its window (WindowFunc ran; labels not kept by the GUI stand-in): total load progress ")
-			.Append(debug.bm.GetLoadProgress().ToString("0.0%", Inv)).Append(", authorization ").Append(debug.bm.authorizationFailed ? "failed" : "succeeded").Append('\n');
-		int levels = 0, all = 0;
-		foreach (BundleDescription b in debug.bm.dir.LevelBundles()) levels++;
-		foreach (BundleDescription b in debug.bm.dir.AllBundles())
-		{
-			all++;
-			o.Append("  ").Append(b.loading ? b.LoadProgress.ToString("0.0%", Inv) : b.loadedBundle != null ? "done" : "---").Append(' ')
-				.Append(b.name).Append(" (").Append(b.version).Append(')').Append(b.levelFromPlayer ? "l" : "").Append('\n');
-		}
-		o.Append("LEVELS ").Append(levels).Append(", ASSETS ").Append(all).Append('\n');
+		o.Append("BundleManagerDebug found ").Append(debug.bm == null ? "no BundleManager" : debug.bm.name).Append("; its OnGUI drew:\n");
+		Screens.GuiTexts(o);
+		bm.dir = kept;
 		Cleanup();
 	}
 
@@ -613,8 +609,9 @@ public static class Tools
 		SkaterDebug debug = skater.gameObject.AddComponent<SkaterDebug>();
 		Frames(30);
 		LineRenderer line = skater.GetComponent<LineRenderer>();
-		o.Append("SkaterDebug on ").Append(skater.name).Append(": OnGUI labels \"").Append(skater.lState).Append("\" at the rider's screen point ")
-			.Append(V3(Camera.main.WorldToScreenPoint(skater.transform.position))).Append(" (the GUI stand-in keeps no labels); line ");
+		o.Append("SkaterDebug on ").Append(skater.name).Append("; its OnGUI drew:\n");
+		Screens.GuiTexts(o);
+		o.Append("its line ");
 		if (line == null) o.Append("none\n");
 		else
 		{
@@ -641,16 +638,12 @@ public static class Tools
 			o.Append("the rider has no DebugSkater\n");
 			return;
 		}
-		debug.enabled = false;   // as a shipped rider holds it, until the debug menu turns it on
-		debug.debugAnimNames = new string[0];
-		o.Append("DebugSkater off\n");
+		o.Append("DebugSkater ").Append(debug.enabled ? "on" : "off").Append('\n');
 		// open the menu, press the key, close it
 		if (!Press("ToggleDebugMenuButton", "BurkeButton02", o) || !Press("BurkeButton02", null, o) || !Press("ToggleDebugMenuButton", null, o)) return;
 		Frames(30);
-		o.Append("DebugSkater ").Append(debug.enabled ? "on" : "off").Append("; the animation states it shows:\n");
-		if (debug.debugAnimNames != null)
-			foreach (string s in debug.debugAnimNames)
-				if (s != null) o.Append("  ").Append(s).Append('\n');
+		o.Append("DebugSkater ").Append(debug.enabled ? "on" : "off").Append("; the OnGUI drew:\n");
+		Screens.GuiTexts(o);
 	}
 
 	// Taps the centre of the enabled UI element `name` until `then` (when given) is enabled, at most three times.
@@ -718,6 +711,7 @@ public static class Tools
 		DirectCameraControl control = cam.GetComponent<DirectCameraControl>();
 		if (control == null) control = cam.gameObject.AddComponent<DirectCameraControl>();
 		control.mode = mode;
+		cam.GetComponent<SkaterCam>().enabled = mode == DirectCameraControl.Mode.SkaterCam;   // the debug camera drives it alone: SkaterCam.LateTick waits while off
 		EngineLoop.Frame();
 		Vector3 before = cam.transform.position - skater.transform.position;
 		Quaternion rot = cam.transform.rotation;
