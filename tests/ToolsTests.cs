@@ -1,12 +1,14 @@
 // The game's tools that compute something ([tools], issue 11), each through its own code on input made here:
 // the atlas packer, the bone table generator, the filter-width and hybrid distance-field textures, the cubemap alpha ramp,
-// the terrain splat sampler and the decal builder.
+// the terrain splat sampler and the decal builder. Then the tools run by the host's `tool` command ([tools-fix], issue 17):
+// what the OnGUI tools drew and pressed, the preview's pick, the debug menu's DebugSkater key and the free camera.
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class ToolsTests
+public class ToolsTests : TestGame
 {
 	public ToolsTests()
 	{
@@ -169,5 +171,55 @@ public class ToolsTests
 			Assert.Equal(1f, Mathf.Abs(p.x), 3);
 			Assert.Equal(1f, Mathf.Abs(p.z), 3);
 		}
+	}
+
+	[Fact]
+	public void MaterialInstanceTestsButtonsArePressedByTheTextsItDraws()
+	{
+		Game.Boot("Empty");
+		string o = Game.Run("tool materials");
+		Assert.Contains("GUI: set all to separate material\nGUI: set all to same material\n", o);
+		Assert.Contains("press \"set all to separate material\": Box0 SharedMat (Instance) _Color RGBA(1.000, 1.000, 1.000, 1.000)", o);
+		Assert.Contains("press \"set all to same material\": Box0 SharedMat _Color RGBA(0.500, 0.500, 0.500, 1.000)", o);
+	}
+
+	[Fact]
+	public void BundleManagerDebugsWindowListsTheDirectoryTheManagerRead()
+	{
+		Game.Boot("Empty");
+		string o = Game.Run("tool bundles");
+		Assert.Contains("GUI: Bundle Manager\nGUI: GC\n", o);
+		Assert.Contains("GUI: LEVELS\nGUI: ---\nGUI: Tutorial_New (2)\nGUI: ASSETS\nGUI: ---\nGUI: Tutorial_New (2)\nGUI: ---\nGUI: Boards (3)\nGUI: ---\nGUI: Help Computer (1)\n", o);
+	}
+
+	[Fact]
+	public void APreviewPointOnTheViewsBackgroundPicksNothing()
+	{
+		Game.Boot("Empty");
+		string o = Game.Run("tool preview UI/Shell/BoardSelect 640 100");
+		Assert.Contains("pick at (640, 100): nothing", o);
+		Assert.DoesNotContain("Exception", o);
+	}
+
+	[Fact]
+	public void TheDebugMenuKeyTurnsDebugSkaterOnAndItDrawsTheRidersAnimations()
+	{
+		Game.Boot("Empty");
+		string o = Game.Run("tool debugskater");
+		Assert.Contains("DebugSkater off\n", o);
+		Assert.Contains("DebugSkater on; the OnGUI drew:\nGUI: WaitingIdle", o);
+	}
+
+	[Fact]
+	public void TheFreeCameraAloneMovesTheCamera()
+	{
+		Game.Boot("Empty");
+		string o = Game.Run("tool camera free q 1");
+		Match m = Regex.Match(o, @"camera from the rider \((\S+), (\S+), (\S+)\) -> \((\S+), (\S+), (\S+)\)");
+		Assert.True(m.Success, o);
+		float[] v = new float[6];
+		for (int i = 0; i < 6; i++) v[i] = float.Parse(m.Groups[i + 1].Value, System.Globalization.CultureInfo.InvariantCulture);
+		float moved = (new Vector3(v[3], v[4], v[5]) - new Vector3(v[0], v[1], v[2])).magnitude;
+		Assert.InRange(moved, 4.5f, 5.5f);   // 5 m/s up for a second, SkaterCam not pulling it back
 	}
 }
