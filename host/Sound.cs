@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using UnityEngine;
 
 public static class Sound
@@ -66,15 +67,17 @@ public static class Sound
 	}
 
 	// The in-game tracks as the device's cache holds them once the music has downloaded (BundleManager: "<cache>/<name>.mp3",
-	// MusicPlaylist.cs:315); placeholders, written once.
+	// MusicPlaylist.cs:315); placeholders: an MP3's ID3 tag alone, whose TLEN frame gives the song's length (2:30 to 4:29).
 	static void InstallTracks()
 	{
 		string dir = Path.Combine(Application.persistentDataPath, "Website", "cache");
 		Directory.CreateDirectory(dir);
-		foreach (string t in Tracks)
+		for (int i = 0; i < Tracks.Length; i++)
 		{
-			string file = Path.Combine(dir, t + ".mp3");
-			if (!File.Exists(file)) File.WriteAllText(file, t);
+			// the ID3v2.3 header (version, flags, the tag's size) and one frame (TLEN, its size, flags, text encoding, milliseconds)
+			string ms = ((150 + i * 47 % 120) * 1000).ToString(CultureInfo.InvariantCulture);
+			string tag = "ID3\x03\0\0\0\0\0" + (char)(11 + ms.Length) + "TLEN\0\0\0" + (char)(1 + ms.Length) + "\0\0\0" + ms;
+			File.WriteAllBytes(Path.Combine(dir, Tracks[i] + ".mp3"), Encoding.ASCII.GetBytes(tag));
 		}
 	}
 
@@ -178,7 +181,8 @@ public static class Sound
 		trail.normalObjectMaterialName = TrailMaterial;
 	}
 
-	// Sound events on the rider's clips, at the moments the animations would carry them.
+	// Sound events on the rider's clips, at the moments the animations would carry them; only those that the game does not
+	// play itself (BoardSoundMachine plays the landing sweetener, BoardSoundMachine.cs:471).
 	static void Events(Animation anim)
 	{
 		Event(anim, "Ollie", 0f, "KickSweetener");
@@ -187,7 +191,6 @@ public static class Sound
 		Event(anim, "Kick", 0.2f, "PlayBodyMovement", 0.8f);
 		Event(anim, "TurnLeftSlow", 0.3f, "BootSqueakOccasional", 0.5f);
 		Event(anim, "TurnRightSlow", 0.3f, "BootSqueakOccasional", 0.5f);
-		Event(anim, "Landing", 0f, "LandingSweetener");
 		Event(anim, "LandingSquirrely", 0.1f, "PlayBodyMovement", 1f);
 		foreach (string bail in new string[] { "BailBSSlide", "BailFSSlide" })
 		{

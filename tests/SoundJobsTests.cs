@@ -48,6 +48,10 @@ public class SoundJobsTests : TestGame
 		Assert.Contains("Audio/Ambience: amb_shell_lodge", o);
 		Assert.Contains("ArtistText: Pegataur\nSongText: The Weeping Quiver", o);
 		Assert.DoesNotContain("ArtistText", Game.Run("seconds 5\nscreen"));
+
+		// music off, then on, in the options: the loop that went off plays again
+		Assert.DoesNotContain("SoundManager", Game.Run("click OptionsButton\nframes 30\nclick MusicToggle\nframes 2\naudio"));
+		Assert.Contains("UI System/SoundManager: MainMenuLoop volume=0.80 pitch=1.00 loop", Game.Run("click MusicToggle\nframes 2\naudio"));
 	}
 
 	[Fact]
@@ -64,16 +68,27 @@ public class SoundJobsTests : TestGame
 	[Fact]
 	public void InGameTracksPlayAndTheMusicPlayerSkipsGoesBackAndPauses()
 	{
-		StartRun();
-		string first = Music(Game.Run("click NextTrackButton\nframes 2\naudio"));
+		Game.Boot();
+		string first = Music(Game.Run(FirstRun + "seconds 5\naudio"));   // the first track, its pop-up showing
 		Assert.Contains(first, Sound.Tracks);
 
-		string o = Game.Run("seconds 1.05\nclick NextTrackButton\nframes 2\naudio\nscreen");   // a skip waits 1 s after the last
+		// previous, with no track before the first: it restarts (iOSMusicManager.PlayPrevCue)
+		string o = Game.Run("seconds 1\nclick PrevTrackButton\nframes 2\naudio\nscreen");
+		Assert.Equal(first, Music(o));
+		Assert.InRange(SoundManager.instance.audio.time, 0f, 0.1f);
+		Assert.Contains("SongText: " + first, o);
+
+		o = Game.Run("click NextTrackButton\nframes 2\naudio\nscreen");
 		string next = Music(o);
 		Assert.Contains(next, Sound.Tracks);
 		Assert.NotEqual(first, next);
 		Assert.Contains("SongText: " + next, o);
-		Assert.Equal(first, Music(Game.Run("click PrevTrackButton\nframes 2\naudio")));
+		Assert.Equal(first, Music(Game.Run("seconds 1.05\nclick PrevTrackButton\nframes 2\naudio")));   // a skip waits 1 s after the last
+
+		// a track lasts its song's length (read from the streamed file): 10 s on it still plays, its pop-up gone
+		o = Game.Run("seconds 10\naudio\nscreen");
+		Assert.Equal(first, Music(o));
+		Assert.DoesNotContain("ArtistText", o);
 
 		// paused, the music player shows in the pause menu; its pause button stops and resumes the music
 		Assert.Null(Music(Game.Run("click PauseButton\nframes 3\nclick PauseTrackButton\nframes 2\naudio")));
@@ -114,7 +129,15 @@ public class SoundJobsTests : TestGame
 		RideTo(141f);
 		Game.Run("touch 1 down 200 100\ntouch 2 down 1080 100");
 		RideTo(147.3f);
-		o = Game.Run("touch 1 up 200 100\ntouch 2 up 1080 100\nframes 1\naudio\nframes 1\naudio\nframes 1\naudio") + RideTo(160f);
+		o = Game.Run("touch 1 up 200 100\ntouch 2 up 1080 100\nframes 1\naudio\nframes 1\naudio\nframes 1\naudio");
+		int sweeteners = 0;   // the landing's sweetener, played by BoardSoundMachine.cs:471 alone: once
+		for (int i = 0; i < 400 && Rider().transform.position.z < 160f; i++)
+		{
+			string a = Game.Run("frames 6\naudio");
+			o += a;
+			sweeteners = System.Math.Max(sweeteners, Regex.Matches(a, "brd_landing_sweetener").Count);
+		}
+		Assert.Equal(1, sweeteners);
 		Assert.Contains("snowboard_rig(Clone)/OneShotAudio(Clone): brd_turn_rock", o);
 		Assert.Contains("skaterman(Clone)/Skater: plr_vertical_wind", o);
 	}

@@ -1,5 +1,6 @@
 // Plain stand-in for Unity's WWW, AssetBundle and Caching: local files are read, any network URL ends with an error, bundles hold nothing.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -50,10 +51,23 @@ namespace UnityEngine
 		public string text { get { return m_bytes == null ? "" : Encoding.UTF8.GetString(m_bytes); } }
 		public AssetBundle assetBundle { get { return null; } }
 
-		public AudioClip GetAudioClip(bool threeD) { return m_error != null ? null : Resources.MakeClip(Path.GetFileNameWithoutExtension(m_url), 1f); }
+		public AudioClip GetAudioClip(bool threeD) { return m_error != null ? null : Resources.MakeClip(Path.GetFileNameWithoutExtension(m_url), Length(m_bytes)); }
 		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD); }
 
 		public void Dispose() { }
+
+		// a sound file's length: an MP3's ID3 tag gives it in a TLEN frame (size, flags, text encoding, then milliseconds);
+		// without one, its size at 128 kbit/s
+		static float Length(byte[] b)
+		{
+			string s = Encoding.Latin1.GetString(b);
+			int i = s.IndexOf("TLEN", StringComparison.Ordinal);
+			int n = i >= 0 && i + 8 <= b.Length ? b[i + 4] << 24 | b[i + 5] << 16 | b[i + 6] << 8 | b[i + 7] : 0;
+			float ms;
+			if (n > 1 && i + 10 + n <= b.Length && float.TryParse(s.Substring(i + 11, n - 1).TrimEnd('\0'), NumberStyles.Float, CultureInfo.InvariantCulture, out ms))
+				return ms / 1000f;
+			return b.Length / 16000f;
+		}
 	}
 
 	public sealed class AssetBundle : Object

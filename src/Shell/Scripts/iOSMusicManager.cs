@@ -151,7 +151,7 @@ public class iOSMusicManager : MonoBehaviour
 	internal void LoadNewCue( AudioClip cue, string cueName )
 	{		 
 		beginCueTimer = false;	
-		lastCue = curCue;
+		if (curCueString != "MainMenuLoop") lastCue = curCue;
 		curCue = cue;
 		curCueString = cueName;
 		
@@ -174,6 +174,7 @@ public class iOSMusicManager : MonoBehaviour
 	/// </summary>
 	void PlayPrevCue()
 	{
+		if (prevCue == null) prevCue = curCue;   // no track before the first: it restarts
 		if (prevCue != null) curCueString = prevCue.name;
 		PlayMusicCue(prevCue, waitTime);
 		prevCue = curCue;

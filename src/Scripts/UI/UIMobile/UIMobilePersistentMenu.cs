@@ -258,6 +258,11 @@ public class UIMobilePersistentMenu : UIBase
 		PlayerPrefs.SetFloat("Music Volume", on ? musicVolumeOn : 0f);
 		if (!on && SoundManager.instance != null && SoundManager.instance.audio != null && SoundManager.instance.audio.isPlaying) {
 			SoundManager.instance.audio.Stop();
+		} else if (on && SoundManager.instance != null && SoundManager.instance.audio != null) {
+			SoundManager.instance.audio.volume = musicVolumeOn;
+			if (!SoundManager.instance.audio.isPlaying) {
+				SoundManager.PlayAudioSource(SoundManager.instance.audio);
+			}
 		}
 	}
 
