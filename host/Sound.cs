@@ -3,7 +3,7 @@
 // ambient loops and sound triggers, the rider's sound and effect parts, the level's rendering helpers, and the prefabs and
 // clips that AssetManager hands out by name. Clips are named placeholders with a length (nothing is heard; `audio` lists
 // what plays). The scene builders join each part with one line: AddToPreShell, AddToShell, AddToLevel, AddToRider,
-// TerrainSounds; Screens.Audio shows the music filters with Filters.
+// TerrainSounds; Screens.Audio shows the music filters with Filters, and `screen` what is drawn with Drawn.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -256,6 +256,30 @@ public static class Sound
 		AudioDistortionFilter dist = a.GetComponent<AudioDistortionFilter>();
 		if (dist != null && dist.enabled) s += string.Format(CultureInfo.InvariantCulture, " distortion={0:F2}", dist.distortionLevel);
 		return s;
+	}
+
+	// ---- what `screen` shows after the UI: each renderer drawn (the rider, its effects, the level, the sky) ----
+
+	public static string Drawn()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (Renderer r in (Renderer[])UnityEngine.Object.FindObjectsOfType(typeof(Renderer)))
+		{
+			if (!r.isVisible || r.GetComponent<UISpriteMesh>() != null || r.GetComponent<BitmapTextRenderer>() != null) continue;   // texts: listed above
+			MeshFilter mf = r.GetComponent<MeshFilter>();
+			Mesh mesh = r is SkinnedMeshRenderer ? ((SkinnedMeshRenderer)r).sharedMesh : mf != null ? mf.sharedMesh : null;
+			int drawn = 0;
+			int[] tri = mesh != null ? mesh.triangles : new int[0];
+			for (int i = 0; i + 2 < tri.Length; i += 3)
+				if (tri[i] != tri[i + 1] && tri[i + 1] != tri[i + 2] && tri[i] != tri[i + 2]) drawn++;
+			string path = r.name;
+			for (Transform t = r.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+			sb.Append("\ndrawn ").Append(path).Append(": ").Append(r.GetType().Name);
+			sb.Append(mesh != null ? " vertices=" + mesh.vertexCount + " triangles=" + drawn : "");
+			sb.Append(" shader=").Append(r.sharedMaterial != null && r.sharedMaterial.shader != null ? r.sharedMaterial.shader.name : "-");
+			sb.Append(" lightmap=").Append(r.lightmapIndex);
+		}
+		return sb.ToString();
 	}
 
 	// ---- scene parts ----

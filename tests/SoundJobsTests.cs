@@ -150,38 +150,41 @@ public class SoundJobsTests : TestGame
 		Vector2 offset = GameObject.Find("AnimatedFlag").renderer.material.GetTextureOffset("_MainTex");
 		RideTo(60f);
 
-		int drawn = 0;
-		foreach (Vector3 v in GameObject.Find("TrailDecal").GetComponent<MeshFilter>().sharedMesh.vertices)
-			if (v != Vector3.zero) drawn++;
-		Assert.True(drawn >= 10, "trail vertices: " + drawn);
-		Transform spray = GameObject.Find("FX_RidingSpray(Clone)").transform;
-		Assert.Equal("SkaterBoardRoot", spray.parent.name);
-		Assert.NotNull(GameObject.Find("Skybox_HighRes(Clone)"));
+		// what `screen` lists as drawn: the trail's triangles, the spray on the board, the sky
+		string o = Game.Run("screen");
+		Match trail = Regex.Match(o, "drawn TrailDecal: MeshRenderer vertices=\\d+ triangles=(\\d+)");
+		Assert.True(trail.Success && int.Parse(trail.Groups[1].Value) >= 10, o);
+		Assert.Contains("drawn skaterman(Clone)/Skater/SkaterRoot/SkaterPelvis/SkaterBoardRoot/FX_RidingSpray(Clone): ParticleRenderer", o);
+		Assert.Contains("drawn Skybox_HighRes(Clone): MeshRenderer", o);
 		Assert.NotEqual(offset, GameObject.Find("AnimatedFlag").renderer.material.GetTextureOffset("_MainTex"));
 
 		// the blob shadow takes the lightmap of the surface under the board: slope A, then the park
-		Renderer shadow = Rider().transform.Find("Skater/SkaterRoot/SkaterPelvis/SkaterBoardRoot/BlobShadow").renderer;
-		Assert.Equal(0, shadow.lightmapIndex);
+		const string shadow = "SkaterBoardRoot/BlobShadow: MeshRenderer vertices=4 triangles=2 shader=Diffuse lightmap=";
+		Assert.Contains(shadow + "0", o);
 		RideTo(115f);
-		Assert.Equal(1, shadow.lightmapIndex);
+		Assert.Contains(shadow + "1", Game.Run("screen"));
 	}
 
 	[Fact]
 	public void TheGrabBlingOutlinesTheRiderAndTheComboEffectPlaysItsCue()
 	{
+		// the ride of host/examples/effects.txt: into the tricks lane, an ollie at the big kicker's lip (its red gate: x2),
+		// then Mute (L1), Tail (R1), Mute: the third full trick of the combo brings the bling, which outlines the rider
+		const string ollie = "touch 1 down 200 236\ntouch 2 down 1080 236\nframes 10\ntouch 1 up 200 236\ntouch 2 up 1080 236\n";
 		StartRun();
-		SkinnedMeshRenderer body = Rider().GetComponentInChildren<SkinnedMeshRenderer>();
-		Assert.DoesNotContain("Outline", body.sharedMaterials[0].shader.name);
+		string o = Game.Run("frames 60\ntouch 2 down 1080 350\nframes 6\ntouch 2 up 1080 350\nframes 120\ntouch 1 down 200 350\nframes 6\n" +
+			"touch 1 up 200 350\nframes 350\n" + ollie + "frames 31\ntouch 3 down 130 470\nframes 31\ntouch 3 up 130 470\nframes 2\n" +
+			"touch 3 down 1150 470\nframes 31\ntouch 3 up 1150 470\nframes 2\ntouch 3 down 130 470\nframes 31\nscreen\naudio\ntouch 3 up 130 470");
+		Assert.Matches("drawn skaterman\\(Clone\\)/SkaterMesh: .* shader=Diffuse Outline", o);
+		Assert.Contains("drawn skaterman(Clone)/Skater/SkaterRoot/SkaterPelvis/FX_GrabBling(Clone)", o);
+		Assert.Contains("OneShotAudio(Clone): ui_trick_counter_1", o);
+		Assert.DoesNotContain("Outline", Game.Run("frames 60\nscreen"));   // landed, the normal materials are back
 
-		// what SnowboardEffects does on a grab and when the bling ends
-		GameObject bling = GameObject.Find("SkaterPelvis").transform.Find("FX_GrabBling(Clone)").gameObject;
-		bling.SetActiveRecursively(true);
-		Assert.EndsWith(" Outline", body.sharedMaterials[0].shader.name);
-		bling.SetActiveRecursively(false);
-		Assert.DoesNotContain("Outline", body.sharedMaterials[0].shader.name);
-
-		ScreenEffect.CreateEffect("UI_GoodCombo");
-		Assert.Contains("OneShotAudio(Clone): ui_good_combo", Game.Run("frames 10\naudio"));
+		// on down and to the left, an ollie inside the black gate (x5): the combo closes at the finish over 6,000
+		o = Game.Run("touch 2 down 1080 350\nframes 12\ntouch 2 up 1080 350\nframes 60\ntouch 1 down 200 350\nframes 12\n" +
+			"touch 1 up 200 350\nframes 310\n" + ollie + "frames 50\nscreen\naudio");
+		Assert.Contains("BLACK GATE x5", o);
+		Assert.Matches("OneShotAudio\\(Clone\\): ui_(good|great)_combo", o);
 	}
 
 	[Fact]
