@@ -3,11 +3,12 @@
 // ambient loops and sound triggers, the rider's sound and effect parts, the level's rendering helpers, and the prefabs and
 // clips that AssetManager hands out by name. Clips are named placeholders with a length (nothing is heard; `audio` lists
 // what plays). The scene builders join each part with one line: AddToPreShell, AddToShell, AddToLevel, AddToRider,
-// TerrainSounds; Screens.Audio shows the music filters with Filters.
+// TerrainSounds; Screens.Audio shows the music filters with Filters, and `screen` what is drawn with Drawn.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using UnityEngine;
 
 public static class Sound
@@ -66,15 +67,17 @@ public static class Sound
 	}
 
 	// The in-game tracks as the device's cache holds them once the music has downloaded (BundleManager: "<cache>/<name>.mp3",
-	// MusicPlaylist.cs:315); placeholders, written once.
+	// MusicPlaylist.cs:315); placeholders: an MP3's ID3 tag alone, whose TLEN frame gives the song's length (2:30 to 4:29).
 	static void InstallTracks()
 	{
 		string dir = Path.Combine(Application.persistentDataPath, "Website", "cache");
 		Directory.CreateDirectory(dir);
-		foreach (string t in Tracks)
+		for (int i = 0; i < Tracks.Length; i++)
 		{
-			string file = Path.Combine(dir, t + ".mp3");
-			if (!File.Exists(file)) File.WriteAllText(file, t);
+			// the ID3v2.3 header (version, flags, the tag's size) and one frame (TLEN, its size, flags, text encoding, milliseconds)
+			string ms = ((150 + i * 47 % 120) * 1000).ToString(CultureInfo.InvariantCulture);
+			string tag = "ID3\x03\0\0\0\0\0" + (char)(11 + ms.Length) + "TLEN\0\0\0" + (char)(1 + ms.Length) + "\0\0\0" + ms;
+			File.WriteAllBytes(Path.Combine(dir, Tracks[i] + ".mp3"), Encoding.ASCII.GetBytes(tag));
 		}
 	}
 
@@ -178,7 +181,8 @@ public static class Sound
 		trail.normalObjectMaterialName = TrailMaterial;
 	}
 
-	// Sound events on the rider's clips, at the moments the animations would carry them.
+	// Sound events on the rider's clips, at the moments the animations would carry them; only those that the game does not
+	// play itself (BoardSoundMachine plays the landing sweetener, BoardSoundMachine.cs:471).
 	static void Events(Animation anim)
 	{
 		Event(anim, "Ollie", 0f, "KickSweetener");
@@ -187,7 +191,6 @@ public static class Sound
 		Event(anim, "Kick", 0.2f, "PlayBodyMovement", 0.8f);
 		Event(anim, "TurnLeftSlow", 0.3f, "BootSqueakOccasional", 0.5f);
 		Event(anim, "TurnRightSlow", 0.3f, "BootSqueakOccasional", 0.5f);
-		Event(anim, "Landing", 0f, "LandingSweetener");
 		Event(anim, "LandingSquirrely", 0.1f, "PlayBodyMovement", 1f);
 		foreach (string bail in new string[] { "BailBSSlide", "BailFSSlide" })
 		{
@@ -253,6 +256,30 @@ public static class Sound
 		AudioDistortionFilter dist = a.GetComponent<AudioDistortionFilter>();
 		if (dist != null && dist.enabled) s += string.Format(CultureInfo.InvariantCulture, " distortion={0:F2}", dist.distortionLevel);
 		return s;
+	}
+
+	// ---- what `screen` shows after the UI: each renderer drawn (the rider, its effects, the level, the sky) ----
+
+	public static string Drawn()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (Renderer r in (Renderer[])UnityEngine.Object.FindObjectsOfType(typeof(Renderer)))
+		{
+			if (!r.isVisible || r.GetComponent<UISpriteMesh>() != null || r.GetComponent<BitmapTextRenderer>() != null) continue;   // texts: listed above
+			MeshFilter mf = r.GetComponent<MeshFilter>();
+			Mesh mesh = r is SkinnedMeshRenderer ? ((SkinnedMeshRenderer)r).sharedMesh : mf != null ? mf.sharedMesh : null;
+			int drawn = 0;
+			int[] tri = mesh != null ? mesh.triangles : new int[0];
+			for (int i = 0; i + 2 < tri.Length; i += 3)
+				if (tri[i] != tri[i + 1] && tri[i + 1] != tri[i + 2] && tri[i] != tri[i + 2]) drawn++;
+			string path = r.name;
+			for (Transform t = r.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+			sb.Append("\ndrawn ").Append(path).Append(": ").Append(r.GetType().Name);
+			sb.Append(mesh != null ? " vertices=" + mesh.vertexCount + " triangles=" + drawn : "");
+			sb.Append(" shader=").Append(r.sharedMaterial != null && r.sharedMaterial.shader != null ? r.sharedMaterial.shader.name : "-");
+			sb.Append(" lightmap=").Append(r.lightmapIndex);
+		}
+		return sb.ToString();
 	}
 
 	// ---- scene parts ----

@@ -48,6 +48,10 @@ public class SoundJobsTests : TestGame
 		Assert.Contains("Audio/Ambience: amb_shell_lodge", o);
 		Assert.Contains("ArtistText: Pegataur\nSongText: The Weeping Quiver", o);
 		Assert.DoesNotContain("ArtistText", Game.Run("seconds 5\nscreen"));
+
+		// music off, then on, in the options: the loop that went off plays again
+		Assert.DoesNotContain("SoundManager", Game.Run("click OptionsButton\nframes 30\nclick MusicToggle\nframes 2\naudio"));
+		Assert.Contains("UI System/SoundManager: MainMenuLoop volume=0.80 pitch=1.00 loop", Game.Run("click MusicToggle\nframes 2\naudio"));
 	}
 
 	[Fact]
@@ -64,16 +68,27 @@ public class SoundJobsTests : TestGame
 	[Fact]
 	public void InGameTracksPlayAndTheMusicPlayerSkipsGoesBackAndPauses()
 	{
-		StartRun();
-		string first = Music(Game.Run("click NextTrackButton\nframes 2\naudio"));
+		Game.Boot();
+		string first = Music(Game.Run(FirstRun + "seconds 5\naudio"));   // the first track, its pop-up showing
 		Assert.Contains(first, Sound.Tracks);
 
-		string o = Game.Run("seconds 1.05\nclick NextTrackButton\nframes 2\naudio\nscreen");   // a skip waits 1 s after the last
+		// previous, with no track before the first: it restarts (iOSMusicManager.PlayPrevCue)
+		string o = Game.Run("seconds 1\nclick PrevTrackButton\nframes 2\naudio\nscreen");
+		Assert.Equal(first, Music(o));
+		Assert.InRange(SoundManager.instance.audio.time, 0f, 0.1f);
+		Assert.Contains("SongText: " + first, o);
+
+		o = Game.Run("click NextTrackButton\nframes 2\naudio\nscreen");
 		string next = Music(o);
 		Assert.Contains(next, Sound.Tracks);
 		Assert.NotEqual(first, next);
 		Assert.Contains("SongText: " + next, o);
-		Assert.Equal(first, Music(Game.Run("click PrevTrackButton\nframes 2\naudio")));
+		Assert.Equal(first, Music(Game.Run("seconds 1.05\nclick PrevTrackButton\nframes 2\naudio")));   // a skip waits 1 s after the last
+
+		// a track lasts its song's length (read from the streamed file): 10 s on it still plays, its pop-up gone
+		o = Game.Run("seconds 10\naudio\nscreen");
+		Assert.Equal(first, Music(o));
+		Assert.DoesNotContain("ArtistText", o);
 
 		// paused, the music player shows in the pause menu; its pause button stops and resumes the music
 		Assert.Null(Music(Game.Run("click PauseButton\nframes 3\nclick PauseTrackButton\nframes 2\naudio")));
@@ -114,7 +129,15 @@ public class SoundJobsTests : TestGame
 		RideTo(141f);
 		Game.Run("touch 1 down 200 100\ntouch 2 down 1080 100");
 		RideTo(147.3f);
-		o = Game.Run("touch 1 up 200 100\ntouch 2 up 1080 100\nframes 1\naudio\nframes 1\naudio\nframes 1\naudio") + RideTo(160f);
+		o = Game.Run("touch 1 up 200 100\ntouch 2 up 1080 100\nframes 1\naudio\nframes 1\naudio\nframes 1\naudio");
+		int sweeteners = 0;   // the landing's sweetener, played by BoardSoundMachine.cs:471 alone: once
+		for (int i = 0; i < 400 && Rider().transform.position.z < 160f; i++)
+		{
+			string a = Game.Run("frames 6\naudio");
+			o += a;
+			sweeteners = System.Math.Max(sweeteners, Regex.Matches(a, "brd_landing_sweetener").Count);
+		}
+		Assert.Equal(1, sweeteners);
 		Assert.Contains("snowboard_rig(Clone)/OneShotAudio(Clone): brd_turn_rock", o);
 		Assert.Contains("skaterman(Clone)/Skater: plr_vertical_wind", o);
 	}
@@ -127,38 +150,41 @@ public class SoundJobsTests : TestGame
 		Vector2 offset = GameObject.Find("AnimatedFlag").renderer.material.GetTextureOffset("_MainTex");
 		RideTo(60f);
 
-		int drawn = 0;
-		foreach (Vector3 v in GameObject.Find("TrailDecal").GetComponent<MeshFilter>().sharedMesh.vertices)
-			if (v != Vector3.zero) drawn++;
-		Assert.True(drawn >= 10, "trail vertices: " + drawn);
-		Transform spray = GameObject.Find("FX_RidingSpray(Clone)").transform;
-		Assert.Equal("SkaterBoardRoot", spray.parent.name);
-		Assert.NotNull(GameObject.Find("Skybox_HighRes(Clone)"));
+		// what `screen` lists as drawn: the trail's triangles, the spray on the board, the sky
+		string o = Game.Run("screen");
+		Match trail = Regex.Match(o, "drawn TrailDecal: MeshRenderer vertices=\\d+ triangles=(\\d+)");
+		Assert.True(trail.Success && int.Parse(trail.Groups[1].Value) >= 10, o);
+		Assert.Contains("drawn skaterman(Clone)/Skater/SkaterRoot/SkaterPelvis/SkaterBoardRoot/FX_RidingSpray(Clone): ParticleRenderer", o);
+		Assert.Contains("drawn Skybox_HighRes(Clone): MeshRenderer", o);
 		Assert.NotEqual(offset, GameObject.Find("AnimatedFlag").renderer.material.GetTextureOffset("_MainTex"));
 
 		// the blob shadow takes the lightmap of the surface under the board: slope A, then the park
-		Renderer shadow = Rider().transform.Find("Skater/SkaterRoot/SkaterPelvis/SkaterBoardRoot/BlobShadow").renderer;
-		Assert.Equal(0, shadow.lightmapIndex);
+		const string shadow = "SkaterBoardRoot/BlobShadow: MeshRenderer vertices=4 triangles=2 shader=Diffuse lightmap=";
+		Assert.Contains(shadow + "0", o);
 		RideTo(115f);
-		Assert.Equal(1, shadow.lightmapIndex);
+		Assert.Contains(shadow + "1", Game.Run("screen"));
 	}
 
 	[Fact]
 	public void TheGrabBlingOutlinesTheRiderAndTheComboEffectPlaysItsCue()
 	{
+		// the ride of host/examples/effects.txt: into the tricks lane, an ollie at the big kicker's lip (its red gate: x2),
+		// then Mute (L1), Tail (R1), Mute: the third full trick of the combo brings the bling, which outlines the rider
+		const string ollie = "touch 1 down 200 236\ntouch 2 down 1080 236\nframes 10\ntouch 1 up 200 236\ntouch 2 up 1080 236\n";
 		StartRun();
-		SkinnedMeshRenderer body = Rider().GetComponentInChildren<SkinnedMeshRenderer>();
-		Assert.DoesNotContain("Outline", body.sharedMaterials[0].shader.name);
+		string o = Game.Run("frames 60\ntouch 2 down 1080 350\nframes 6\ntouch 2 up 1080 350\nframes 120\ntouch 1 down 200 350\nframes 6\n" +
+			"touch 1 up 200 350\nframes 350\n" + ollie + "frames 31\ntouch 3 down 130 470\nframes 31\ntouch 3 up 130 470\nframes 2\n" +
+			"touch 3 down 1150 470\nframes 31\ntouch 3 up 1150 470\nframes 2\ntouch 3 down 130 470\nframes 31\nscreen\naudio\ntouch 3 up 130 470");
+		Assert.Matches("drawn skaterman\\(Clone\\)/SkaterMesh: .* shader=Diffuse Outline", o);
+		Assert.Contains("drawn skaterman(Clone)/Skater/SkaterRoot/SkaterPelvis/FX_GrabBling(Clone)", o);
+		Assert.Contains("OneShotAudio(Clone): ui_trick_counter_1", o);
+		Assert.DoesNotContain("Outline", Game.Run("frames 60\nscreen"));   // landed, the normal materials are back
 
-		// what SnowboardEffects does on a grab and when the bling ends
-		GameObject bling = GameObject.Find("SkaterPelvis").transform.Find("FX_GrabBling(Clone)").gameObject;
-		bling.SetActiveRecursively(true);
-		Assert.EndsWith(" Outline", body.sharedMaterials[0].shader.name);
-		bling.SetActiveRecursively(false);
-		Assert.DoesNotContain("Outline", body.sharedMaterials[0].shader.name);
-
-		ScreenEffect.CreateEffect("UI_GoodCombo");
-		Assert.Contains("OneShotAudio(Clone): ui_good_combo", Game.Run("frames 10\naudio"));
+		// on down and to the left, an ollie inside the black gate (x5): the combo closes at the finish over 6,000
+		o = Game.Run("touch 2 down 1080 350\nframes 12\ntouch 2 up 1080 350\nframes 60\ntouch 1 down 200 350\nframes 12\n" +
+			"touch 1 up 200 350\nframes 310\n" + ollie + "frames 50\nscreen\naudio");
+		Assert.Contains("BLACK GATE x5", o);
+		Assert.Matches("OneShotAudio\\(Clone\\): ui_(good|great)_combo", o);
 	}
 
 	[Fact]
