@@ -106,12 +106,14 @@ public class ShellJobsTests : TestGame
 	public void MountainsAreBoughtWithCashOrLockedByMedalPointsAndShowTheirRuns()
 	{
 		Start();
-		string o = Game.Run("click MapSelectButton\nframes 30\n" + Next(640, 385, 115) + "screen\n" + Next(640, 385, 115) + "click BuyButton\nframes 3\nscreen\nclick CancelButton\nframes 3");
+		// a tap on the centred row does what its SELECT does, and the list stays on that row: a second tap says so again
+		string o = Game.Run("click MapSelectButton\nframes 30\n" + Next(640, 385, 115) + "tap 640 385\nframes 3\nclick ConfirmButton\nframes 3\ntap 640 385\nframes 3\nscreen\nclick ConfirmButton\nframes 3\n" + Next(640, 385, 115) + "click BuyButton\nframes 3\nscreen\nclick CancelButton\nframes 3");
 		Assert.Contains("UnlockCostText: LOCKED 3", o);               // Angel's Peak: 3 medal points to go
+		Assert.Contains("DialogHeadingText: MOUNTAIN LOCKED\nDialogBodyText: You need 3 more Medal Points", o);
 		Assert.Contains("DialogBodyText: This costs |5,000 but you have |0.", o);
 
 		SaveDataInterface.curSaveData.money = 5000;
-		o = Game.Run("click BuyButton\nframes 3\nscreen\nstate\nclick BuyButton\nframes 5\nscreen\nclick BackButton\nframes 5\nstate");
+		o = Game.Run("click BuyButton\nframes 3\nscreen\nstate\ntap 640 385\nframes 5\nscreen\nclick BackButton\nframes 5\nstate");
 		Assert.Contains("MedalPointsText: Medal Points 0/6", o);
 		Assert.Contains("money=0", o);
 		Assert.Contains("AreaNameText: CANYON\nNamePlate: Red Rock\nNewIndicator: NEW\nLockedText: LOCKED 4", o);
@@ -149,17 +151,30 @@ public class ShellJobsTests : TestGame
 	[Fact]
 	public void TheCreditsScrollATapSpeedsThemUpAndContinueReturnsToTheShell()
 	{
-		Start();
-		// from the shell: scrolling four times faster after two taps, Continue shows within 20 s instead of 75 s
-		string o = Game.Run(DebugMenu + "click BurkeButton12\n" + DebugMenu + "tap 640 360\ntap 640 360\nseconds 20\nstate\nscreen");
-		Assert.Contains("page=CreditsScreen", o);
-		Assert.Contains("HeadingText: SummitX Snowboarding\nContinueButtonText: CONTINUE", o);
-
 		// Continue returns to the shell from a level (from the shell itself the loading screen takes its restart path)
 		Start();
 		Game.Run("click MapSelectButton\nframes 30\nclick BuyButton\nframes 5\nclick IncompleteButton\nseconds 3");
-		o = Game.Run(DebugMenu + "click BurkeButton12\n" + DebugMenu + "tap 640 360\ntap 640 360\nseconds 20\nclick ContinueButton\nseconds 3\nstate");
+		string o = Game.Run(DebugMenu + "click BurkeButton12\n" + DebugMenu + "tap 640 360\ntap 640 360\nseconds 20\nclick ContinueButton\nseconds 3\nstate");
 		Assert.Contains("scene=Shell_3gs page=StartScreen", o);
+
+		// shown again in the same session, from the shell, on the UI loaded anew: scrolling four times faster after two
+		// taps, Continue shows within 20 s instead of 75 s
+		o = Game.Run(DebugMenu + "click BurkeButton12\n" + DebugMenu + "tap 640 360\ntap 640 360\nseconds 20\nstate\nscreen");
+		Assert.Contains("page=CreditsScreen", o);
+		Assert.Contains("HeadingText: SummitX Snowboarding\nContinueButtonText: CONTINUE", o);
+	}
+
+	[Fact]
+	public void BackOnTheStartScreenAfterAThirdGoldItsDialogsComeOneAtATime()
+	{
+		Start();
+		Game.Run(DebugMenu + "click UnlockNextButton\nclick UnlockNextButton\nclick UnlockNextButton\n" + DebugMenu + "click MapSelectButton\nframes 30\nclick BuyButton\nframes 5\nclick IncompleteButton\nseconds 4\nclick PauseButton\nframes 3\nclick QuitButton\nseconds 4");
+		string purchase = Game.Run("screen\nclick ConfirmButton\nframes 3");
+		string rate = Game.Run("screen\nclick ConfirmButton\nframes 3");
+		Assert.Contains("DialogHeadingText: PURCHASE ITEMS", purchase);
+		Assert.DoesNotContain("RATE SUMMITX", purchase);
+		Assert.Contains("DialogHeadingText: RATE SUMMITX SNOWBOARDING", rate);
+		Assert.Contains("EtceteraBinding.showWebPage: https://play.google.com/store/apps/details?id=com.galrarex", rate);
 	}
 
 	[Fact]

@@ -192,10 +192,11 @@ public class CreditsScreenPage : ShellPage
 	
 	public override void Init() {
 
-		if (isInitializedHack) {
+		if (isInitializedHack && theListElement == ScreenElement["CreditsElement"]) {
 			return;
 		}
 		isInitializedHack = true;
+		creditsData.Clear();
 
 		bool useLastNameAlpha = (Random.Range(0, 2) == 0);
 		

@@ -34,6 +34,7 @@ public class UIMobilePersistentMenu : UIBase
 
 	public static bool askForReview = false;
 	public static int disableAskForReviewFrames = 0;
+	private static bool forceReview = false;
 
 	private static PersistentMenuState state = PersistentMenuState.Off;
 	private static PersistentMenuState stateBeforeOptions = PersistentMenuState.Off;
@@ -184,9 +185,10 @@ public class UIMobilePersistentMenu : UIBase
 		}
 	}
 
-	// what a press of the Buy/Select button does; a tap on the list's centred row does the same
+	// what a press of the Buy/Select button does; a tap on the list's centred row does the same, though the press on the
+	// list has disabled the button (a disabled button takes no press of its own: UIElement.GetAt skips it)
 	public void SimulateClick () {
-		if (!buyButtonOn || buyButtonDisabled) {
+		if (!buyButtonOn) {
 			return;
 		}
 		if (buyButtonIsBuy) {
@@ -268,8 +270,13 @@ public class UIMobilePersistentMenu : UIBase
 	#endregion
 
 	#region Dialogs
+	// the forced review too waits for Update to find no dialog open, so the dialog in front is the one that answers
 	public static void AskForReview (bool force) {
-		if (!force) {
+		if (force) {
+			askForReview = forceReview = true;
+			return;
+		}
+		if (!forceReview) {
 			if (PlayerPrefs.GetInt("HasRatedApp", 0) == 1) {
 				return;
 			}
@@ -279,6 +286,7 @@ public class UIMobilePersistentMenu : UIBase
 				return;
 			}
 		}
+		forceReview = false;
 		UIMobilePersistentMenu menu = instance;
 		if (menu == null || menu.rootElement == null || UILoader.instance == null || UILoader.instance.GetStandardDialogElement() == null) {
 			return;

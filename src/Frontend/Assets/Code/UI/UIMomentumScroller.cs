@@ -44,7 +44,7 @@ public class UIMomentumScroller : MonoBehaviour
             return;
 		
 		bool sendScrollIndexChangedEvent = false;
-		int prevScrollIndex = 0;
+		int prevScrollIndex = watchedElement.listInfo.listscrollindex;
 		
 		var list = watchedElement.listInfo;
 		var input = list.ScrollAsPercent();
