@@ -104,9 +104,10 @@ public static class Levels
 		Surface("SlopeA", root, aStart, down, SlopeALength, Width);
 
 		// the park, a step below the end of slope A: a kicker on the right, a rail on the left that starts under the edge
+		// (its ground reaches back under slope A, as a level's does: no gap under the step for a ray to fall through)
 		Vector3 parkStart = aEnd - Vector3.up * StepDrop;
 		Vector3 parkEnd = ParkEnd();
-		Surface("Park", root, parkStart, Quaternion.identity, ParkLength, Width);
+		Surface("Park", root, parkStart - Vector3.forward, Quaternion.identity, ParkLength + 1f, Width);
 
 		Quaternion up = Quaternion.Euler(-20f, 0f, 0f);
 		Surface("Kicker", root, parkStart + new Vector3(8f, 0f, 15f), up, 4f, 4f);
