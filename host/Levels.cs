@@ -130,10 +130,12 @@ public static class Levels
 
 		// out of bounds: both sides and past the run-out (SplineCollisionCreator's boxes, stages.md J10)
 		// (wide and deep, so that a rider who rides or falls off stays inside one box for the 2 s before the teleport)
+		// the sides meet the course's edges as a spline's generated boxes meet the spline (SplineCollisionCreator.cs:94), on
+		// Ignore Raycast so that the board's rays do not take them for a wall
 		float top = aStart.y + 20f, bottom = bEnd.y - 100f, far = bEnd.z + FinishLength, side = 100f;
 		Vector3 sideSize = new Vector3(side, top - bottom, far + 2f * side);
-		Boundary("GeneratedCollision_Left", root, new Vector3(-Width / 2f - 1f - side / 2f, (top + bottom) / 2f, far / 2f), sideSize);
-		Boundary("GeneratedCollision_Right", root, new Vector3(Width / 2f + 1f + side / 2f, (top + bottom) / 2f, far / 2f), sideSize);
+		Boundary("GeneratedCollision_Left", root, new Vector3(-Width / 2f - side / 2f, (top + bottom) / 2f, far / 2f), sideSize).layer = 2;
+		Boundary("GeneratedCollision_Right", root, new Vector3(Width / 2f + side / 2f, (top + bottom) / 2f, far / 2f), sideSize).layer = 2;
 		Boundary("GeneratedCollision_End", root, new Vector3(0f, (top + bottom) / 2f, far + 1f + side / 2f), new Vector3(Width + 2f, top - bottom, side));
 		// and a floor well below the course, for a rider who falls past its edge between the course and the side boxes
 		// (on Ignore Raycast, so that no ground ray lands the rider on it)

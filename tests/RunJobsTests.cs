@@ -247,6 +247,23 @@ public class RunJobsTests : TestGame
 		Assert.Equal(LevelCompletionStatus.Victory, MainStage.instance.completionStatus);
 	}
 
+	// Bailing.Recover: back on the board at the oldest of the four safe spots SkateBoard keeps a second apart, not the newest
+	// (at most a second short of what threw him, where he would ride straight into it again).
+	[Fact]
+	public void ABailRecoversAtTheOldestSafeSpot()
+	{
+		StartRun(1);
+		RunUntil("rider=Coasting", 15f);
+		Game.Run("seconds 5");
+		Skater rider = Rider();
+		rider.iBail = true;
+		Assert.Contains("rider=Bailing", Game.Run("frames 2\nstate"));
+		Vector3 oldest = rider.safePos[0];
+		Assert.True((rider.safePos[3] - oldest).magnitude > 10f);
+		Assert.Contains("rider=Coasting", RunUntil("rider=Coasting", 5f));
+		Assert.InRange((rider.transform.position - oldest).magnitude, 0f, 3f);
+	}
+
 	[Fact]
 	public void BelowBronzeIsNoMedalAndAFailure()
 	{

@@ -119,6 +119,9 @@ public class TrickJobsTests : TestGame
 		Game.Run("touch 2 down 1080 60\nframes 15\ntouch 2 up 1080 60");   // a hard carve right, off the course
 		Assert.Contains("OUT OF BOUNDS", Until("OUT OF BOUNDS", 10f));
 		Assert.Contains("rider=Coasting", Game.Run("seconds 2.5\nstate"));
+		Game.Run("seconds 1\ntouch 1 down 200 60\nframes 40\ntouch 1 up 200 60");   // harder, to the left: over its edge, no bail
+		Assert.Contains("OUT OF BOUNDS", Until("OUT OF BOUNDS", 10f));
+		Assert.Contains("rider=Coasting", Game.Run("seconds 2.5\nstate"));
 		Assert.InRange(Rider().transform.position.x, -1f, 1f);   // back at the spawn point on top
 		Assert.True(Rider().transform.position.z < 10f);
 	}

@@ -54,7 +54,7 @@ public class Bailing : MonoBehaviour {
 			+ (bailHardRightways ? ", sliding frontside" : (bailHardLeftways ? ", sliding backside" : (inRagdoll ? ", ragdoll" : ""))));
 	}
 	
-	// Exit Bailing: get back on the board at the last safe spot
+	// Exit Bailing: get back on the board at the oldest safe spot SkateBoard keeps (three to four seconds back, one a second)
 	public void Recover() {
 		HideDoll();
 		HideBoard();
@@ -65,7 +65,7 @@ public class Bailing : MonoBehaviour {
 		bailHardRightways = false;
 		velocity = Vector3.zero;
 		
-		skater.Teleport(skater.safePos[3], skater.safeRot[3], skater.safeVel[3].magnitude);
+		skater.Teleport(skater.safePos[0], skater.safeRot[0], skater.safeVel[0].magnitude);
 		if (skater.resetFX != null) {
 			skater.resetFX.Deactivate(ResetFXTypes.Bail);
 		}
