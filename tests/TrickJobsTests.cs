@@ -233,9 +233,13 @@ public class TrickJobsTests : TestGame
 		Assert.Equal(180, t.adjustedSpinAngle);
 		Assert.Equal(1.25f, t.GetComboMultiplier());
 		Rider().dT = 0.02f;
+		Rider().lState = Skater.Loco.Falling;
 		t.airTimer = 1.01f;
 		t.UpdateTrick();                                      // past 1 s of air: 100 a second of it, on top of the spin's 200
 		t.airTimer = 1.03f;
+		t.UpdateTrick();
+		Rider().lState = Skater.Loco.LandingGood;             // landed: the air time stops counting
+		t.UpdateTrick();
 		t.UpdateTrick();
 		Near(303f, t.comboList[t.comboList.Count - 1].finalScore);
 		t.airTimer = 0f;

@@ -884,7 +884,7 @@ public class TrickTracker : MonoBehaviour {
             {
                 if( skater.tracker.airTimer > 1.0f )
                 {
-                    comboList[ comboList.Count - 1 ].finalScore += ( skater.tracker.airTimer - skater.dT > 1.0f ? skater.dT : skater.tracker.airTimer ) * grabScorePerSecond;
+                    comboList[ comboList.Count - 1 ].finalScore += ( skater.AirState( skater.lState ) ? ( skater.tracker.airTimer - skater.dT > 1.0f ? skater.dT : skater.tracker.airTimer ) : 0f ) * grabScorePerSecond;
                 }
             }
         }
