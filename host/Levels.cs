@@ -104,9 +104,10 @@ public static class Levels
 		Surface("SlopeA", root, aStart, down, SlopeALength, Width);
 
 		// the park, a step below the end of slope A: a kicker on the right, a rail on the left that starts under the edge
+		// (its ground reaches back under slope A, as a level's does: no gap under the step for a ray to fall through)
 		Vector3 parkStart = aEnd - Vector3.up * StepDrop;
 		Vector3 parkEnd = ParkEnd();
-		Surface("Park", root, parkStart, Quaternion.identity, ParkLength, Width);
+		Surface("Park", root, parkStart - Vector3.forward, Quaternion.identity, ParkLength + 1f, Width);
 
 		Quaternion up = Quaternion.Euler(-20f, 0f, 0f);
 		Surface("Kicker", root, parkStart + new Vector3(8f, 0f, 15f), up, 4f, 4f);
@@ -129,10 +130,12 @@ public static class Levels
 
 		// out of bounds: both sides and past the run-out (SplineCollisionCreator's boxes, stages.md J10)
 		// (wide and deep, so that a rider who rides or falls off stays inside one box for the 2 s before the teleport)
+		// the sides meet the course's edges as a spline's generated boxes meet the spline (SplineCollisionCreator.cs:94), on
+		// Ignore Raycast so that the board's rays do not take them for a wall
 		float top = aStart.y + 20f, bottom = bEnd.y - 100f, far = bEnd.z + FinishLength, side = 100f;
 		Vector3 sideSize = new Vector3(side, top - bottom, far + 2f * side);
-		Boundary("GeneratedCollision_Left", root, new Vector3(-Width / 2f - 1f - side / 2f, (top + bottom) / 2f, far / 2f), sideSize);
-		Boundary("GeneratedCollision_Right", root, new Vector3(Width / 2f + 1f + side / 2f, (top + bottom) / 2f, far / 2f), sideSize);
+		Boundary("GeneratedCollision_Left", root, new Vector3(-Width / 2f - side / 2f, (top + bottom) / 2f, far / 2f), sideSize).layer = 2;
+		Boundary("GeneratedCollision_Right", root, new Vector3(Width / 2f + side / 2f, (top + bottom) / 2f, far / 2f), sideSize).layer = 2;
 		Boundary("GeneratedCollision_End", root, new Vector3(0f, (top + bottom) / 2f, far + 1f + side / 2f), new Vector3(Width + 2f, top - bottom, side));
 		// and a floor well below the course, for a rider who falls past its edge between the course and the side boxes
 		// (on Ignore Raycast, so that no ground ray lands the rider on it)

@@ -119,6 +119,9 @@ public class TrickJobsTests : TestGame
 		Game.Run("touch 2 down 1080 60\nframes 15\ntouch 2 up 1080 60");   // a hard carve right, off the course
 		Assert.Contains("OUT OF BOUNDS", Until("OUT OF BOUNDS", 10f));
 		Assert.Contains("rider=Coasting", Game.Run("seconds 2.5\nstate"));
+		Game.Run("seconds 1\ntouch 1 down 200 60\nframes 40\ntouch 1 up 200 60");   // harder, to the left: over its edge, no bail
+		Assert.Contains("OUT OF BOUNDS", Until("OUT OF BOUNDS", 10f));
+		Assert.Contains("rider=Coasting", Game.Run("seconds 2.5\nstate"));
 		Assert.InRange(Rider().transform.position.x, -1f, 1f);   // back at the spawn point on top
 		Assert.True(Rider().transform.position.z < 10f);
 	}
@@ -230,9 +233,13 @@ public class TrickJobsTests : TestGame
 		Assert.Equal(180, t.adjustedSpinAngle);
 		Assert.Equal(1.25f, t.GetComboMultiplier());
 		Rider().dT = 0.02f;
+		Rider().lState = Skater.Loco.Falling;
 		t.airTimer = 1.01f;
 		t.UpdateTrick();                                      // past 1 s of air: 100 a second of it, on top of the spin's 200
 		t.airTimer = 1.03f;
+		t.UpdateTrick();
+		Rider().lState = Skater.Loco.LandingGood;             // landed: the air time stops counting
+		t.UpdateTrick();
 		t.UpdateTrick();
 		Near(303f, t.comboList[t.comboList.Count - 1].finalScore);
 		t.airTimer = 0f;
