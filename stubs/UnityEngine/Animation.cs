@@ -9,82 +9,20 @@ namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1, BasedOnClipBounds = 2, BasedOnUserBounds = 3 }
 
 	[Serializable]
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public int tangentMode;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; tangentMode = 0; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; tangentMode = 0; }
+		public float time;
 	}
 
 	[Serializable]
 	public class AnimationCurve
 	{
 		[SerializeField] Keyframe[] m_Curve = new Keyframe[0];
-		public WrapMode preWrapMode = WrapMode.ClampForever, postWrapMode = WrapMode.ClampForever;
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public Keyframe[] keys
-		{
-			get => (Keyframe[])m_Curve.Clone();
-			set { m_Curve = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time)); }
-		}
-		public int length => m_Curve.Length;
-		public Keyframe this[int index] => m_Curve[index];
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key)
-		{
-			foreach (var k in m_Curve) if (k.time == key.time) return -1;
-			var l = new List<Keyframe>(m_Curve) { key };
-			l.Sort((a, b) => a.time.CompareTo(b.time));
-			m_Curve = l.ToArray();
-			return Array.IndexOf(m_Curve, key);
-		}
-		public int MoveKey(int index, Keyframe key) { RemoveKey(index); return AddKey(key); }
-		public void RemoveKey(int index) { var l = new List<Keyframe>(m_Curve); l.RemoveAt(index); m_Curve = l.ToArray(); }
-		public void SmoothTangents(int index, float weight)
-		{
-			if (index <= 0 || index >= m_Curve.Length - 1) { m_Curve[index].inTangent = m_Curve[index].outTangent = 0f; return; }
-			Keyframe a = m_Curve[index - 1], b = m_Curve[index + 1];
-			float t = (b.value - a.value) / (b.time - a.time);
-			m_Curve[index].inTangent = m_Curve[index].outTangent = t;
-		}
 		internal float Duration => m_Curve.Length == 0 ? 0f : m_Curve[m_Curve.Length - 1].time;
-		public float Evaluate(float time)
-		{
-			int n = m_Curve.Length;
-			if (n == 0) return 0f;
-			if (n == 1) return m_Curve[0].value;
-			float t0 = m_Curve[0].time, t1 = m_Curve[n - 1].time, len = t1 - t0;
-			if (time < t0 || time > t1)
-			{
-				WrapMode w = time < t0 ? preWrapMode : postWrapMode;
-				if (w == WrapMode.Loop && len > 0f) time = t0 + Mathf.Repeat(time - t0, len);
-				else if (w == WrapMode.PingPong && len > 0f) time = t0 + Mathf.PingPong(time - t0, len);
-				else time = Mathf.Clamp(time, t0, t1);
-			}
-			int i = 0;
-			while (i < n - 2 && time > m_Curve[i + 1].time) i++;
-			Keyframe k0 = m_Curve[i], k1 = m_Curve[i + 1];
-			float dt = k1.time - k0.time;
-			if (dt <= 0f) return k1.value;
-			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
-			float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
-			float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
-			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * m0 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * m1;
-		}
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-			=> new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 	}
 
 	[Serializable]
@@ -98,18 +36,14 @@ namespace UnityEngine
 		public Object objectReferenceParameter;
 		public SendMessageOptions messageOptions = SendMessageOptions.RequireReceiver;
 		internal AnimationState m_State;
-		public AnimationState animationState => m_State;
 		public AnimationEvent() { }
-		public string data { get => stringParameter; set => stringParameter = value; }
 	}
 
 	public sealed class AnimationClip : Object
 	{
 		[SerializeField] internal float m_Length;
-		[SerializeField] internal float m_FrameRate = 60f;
 		[SerializeField] internal WrapMode m_WrapMode;
 		[SerializeField] internal List<AnimationEvent> m_Events = new List<AnimationEvent>();
-		[SerializeField] internal Bounds m_LocalBounds;
 		internal readonly Dictionary<string, AnimationCurve> m_Curves = new Dictionary<string, AnimationCurve>();
 
 		public AnimationClip() { }
@@ -123,23 +57,8 @@ namespace UnityEngine
 			get { float l = m_Length; foreach (var c in m_Curves.Values) l = Math.Max(l, c.Duration); return l; }
 			set => m_Length = Math.Max(0f, value);
 		}
-		public float frameRate { get => m_FrameRate; set => m_FrameRate = value; }
 		public WrapMode wrapMode { get => m_WrapMode; set => m_WrapMode = value; }
-		public Bounds localBounds { get => m_LocalBounds; set => m_LocalBounds = value; }
-		public bool legacy { get => true; set { } }
-		public AnimationEvent[] events
-		{
-			get => m_Events.ToArray();
-			set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); m_Events.Sort((a, b) => a.time.CompareTo(b.time)); }
-		}
 		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); m_Events.Sort((a, b) => a.time.CompareTo(b.time)); }
-		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-		{
-			string key = relativePath + "|" + (type != null ? type.Name : "") + "|" + propertyName;
-			if (curve == null) m_Curves.Remove(key); else m_Curves[key] = curve;
-		}
-		public void ClearCurves() => m_Curves.Clear();
-		public void EnsureQuaternionContinuity() { }
 	}
 
 	public sealed class AnimationState : TrackedReference
@@ -160,7 +79,6 @@ namespace UnityEngine
 		public float time { get => m_Time; set { m_Time = value; m_ReachedEnd = false; if (value == 0f) m_JustStarted = true; } }
 		public float normalizedTime { get { float l = length; return l > 0f ? m_Time / l : 0f; } set => time = value * length; }
 		public float speed { get => m_Speed; set => m_Speed = value; }
-		public float normalizedSpeed { get { float l = length; return m_Speed / (l > 0f ? 1f / l : 1f); } set { float l = length; m_Speed = l > 0f ? value * l : value; } }
 		public float weight { get => m_Weight; set { m_Weight = value; m_Fading = false; } }
 		public bool enabled
 		{
@@ -172,7 +90,6 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode { get => m_BlendMode; set => m_BlendMode = value; }
 		public void AddMixingTransform(Transform mix) => AddMixingTransform(mix, true);
 		public void AddMixingTransform(Transform mix, bool recursive) { if (mix != null && !m_Mixing.Contains(mix)) m_Mixing.Add(mix); }
-		public void RemoveMixingTransform(Transform mix) => m_Mixing.Remove(mix);
 
 		internal WrapMode EffectiveWrap
 		{
@@ -205,9 +122,7 @@ namespace UnityEngine
 		[SerializeField] internal List<AnimationClip> m_Animations = new List<AnimationClip>();
 		[SerializeField] internal List<string> m_AnimationNames = new List<string>();
 		[SerializeField] internal WrapMode m_WrapMode;
-		[SerializeField] internal bool m_PlayAutomatically = true, m_AnimatePhysics;
-		[SerializeField] internal AnimationCullingType m_CullingType;
-		[SerializeField] internal Bounds m_LocalBounds;
+		[SerializeField] internal bool m_PlayAutomatically = true;
 		internal List<AnimationState> m_States;
 		internal readonly List<KeyValuePair<AnimationState, float>> m_Queue = new List<KeyValuePair<AnimationState, float>>();
 		internal bool m_AutoPlayDone;
@@ -217,15 +132,6 @@ namespace UnityEngine
 
 		public AnimationClip clip { get => m_Animation; set { m_Animation = value; if (value != null && GetStateRaw2(value.name) == null) AddClip(value, value.name); } }
 		public bool playAutomatically { get => m_PlayAutomatically; set => m_PlayAutomatically = value; }
-		public WrapMode wrapMode
-		{
-			get => m_WrapMode;
-			set { m_WrapMode = value; foreach (var s in States) s.m_WrapMode = value; }
-		}
-		public bool animatePhysics { get => m_AnimatePhysics; set => m_AnimatePhysics = value; }
-		public bool animateOnlyIfVisible { get => m_CullingType != AnimationCullingType.AlwaysAnimate; set => m_CullingType = value ? AnimationCullingType.BasedOnRenderers : AnimationCullingType.AlwaysAnimate; }
-		public AnimationCullingType cullingType { get => m_CullingType; set => m_CullingType = value; }
-		public Bounds localBounds { get => m_LocalBounds; set => m_LocalBounds = value; }
 
 		internal List<AnimationState> States
 		{
@@ -253,7 +159,6 @@ namespace UnityEngine
 		public AnimationState this[string name] => GetState(name);
 		public IEnumerator GetEnumerator() { AutoPlay(); return States.ToArray().GetEnumerator(); }
 		public int GetClipCount() => States.Count;
-		public AnimationClip GetClip(string name) => GetState(name)?.m_Clip;
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -263,21 +168,8 @@ namespace UnityEngine
 			m_Animations.Add(clip); m_AnimationNames.Add(newName);
 			if (m_States != null) m_States.Add(NewState(clip, newName));
 		}
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) => AddClip(clip, newName);
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame) => AddClip(clip, newName);
 		AnimationState GetStateRaw2(string n) { foreach (var s in States) if (s.m_Name == n) return s; return null; }
-		public void RemoveClip(string clipName)
-		{
-			for (int i = States.Count - 1; i >= 0; i--) if (m_States[i].m_Name == clipName) m_States.RemoveAt(i);
-			for (int i = m_AnimationNames.Count - 1; i >= 0; i--) if (m_AnimationNames[i] == clipName) { m_AnimationNames.RemoveAt(i); m_Animations.RemoveAt(i); }
-		}
-		public void RemoveClip(AnimationClip clip)
-		{
-			for (int i = States.Count - 1; i >= 0; i--) if (m_States[i].m_Clip == clip) m_States.RemoveAt(i);
-			for (int i = m_Animations.Count - 1; i >= 0; i--) if (m_Animations[i] == clip) { m_AnimationNames.RemoveAt(i); m_Animations.RemoveAt(i); }
-		}
 
-		public bool isPlaying { get { AutoPlay(); foreach (var s in States) if (s.m_Enabled) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s = GetState(name); return s != null && s.m_Enabled; }
 
 		void StopOthers(AnimationState keep, PlayMode mode)
@@ -314,43 +206,10 @@ namespace UnityEngine
 			if (!wasPlaying) s.m_Weight = 0f;
 			s.FadeTo(1f, fadeLength, false);
 		}
-		public void Blend(string animation) => Blend(animation, 1f, 0.3f);
-		public void Blend(string animation, float targetWeight) => Blend(animation, targetWeight, 0.3f);
-		public void Blend(string animation, float targetWeight, float fadeLength)
-		{
-			m_AutoPlayDone = true;
-			AnimationState s = GetState(animation);
-			if (s == null) return;
-			bool wasPlaying = s.m_Enabled;
-			s.Start(false);
-			if (!wasPlaying) s.m_Weight = 0f;
-			s.FadeTo(targetWeight, fadeLength, false);
-		}
-		public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer);
-		public AnimationState PlayQueued(string animation, QueueMode queue) => PlayQueued(animation, queue, PlayMode.StopSameLayer);
-		public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) => Queue(animation, queue, mode, 0f);
-		public AnimationState CrossFadeQueued(string animation) => CrossFadeQueued(animation, 0.3f, QueueMode.CompleteOthers, PlayMode.StopSameLayer);
-		public AnimationState CrossFadeQueued(string animation, float fadeLength) => CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers, PlayMode.StopSameLayer);
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) => CrossFadeQueued(animation, fadeLength, queue, PlayMode.StopSameLayer);
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) => Queue(animation, queue, mode, fadeLength);
-		AnimationState Queue(string animation, QueueMode queue, PlayMode mode, float fade)
-		{
-			AnimationState s = GetState(animation);
-			if (s == null) return null;
-			if (queue == QueueMode.PlayNow || !isPlaying)
-			{
-				if (fade > 0f) CrossFade(animation, fade, mode); else Play(animation, mode);
-			}
-			else m_Queue.Add(new KeyValuePair<AnimationState, float>(s, fade));
-			return s;
-		}
 
 		public void Stop() { m_AutoPlayDone = true; m_Queue.Clear(); foreach (var s in States) s.StopNow(); }
 		public void Stop(string name) { AnimationState s = GetState(name); if (s != null) s.StopNow(); }
-		public void Rewind() { foreach (var s in States) s.m_Time = 0f; }
-		public void Rewind(string name) { AnimationState s = GetState(name); if (s != null) s.m_Time = 0f; }
 		public void Sample() { }
-		public void SyncLayer(int layer) { }
 
 		// Unity plays the default clip when the component comes alive with playAutomatically
 		void AutoPlay()

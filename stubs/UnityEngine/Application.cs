@@ -35,7 +35,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-		public static int loadedLevel { get { return s_loadedLevel; } }
 
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
 
@@ -81,26 +80,7 @@ namespace UnityEngine
 			s_pendingLevel = name;
 		}
 
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			LoadLevel(name);
-			s_pendingAsync = new AsyncOperation();
-			return s_pendingAsync;
-		}
-
 		public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
 		public static float GetStreamProgressForLevel(string levelName) { return 1f; }
-
-		public static void Quit()
-		{
-			EngineLoop.QuitRequested = true;
-			foreach (GameObject go in GameObject.s_all.ToArray())
-				if (!go.m_destroyed) Messages.Send(go, "OnApplicationQuit", null, false);
-			Console.Out.WriteLine("Application.Quit");
-		}
-
-		public static void OpenURL(string url) { Console.Out.WriteLine("Application.OpenURL " + url); }
-
 	}
-
 }

@@ -15,15 +15,11 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-
 	internal interface IAsyncWait { bool Done { get; } }
 
 	public class AsyncOperation : YieldInstruction, IAsyncWait
 	{
 		internal bool m_done;
-		internal float m_progress;
-		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : m_progress; } }
 		bool IAsyncWait.Done { get { return m_done; } }
 	}
 
@@ -204,13 +200,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in s_invokes)
 				if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
 			s_invokes.RemoveAll(e => e.cancelled);
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeEntry e in s_invokes)
-				if (!e.cancelled && e.owner == (object)owner && (method == null || e.method == method)) return true;
-			return false;
 		}
 
 		static void RunInvokes()

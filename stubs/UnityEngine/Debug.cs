@@ -8,11 +8,8 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return true; } }
 
 		public static void Log(object message) { Application.EmitLog(Str(message), "", LogType.Log); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Application.EmitLog(Str(message), "", LogType.Warning); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Application.EmitLog(Str(message), "", LogType.Error); }
-		public static void LogError(object message, Object context) { LogError(message); }
 
 		public static void LogException(Exception exception)
 		{
@@ -20,16 +17,8 @@ namespace UnityEngine
 			Application.EmitLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
 		}
 
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void Break() { }
 
 		static string Str(object message) { return message == null ? "Null" : message.ToString(); }

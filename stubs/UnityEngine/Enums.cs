@@ -17,8 +17,6 @@ namespace UnityEngine
 
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
 	public enum iPhoneGeneration
 	{
 		Unknown = 0, iPhone = 1, iPhone3G = 2, iPhone3GS = 3, iPodTouch1Gen = 4, iPodTouch2Gen = 5, iPodTouch3Gen = 6,
@@ -46,6 +44,5 @@ namespace UnityEngine
 		public static bool operator !=(TrackedReference x, TrackedReference y) { return !ReferenceEquals(x, y); }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public static implicit operator bool(TrackedReference exists) { return !ReferenceEquals(exists, null); }
 	}
 }

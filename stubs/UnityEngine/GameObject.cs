@@ -34,8 +34,6 @@ namespace UnityEngine
 
 		// ---- state ----
 
-		public GameObject gameObject { get { return this; } }
-
 		public Transform transform { get { return m_transform; } }
 
 		public int layer
@@ -55,16 +53,6 @@ namespace UnityEngine
 		}
 
 		public bool CompareTag(string tag) { return m_tag == tag; }
-
-		internal bool IsPrefab
-		{
-			get
-			{
-				for (Transform t = m_transform; t != null; t = t.m_parent)
-					if (t.m_gameObject.m_prefabRoot) return true;
-				return false;
-			}
-		}
 
 		public bool activeSelf { get { return m_activeSelf; } }
 
@@ -152,13 +140,6 @@ namespace UnityEngine
 			return GetComponent(typeof(T)) as T;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			List<Object> list = new List<Object>();
@@ -238,39 +219,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool any = Broadcast(this, methodName, parameter);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		static bool Broadcast(GameObject go, string methodName, object parameter)
-		{
-			if (!go.activeInHierarchy) return false;
-			bool any = Messages.Send(go, methodName, parameter, true);
-			foreach (Transform ch in go.m_transform.m_children.ToArray())
-				any |= Broadcast(ch.m_gameObject, methodName, parameter);
-			return any;
-		}
-
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-				any |= Messages.Send(t.m_gameObject, methodName, value, true);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
-
 		// ---- finding ----
 
 		public static GameObject Find(string name)
@@ -307,8 +255,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -319,14 +265,11 @@ namespace UnityEngine
 
 		// ---- Unity 4 shortcuts ----
 
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		// ---- destruction ----
 
@@ -335,5 +278,4 @@ namespace UnityEngine
 			Lifecycle.DestroyGameObject(this);
 		}
 	}
-
 }

@@ -116,16 +116,6 @@ namespace UnityEngine
 
 		public static int touchCount { get { return s_fingers.Count; } }
 
-		public static Touch[] touches
-		{
-			get
-			{
-				Touch[] r = new Touch[s_fingers.Count];
-				for (int i = 0; i < r.Length; i++) r[i] = s_fingers[i].touch;
-				return r;
-			}
-		}
-
 		public static Touch GetTouch(int index)
 		{
 			if (index < 0 || index >= s_fingers.Count) throw new ArgumentException("Index out of bounds.");
@@ -139,7 +129,6 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition { get { return s_mouse; } }
-
 
 		public static bool GetMouseButton(int button)
 		{
@@ -170,8 +159,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 ? GetMouseButtonDown(0) : s_down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return key == KeyCode.Mouse0 ? GetMouseButtonUp(0) : s_up.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
 		static readonly Dictionary<string, KeyCode> s_names = new Dictionary<string, KeyCode>
 		{
@@ -241,7 +228,6 @@ namespace UnityEngine
 		public static bool GetButton(string buttonName) { foreach (KeyCode k in ButtonKeys(buttonName)) if (GetKey(k)) return true; return false; }
 		public static bool GetButtonDown(string buttonName) { foreach (KeyCode k in ButtonKeys(buttonName)) if (GetKeyDown(k)) return true; return false; }
 		public static bool GetButtonUp(string buttonName) { foreach (KeyCode k in ButtonKeys(buttonName)) if (GetKeyUp(k)) return true; return false; }
-
 
 		// ---- sensors ----
 

@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		static readonly Dictionary<Type, Set> s_sets = new Dictionary<Type, Set>();
 		static readonly Dictionary<(Type, string, Type, bool), MethodInfo> s_methods = new Dictionary<(Type, string, Type, bool), MethodInfo>();
-		static readonly object s_none = new object();
 
 		internal static Set For(Type t)
 		{
@@ -111,8 +110,6 @@ namespace UnityEngine
 			}
 			return any;
 		}
-
-		internal static void Clear() { }
 	}
 
 	internal static class Lifecycle

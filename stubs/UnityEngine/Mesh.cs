@@ -5,15 +5,9 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
-	public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
-	public enum ParticleRenderMode { Billboard = 0, Stretch = 3, SortedBillboard = 2, HorizontalBillboard = 4, VerticalBillboard = 5 }
-
 	[Serializable]
 	public struct BoneWeight
 	{
-		public float weight0, weight1, weight2, weight3;
-		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
 	}
 
 	public struct CombineInstance
@@ -32,10 +26,8 @@ namespace UnityEngine
 		[SerializeField] internal Vector2[] m_UV2 = new Vector2[0];
 		[SerializeField] internal Color[] m_Colors = new Color[0];
 		[SerializeField] internal BoneWeight[] m_BoneWeights = new BoneWeight[0];
-		[SerializeField] internal Matrix4x4[] m_BindPoses = new Matrix4x4[0];
 		[SerializeField] internal List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
 		[SerializeField] internal Bounds m_Bounds;
-		internal int[] m_Triangles => m_SubMeshes.Count == 1 ? m_SubMeshes[0] : triangles;
 
 		public Mesh() { }
 		internal override void OnEngineCloned(Object source)
@@ -48,19 +40,10 @@ namespace UnityEngine
 		public Vector3[] normals { get => Copy(m_Normals); set => m_Normals = Copy(value); }
 		public Vector4[] tangents { get => Copy(m_Tangents); set => m_Tangents = Copy(value); }
 		public Vector2[] uv { get => Copy(m_UV); set => m_UV = Copy(value); }
-		public Vector2[] uv1 { get => Copy(m_UV2); set => m_UV2 = Copy(value); }
 		public Vector2[] uv2 { get => Copy(m_UV2); set => m_UV2 = Copy(value); }
 		public Color[] colors { get => Copy(m_Colors); set => m_Colors = Copy(value); }
-		public Color32[] colors32
-		{
-			get { var r = new Color32[m_Colors.Length]; for (int i = 0; i < r.Length; i++) r[i] = m_Colors[i]; return r; }
-			set { m_Colors = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < m_Colors.Length; i++) m_Colors[i] = value[i]; }
-		}
-		public BoneWeight[] boneWeights { get => Copy(m_BoneWeights); set => m_BoneWeights = Copy(value); }
-		public Matrix4x4[] bindposes { get => Copy(m_BindPoses); set => m_BindPoses = Copy(value); }
 		public int vertexCount => m_Vertices.Length;
 		public Bounds bounds { get => m_Bounds; set => m_Bounds = value; }
-		public bool isReadable => true;
 
 		// all sub-meshes' triangles; setting them makes one sub-mesh
 		public int[] triangles
@@ -78,17 +61,12 @@ namespace UnityEngine
 				while (m_SubMeshes.Count < value) m_SubMeshes.Add(new int[0]);
 			}
 		}
-		public int[] GetTriangles(int submesh) => submesh >= 0 && submesh < m_SubMeshes.Count ? Copy(m_SubMeshes[submesh]) : new int[0];
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh < 0) return;
 			if (submesh >= m_SubMeshes.Count) subMeshCount = submesh + 1;
 			m_SubMeshes[submesh] = Copy(triangles);
 		}
-		public int[] GetIndices(int submesh) => GetTriangles(submesh);
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh) => SetTriangles(indices, submesh);
-		public MeshTopology GetTopology(int submesh) => MeshTopology.Triangles;
-		public int[] GetTriangleStrip(int submesh) => GetTriangles(submesh);
 		public void SetTriangleStrip(int[] triangles, int submesh)
 		{
 			var l = new List<int>();
@@ -131,11 +109,7 @@ namespace UnityEngine
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			m_Normals = n;
 		}
-		public void Optimize() { }
-		public void MarkDynamic() { }
 
-		public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			var v = new List<Vector3>(); var n = new List<Vector3>(); var t = new List<Vector4>(); var uv = new List<Vector2>(); var uv2 = new List<Vector2>(); var col = new List<Color>();
@@ -191,46 +165,19 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		[SerializeField] internal bool m_Enabled = true, m_CastShadows = true, m_ReceiveShadows = true, m_UseLightProbes;
+		[SerializeField] internal bool m_Enabled = true, m_CastShadows = true, m_ReceiveShadows = true;
 		[SerializeField] internal Material[] m_Materials = new Material[0];
-		[SerializeField] internal int m_LightmapIndex = -1, m_SortingOrder, m_SortingLayerID;
+		[SerializeField] internal int m_LightmapIndex = -1;
 		[SerializeField] internal Vector4 m_LightmapTilingOffset = new Vector4(1f, 1f, 0f, 0f);
-		[SerializeField] internal Transform m_LightProbeAnchor;
 		internal readonly HashSet<Material> m_Owned = new HashSet<Material>();
 
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 		public bool castShadows { get => m_CastShadows; set => m_CastShadows = value; }
 		public bool receiveShadows { get => m_ReceiveShadows; set => m_ReceiveShadows = value; }
-		public bool useLightProbes { get => m_UseLightProbes; set => m_UseLightProbes = value; }
-		public Transform lightProbeAnchor { get => m_LightProbeAnchor; set => m_LightProbeAnchor = value; }
 		public int lightmapIndex { get => m_LightmapIndex; set => m_LightmapIndex = value; }
 		public Vector4 lightmapTilingOffset { get => m_LightmapTilingOffset; set => m_LightmapTilingOffset = value; }
-		public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-		public int sortingLayerID { get => m_SortingLayerID; set => m_SortingLayerID = value; }
 		public bool isVisible => m_Enabled && (object)gameObject != null && gameObject.activeInHierarchy;
-		public Matrix4x4 localToWorldMatrix => transform.localToWorldMatrix;
-		public Matrix4x4 worldToLocalMatrix => transform.worldToLocalMatrix;
 		internal override void OnEngineCloned(Object source) { m_Owned.Clear(); }
-
-		internal virtual Bounds LocalMeshBounds(out bool has)
-		{
-			MeshFilter mf = GetComponent<MeshFilter>();
-			has = mf != null && mf.sharedMesh != null;
-			return has ? mf.sharedMesh.bounds : new Bounds();
-		}
-		// world-space box around the mesh
-		public Bounds bounds
-		{
-			get
-			{
-				Bounds lb = LocalMeshBounds(out bool has);
-				if (!has) return new Bounds(transform.position, Vector3.zero);
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Vector3 c = m.MultiplyPoint3x4(lb.center), e = lb.extents, we = Vector3.zero;
-				for (int i = 0; i < 3; i++) { Vector3 ax = m.GetColumn(i); we += new Vector3(Math.Abs(ax.x), Math.Abs(ax.y), Math.Abs(ax.z)) * e[i]; }
-				return new Bounds(c, we * 2f);
-			}
-		}
 
 		Material Own(int i)
 		{
@@ -280,43 +227,19 @@ namespace UnityEngine
 	{
 		[SerializeField] internal Transform[] m_Bones = new Transform[0];
 		[SerializeField] internal Mesh m_Mesh;
-		[SerializeField] internal Transform m_RootBone;
-		[SerializeField] internal SkinQuality m_Quality;
-		[SerializeField] internal bool m_UpdateWhenOffscreen, m_SkinNormals = true;
-		[SerializeField] internal Bounds m_LocalBounds;
 		public Transform[] bones { get => (Transform[])m_Bones.Clone(); set => m_Bones = value == null ? new Transform[0] : (Transform[])value.Clone(); }
 		public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
-		public Transform rootBone { get => m_RootBone; set => m_RootBone = value; }
-		public SkinQuality quality { get => m_Quality; set => m_Quality = value; }
-		public bool updateWhenOffscreen { get => m_UpdateWhenOffscreen; set => m_UpdateWhenOffscreen = value; }
-		public bool skinNormals { get => m_SkinNormals; set => m_SkinNormals = value; }
-		public Bounds localBounds { get => m_LocalBounds; set => m_LocalBounds = value; }
-		public void BakeMesh(Mesh mesh)
-		{
-			if (mesh == null || m_Mesh == null) return;
-			mesh.Clear();
-			mesh.CombineMeshes(new[] { new CombineInstance { mesh = m_Mesh, subMeshIndex = 0, transform = Matrix4x4.identity } }, true, false);
-		}
-		internal override Bounds LocalMeshBounds(out bool has) { has = m_Mesh != null; return has ? m_Mesh.bounds : new Bounds(); }
 	}
 
 	public sealed class LineRenderer : Renderer
 	{
 		[SerializeField] internal bool m_UseWorldSpace = true;
 		[SerializeField] internal Vector3[] m_Positions = new Vector3[0];
-		[SerializeField] internal float m_StartWidth = 1f, m_EndWidth = 1f;
 		[SerializeField] internal Color m_StartColor = Color.white, m_EndColor = Color.white;
 		public bool useWorldSpace { get => m_UseWorldSpace; set => m_UseWorldSpace = value; }
 		public void SetVertexCount(int count) { Array.Resize(ref m_Positions, Math.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
-		public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
 		public void SetColors(Color start, Color end) { m_StartColor = start; m_EndColor = end; }
-	}
-
-	public sealed class TrailRenderer : Renderer
-	{
-		public float time = 5f, startWidth = 1f, endWidth = 1f;
-		public bool autodestruct;
 	}
 
 	public class Material : Object
@@ -351,44 +274,22 @@ namespace UnityEngine
 			m_Scales = new Dictionary<string, Vector2>(s.m_Scales);
 		}
 		internal override void OnEngineCloned(Object source) { if (source is Material s) CopyFrom(s, false); }
-		public void CopyPropertiesFromMaterial(Material mat) { if (mat != null) CopyFrom(mat, false); }
 
 		public Shader shader { get => m_Shader; set => m_Shader = value; }
 		public int renderQueue { get => m_CustomRenderQueue >= 0 ? m_CustomRenderQueue : (m_Shader != null ? m_Shader.renderQueue : 2000); set => m_CustomRenderQueue = value; }
-		public string[] shaderKeywords { get => (string[])m_ShaderKeywords.Clone(); set => m_ShaderKeywords = value ?? new string[0]; }
-		public int passCount => 1;
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
 		public void SetColor(string propertyName, Color color) => m_Colors[propertyName] = color;
 		public Color GetColor(string propertyName) => m_Colors.TryGetValue(propertyName, out Color c) ? c : (propertyName == "_Color" ? Color.white : new Color(0, 0, 0, 0));
 		public void SetFloat(string propertyName, float value) => m_Floats[propertyName] = value;
 		public float GetFloat(string propertyName) => m_Floats.TryGetValue(propertyName, out float f) ? f : 0f;
-		public void SetInt(string propertyName, int value) => m_Floats[propertyName] = value;
-		public int GetInt(string propertyName) => (int)GetFloat(propertyName);
 		public void SetTexture(string propertyName, Texture texture) => m_Textures[propertyName] = texture;
 		public Texture GetTexture(string propertyName) => m_Textures.TryGetValue(propertyName, out Texture t) ? t : null;
-		public void SetVector(string propertyName, Vector4 vector) => m_Vectors[propertyName] = vector;
-		public Vector4 GetVector(string propertyName) => m_Vectors.TryGetValue(propertyName, out Vector4 v) ? v : (Vector4)GetColor(propertyName);
 		public void SetMatrix(string propertyName, Matrix4x4 matrix) => m_Matrices[propertyName] = matrix;
-		public Matrix4x4 GetMatrix(string propertyName) => m_Matrices.TryGetValue(propertyName, out Matrix4x4 m) ? m : Matrix4x4.identity;
 		public void SetTextureOffset(string propertyName, Vector2 offset) => m_Offsets[propertyName] = offset;
 		public Vector2 GetTextureOffset(string propertyName) => m_Offsets.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.zero;
 		public void SetTextureScale(string propertyName, Vector2 scale) => m_Scales[propertyName] = scale;
-		public Vector2 GetTextureScale(string propertyName) => m_Scales.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.one;
-		public bool HasProperty(string propertyName) =>
-			m_Colors.ContainsKey(propertyName) || m_Floats.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName)
-			|| m_Matrices.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex";
-		public void EnableKeyword(string keyword) { var l = new List<string>(m_ShaderKeywords); if (!l.Contains(keyword)) l.Add(keyword); m_ShaderKeywords = l.ToArray(); }
-		public void DisableKeyword(string keyword) { var l = new List<string>(m_ShaderKeywords); l.Remove(keyword); m_ShaderKeywords = l.ToArray(); }
-		public bool SetPass(int pass) => true;
-		public void Lerp(Material start, Material end, float t)
-		{
-			foreach (var k in start.m_Colors.Keys) if (end.m_Colors.ContainsKey(k)) m_Colors[k] = Color.Lerp(start.m_Colors[k], end.m_Colors[k], t);
-			foreach (var k in start.m_Floats.Keys) if (end.m_Floats.ContainsKey(k)) m_Floats[k] = Mathf.Lerp(start.m_Floats[k], end.m_Floats[k], t);
-		}
 	}
 
 	public sealed class Shader : Object
@@ -396,11 +297,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, Shader> s_byName = new Dictionary<string, Shader>();
 		internal static readonly Dictionary<string, object> s_globals = new Dictionary<string, object>();
 		[SerializeField] internal int m_RenderQueue = 2000;
-		[SerializeField] internal int m_MaximumLOD = -1;
 		public static int globalMaximumLOD { get; set; } = -1;
-		public int maximumLOD { get => m_MaximumLOD; set => m_MaximumLOD = value; }
 		public int renderQueue => m_RenderQueue;
-		public bool isSupported => true;
 
 		// every name is found (shaders are not loaded here); one Shader per name
 		public static Shader Find(string name)
@@ -409,15 +307,8 @@ namespace UnityEngine
 			if (!s_byName.TryGetValue(name, out Shader s) || s.m_destroyed) s_byName[name] = s = new Shader { name = name };
 			return s;
 		}
-		public static int PropertyToID(string name) => name == null ? 0 : name.GetHashCode();
 		public static void SetGlobalColor(string propertyName, Color color) => s_globals[propertyName] = color;
-		public static void SetGlobalVector(string propertyName, Vector4 vec) => s_globals[propertyName] = vec;
 		public static void SetGlobalFloat(string propertyName, float value) => s_globals[propertyName] = value;
-		public static void SetGlobalInt(string propertyName, int value) => s_globals[propertyName] = (float)value;
 		public static void SetGlobalTexture(string propertyName, Texture tex) => s_globals[propertyName] = tex;
-		public static void SetGlobalMatrix(string propertyName, Matrix4x4 mat) => s_globals[propertyName] = mat;
-		public static void EnableKeyword(string keyword) { }
-		public static void DisableKeyword(string keyword) { }
-		public static void WarmupAllShaders() { }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object message) { Debug.Log(message); }
-
 		// ---- coroutines ----
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -25,10 +23,7 @@ namespace UnityEngine
 			return StartCoroutineInternal(routine, null);
 		}
 
-
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null, false); }
-
-		public Coroutine StartCoroutine(string methodName, object value) { return StartCoroutine(methodName, value, true); }
 
 		Coroutine StartCoroutine(string methodName, object value, bool withArg)
 		{
@@ -58,26 +53,12 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopCoroutine(string methodName) { Scheduler.Stop(this, co => co.m_methodName == methodName); }
-
-		public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, co => co.m_root == routine); }
-
-		public void StopCoroutine(Coroutine routine) { Scheduler.Stop(this, co => co == routine); }
-
 		public void StopAllCoroutines() { Scheduler.Stop(this, co => true); }
 
 		// ---- Invoke ----
 
 		public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Scheduler.AddInvoke(this, methodName, time, repeatRate); }
-
 		public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
-
-		public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
-
-		public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
 	}
 }

@@ -1,5 +1,5 @@
 // Plain stand-in for Unity's physics queries (Physics, RaycastHit, Collision types), written from the game's calls.
-// Queries are exact against box/sphere/capsule/mesh (triangles, else bounds) and terrain height fields; no contact solver.
+// Queries are exact against boxes and terrain height fields; no contact solver.
 using System;
 using System.Collections.Generic;
 
@@ -7,21 +7,14 @@ namespace UnityEngine
 {
 	public struct RaycastHit
 	{
-		internal Vector3 m_Point, m_Normal, m_Barycentric;
+		internal Vector3 m_Point, m_Normal;
 		internal float m_Distance;
-		internal int m_FaceID;
 		internal Vector2 m_UV, m_UV2;
 		internal Collider m_Collider;
 		public Vector3 point { get => m_Point; set => m_Point = value; }
 		public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-		public Vector3 barycentricCoordinate { get => m_Barycentric; set => m_Barycentric = value; }
-		public float distance { get => m_Distance; set => m_Distance = value; }
-		public int triangleIndex => m_FaceID;
-		public Vector2 textureCoord => m_UV;
-		public Vector2 textureCoord2 => m_UV2;
 		public Vector2 lightmapCoord => m_UV2;
 		public Collider collider => m_Collider;
-		public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
 		public Transform transform
 		{
 			get
@@ -36,72 +29,39 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		internal Vector3 m_Point, m_Normal;
-		internal Collider m_ThisCollider, m_OtherCollider;
 		public Vector3 point => m_Point;
 		public Vector3 normal => m_Normal;
-		public Collider thisCollider => m_ThisCollider;
-		public Collider otherCollider => m_OtherCollider;
 	}
 
 	public class Collision
 	{
 		internal Vector3 m_RelativeVelocity;
-		internal Rigidbody m_Rigidbody;
 		internal Collider m_Collider;
 		internal ContactPoint[] m_Contacts = new ContactPoint[0];
 		public Vector3 relativeVelocity => m_RelativeVelocity;
-		public Rigidbody rigidbody => m_Rigidbody;
 		public Collider collider => m_Collider;
-		public Transform transform => m_Rigidbody != null ? m_Rigidbody.transform : (m_Collider != null ? m_Collider.transform : null);
-		public GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : (m_Collider != null ? m_Collider.gameObject : null);
 		public ContactPoint[] contacts => m_Contacts;
 	}
 
 	public class ControllerColliderHit
 	{
-		internal CharacterController m_Controller;
 		internal Collider m_Collider;
-		internal Vector3 m_Point, m_Normal, m_MoveDirection;
-		internal float m_MoveLength;
-		public CharacterController controller => m_Controller;
-		public Collider collider => m_Collider;
-		public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+		internal Vector3 m_Normal;
 		public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
 		public Transform transform => m_Collider != null ? m_Collider.transform : null;
-		public Vector3 point => m_Point;
 		public Vector3 normal => m_Normal;
-		public Vector3 moveDirection => m_MoveDirection;
-		public float moveLength => m_MoveLength;
 	}
 
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	public enum PhysicMaterialCombine { Average = 0, Multiply = 1, Minimum = 2, Maximum = 3 }
-
-	public class PhysicMaterial : Object
-	{
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-		public PhysicMaterialCombine frictionCombine, bounceCombine;
-		public PhysicMaterial() { }
-		public PhysicMaterial(string name) { this.name = name; }
-	}
 
 	public class Physics
 	{
-		public const int kIgnoreRaycastLayer = 4;
-		public const int kDefaultRaycastLayers = -5;
-		public const int kAllLayers = -1;
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-		public static float minPenetrationForPenalty = 0.01f, bounceThreshold = 2f, sleepVelocity = 0.15f, sleepAngularVelocity = 0.14f, maxAngularVelocity = 7f;
-		public static int solverIterationCount = 6;
 
 		static readonly HashSet<long> s_ignoredPairs = new HashSet<long>();
 		static readonly int[] s_layerIgnore = new int[32];
@@ -116,12 +76,6 @@ namespace UnityEngine
 		{
 			if (collider1 == null || collider2 == null) return;
 			if (ignore) s_ignoredPairs.Add(PairKey(collider1, collider2)); else s_ignoredPairs.Remove(PairKey(collider1, collider2));
-		}
-		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-		{
-			if (ignore) { s_layerIgnore[layer1] |= 1 << layer2; s_layerIgnore[layer2] |= 1 << layer1; }
-			else { s_layerIgnore[layer1] &= ~(1 << layer2); s_layerIgnore[layer2] &= ~(1 << layer1); }
 		}
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (s_layerIgnore[layer1] & (1 << layer2)) != 0;
 		internal static bool Ignored(Collider a, Collider b) =>
@@ -157,17 +111,10 @@ namespace UnityEngine
 			return any;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) => CastRay(origin, direction, out RaycastHit _, Mathf.Infinity, DefaultRaycastLayers);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) => CastRay(origin, direction, out RaycastHit _, distance, DefaultRaycastLayers);
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) => CastRay(origin, direction, out RaycastHit _, distance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => CastRay(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) => CastRay(origin, direction, out hitInfo, distance, DefaultRaycastLayers);
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) => CastRay(origin, direction, out hitInfo, distance, layerMask);
-		public static bool Raycast(Ray ray) => CastRay(ray.origin, ray.direction, out RaycastHit _, Mathf.Infinity, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, float distance) => CastRay(ray.origin, ray.direction, out RaycastHit _, distance, DefaultRaycastLayers);
 		public static bool Raycast(Ray ray, float distance, int layerMask) => CastRay(ray.origin, ray.direction, out RaycastHit _, distance, layerMask);
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) => CastRay(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) => CastRay(ray.origin, ray.direction, out hitInfo, distance, DefaultRaycastLayers);
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) => CastRay(ray.origin, ray.direction, out hitInfo, distance, layerMask);
 
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask)
@@ -179,91 +126,7 @@ namespace UnityEngine
 				if (c.RaycastWorld(origin, d, distance, out RaycastHit h)) hits.Add(h);
 			return hits.ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) => RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) => RaycastAll(origin, direction, distance, DefaultRaycastLayers);
-		public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers);
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) => RaycastAll(ray.origin, ray.direction, distance, DefaultRaycastLayers);
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) => RaycastAll(ray.origin, ray.direction, distance, layerMask);
 
-		public static bool Linecast(Vector3 start, Vector3 end) => Linecast(start, end, out RaycastHit _, DefaultRaycastLayers);
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) => Linecast(start, end, out RaycastHit _, layerMask);
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) => Linecast(start, end, out hitInfo, DefaultRaycastLayers);
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
-		{
-			Vector3 d = end - start;
-			return CastRay(start, d, out hitInfo, d.magnitude, layerMask);
-		}
-
-		// sphere sweep: march along the ray, then bisect to the first touching distance
-		static bool SweepSphere(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask, bool all, List<RaycastHit> results, out RaycastHit best)
-		{
-			best = default(RaycastHit);
-			if (direction.sqrMagnitude < 1e-12f || !(distance > 0f)) return false;
-			Vector3 d = direction.normalized;
-			bool any = false;
-			float bestDist = distance;
-			foreach (Collider c in Live(layerMask))
-			{
-				Bounds b = c.bounds;
-				b.Expand(radius * 2f + 0.002f);
-				if (!Geometry.RayBoxInterval(origin, d, b.min, b.max, out float t0, out float tExit) || t0 > bestDist) continue;
-				if (c.Distance(origin) <= radius) continue; // overlapping at the start: ignored as in Unity
-				tExit = Math.Min(tExit, bestDist);
-				float step = Math.Max(radius * 0.5f, 0.01f);
-				float prev = Math.Max(0f, t0);
-				bool found = false;
-				for (float t = prev; ; t += step)
-				{
-					if (t > tExit) t = tExit;
-					if (c.Distance(origin + d * t) <= radius)
-					{
-						float lo = prev, hi = t;
-						for (int k = 0; k < 24; k++) { float m = (lo + hi) * 0.5f; if (c.Distance(origin + d * m) <= radius) hi = m; else lo = m; }
-						Vector3 center = origin + d * hi;
-						Vector3 p = c.ClosestPoint(center, out bool _);
-						var h = new RaycastHit { m_Point = p, m_Normal = (center - p).normalized, m_Distance = hi, m_Collider = c };
-						if (h.m_Normal == Vector3.zero) h.m_Normal = -d;
-						if (all) results.Add(h);
-						else if (hi <= bestDist) { bestDist = hi; best = h; }
-						any = true; found = true;
-						break;
-					}
-					prev = t;
-					if (t >= tExit) break;
-				}
-				if (!found) continue;
-			}
-			return any;
-		}
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo) => SweepSphere(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers, false, null, out hitInfo);
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance) => SweepSphere(origin, radius, direction, distance, DefaultRaycastLayers, false, null, out hitInfo);
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) => SweepSphere(origin, radius, direction, distance, layerMask, false, null, out hitInfo);
-		public static bool SphereCast(Ray ray, float radius) => SweepSphere(ray.origin, radius, ray.direction, Mathf.Infinity, DefaultRaycastLayers, false, null, out RaycastHit _);
-		public static bool SphereCast(Ray ray, float radius, float distance) => SweepSphere(ray.origin, radius, ray.direction, distance, DefaultRaycastLayers, false, null, out RaycastHit _);
-		public static bool SphereCast(Ray ray, float radius, float distance, int layerMask) => SweepSphere(ray.origin, radius, ray.direction, distance, layerMask, false, null, out RaycastHit _);
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo) => SweepSphere(ray.origin, radius, ray.direction, Mathf.Infinity, DefaultRaycastLayers, false, null, out hitInfo);
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance) => SweepSphere(ray.origin, radius, ray.direction, distance, DefaultRaycastLayers, false, null, out hitInfo);
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask) => SweepSphere(ray.origin, radius, ray.direction, distance, layerMask, false, null, out hitInfo);
-		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			var l = new List<RaycastHit>();
-			SweepSphere(origin, radius, direction, distance, layerMask, true, l, out RaycastHit _);
-			return l.ToArray();
-		}
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => SphereCastAll(ray.origin, radius, ray.direction, distance, layerMask);
-
-		public static bool CheckSphere(Vector3 position, float radius) => CheckSphere(position, radius, DefaultRaycastLayers);
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
-		{
-			foreach (Collider c in Live(layerMask)) if (c.Distance(position) <= radius) return true;
-			return false;
-		}
-		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			foreach (Collider c in Live(layerMask)) if (c.SegmentDistance(start, end) <= radius) return true;
-			return false;
-		}
-		public static Collider[] OverlapSphere(Vector3 position, float radius) => OverlapSphere(position, radius, AllLayers);
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			var l = new List<Collider>();
@@ -281,7 +144,7 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Rigidbody.s_live.ToArray())
 				if (!rb.m_destroyed && (object)rb.gameObject != null && rb.gameObject.activeInHierarchy) rb.Step(dt);
 
-			// triggers: pairs of (a collider of a Rigidbody/CharacterController object, any collider) with at least one trigger
+			// triggers: pairs of (a collider of a Rigidbody object, any collider) with at least one trigger
 			var now = new Dictionary<long, Contact>();
 			var cols = new List<Collider>();
 			foreach (Collider c in Live(AllLayers)) cols.Add(c);
@@ -294,7 +157,7 @@ namespace UnityEngine
 			{
 				bounds[i] = cols[i].bounds;
 				bodies[i] = cols[i].attachedRigidbody;
-				moves[i] = bodies[i] != null || cols[i] is CharacterController;
+				moves[i] = bodies[i] != null;
 				anyTrigger |= cols[i].m_isTrigger;
 			}
 			for (int i = 0; anyTrigger && i < n; i++)

@@ -97,7 +97,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
 			object v;
@@ -117,6 +116,5 @@ namespace UnityEngine
 			object v;
 			return key != null && Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
 		}
-
 	}
 }

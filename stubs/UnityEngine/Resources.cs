@@ -29,8 +29,6 @@ namespace UnityEngine
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (path == null) return null;
@@ -46,47 +44,13 @@ namespace UnityEngine
 			return o;
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			Type type = systemTypeInstance ?? typeof(Object);
-			List<Object> list = new List<Object>();
-			string dir = FindDirectory(path);
-			if (dir != null)
-			{
-				HashSet<string> seen = new HashSet<string>();
-				List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
-				files.Sort(StringComparer.Ordinal);
-				foreach (string f in files)
-				{
-					string rel = Path.GetRelativePath(EngineLoop.ResourcesRoot, f).Replace('\\', '/');
-					string noExt = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
-					if (!seen.Add(noExt.ToLowerInvariant())) continue;
-					Object o = Load(noExt, type);
-					if (o != null) list.Add(o);
-				}
-			}
-			return Object.ToTypedArray(list, type);
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
-
 		public static Object LoadAssetAtPath(string assetPath, Type type) { return null; }
 
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Object.FindObjectsOfTypeIncludingAssets(type); }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
 
-
 		// ---- files ----
-
-		static string FindDirectory(string path)
-		{
-			string p = Path.Combine(EngineLoop.ResourcesRoot, (path ?? "").Replace('\\', '/').Trim('/'));
-			if (Directory.Exists(p)) return p;
-			return null;
-		}
 
 		// Every file that stands for resource path P, exact name first.
 		internal static List<string> FindFiles(string path)

@@ -5,10 +5,8 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
 		public static bool fullScreen { get; set; } = true;
 		public static bool lockCursor { get; set; }
 		public static bool showCursor { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 	}
 }

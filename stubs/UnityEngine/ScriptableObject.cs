@@ -10,17 +10,6 @@ namespace UnityEngine
 	{
 		public ScriptableObject() { }
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			Type t = null;
-			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				t = a.GetType(className, false);
-				if (t != null) break;
-			}
-			return t == null ? null : CreateInstance(t);
-		}
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = CreateSilently(type);
@@ -53,7 +42,5 @@ namespace UnityEngine
 			SendMessageInternal("OnDestroy");
 			m_destroyed = true;
 		}
-
-		public void SetDirty() { }
 	}
 }

@@ -17,29 +17,9 @@ namespace UnityEngine
 			get => m_Resolution;
 			set { m_Resolution = Math.Max(2, value); m_Heights = null; }
 		}
-		public int heightmapWidth => m_Resolution;
-		public int heightmapHeight => m_Resolution;
 		public Vector3 size { get => m_Size; set => m_Size = value; }
-		public Vector3 heightmapScale => new Vector3(m_Size.x / (m_Resolution - 1), m_Size.y, m_Size.z / (m_Resolution - 1));
 		float[] Heights => m_Heights ?? (m_Heights = new float[m_Resolution * m_Resolution]);
 
-		public float[,] GetHeights(int xBase, int yBase, int width, int height)
-		{
-			var r = new float[height, width];
-			float[] h = Heights;
-			for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = h[Clamp(yBase + y) * m_Resolution + Clamp(xBase + x)];
-			return r;
-		}
-		public void SetHeights(int xBase, int yBase, float[,] heights)
-		{
-			float[] h = Heights;
-			for (int y = 0; y < heights.GetLength(0); y++)
-				for (int x = 0; x < heights.GetLength(1); x++)
-				{
-					int xx = xBase + x, yy = yBase + y;
-					if (xx >= 0 && yy >= 0 && xx < m_Resolution && yy < m_Resolution) h[yy * m_Resolution + xx] = Mathf.Clamp01(heights[y, x]);
-				}
-		}
 		int Clamp(int i) => i < 0 ? 0 : (i >= m_Resolution ? m_Resolution - 1 : i);
 		public float GetHeight(int x, int y) => Heights[Clamp(y) * m_Resolution + Clamp(x)] * m_Size.y;
 		// normalized coordinates 0..1
@@ -58,13 +38,11 @@ namespace UnityEngine
 			float dz = (GetInterpolatedHeight(x, y + ey) - GetInterpolatedHeight(x, y - ey)) / (2f * ey * m_Size.z);
 			return new Vector3(-dx, 1f, -dz).normalized;
 		}
-		public float GetSteepness(float x, float y) => Vector3.Angle(GetInterpolatedNormal(x, y), Vector3.up);
 		internal float HeightAtLocal(float lx, float lz) => GetInterpolatedHeight(m_Size.x > 0f ? lx / m_Size.x : 0f, m_Size.z > 0f ? lz / m_Size.z : 0f);
 
 		public int alphamapResolution { get => m_AlphaRes; set { m_AlphaRes = Math.Max(1, value); m_Alphas = null; } }
 		public int alphamapWidth => m_AlphaRes;
 		public int alphamapHeight => m_AlphaRes;
-		public int alphamapLayers => m_AlphaLayers;
 		float[] Alphas => m_Alphas ?? (m_Alphas = new float[m_AlphaRes * m_AlphaRes * m_AlphaLayers]);
 		public float[,,] GetAlphamaps(int x, int y, int width, int height)
 		{
@@ -98,10 +76,8 @@ namespace UnityEngine
 	{
 		internal static readonly List<Terrain> s_live = new List<Terrain>();
 		[SerializeField] internal TerrainData m_TerrainData;
-		public float heightmapPixelError = 5f, basemapDistance = 1000f, treeDistance = 5000f, detailObjectDistance = 80f, detailObjectDensity = 1f;
-		public int lightmapIndex = -1, heightmapMaximumLOD;
-		public bool castShadows = true;
-		public Material materialTemplate;
+		public float heightmapPixelError = 5f;
+		public int lightmapIndex = -1;
 		public TerrainData terrainData { get => m_TerrainData; set => m_TerrainData = value; }
 		internal override void OnEngineAdded() { if (!s_live.Contains(this)) s_live.Add(this); }
 		internal override void OnEngineRemoved() { s_live.Remove(this); }
@@ -114,10 +90,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Terrain[] activeTerrains
-		{
-			get { var l = new List<Terrain>(); foreach (Terrain t in s_live) if (!t.m_destroyed && t.isActiveAndEnabledInternal) l.Add(t); return l.ToArray(); }
-		}
 		// height of the surface at the world position, relative to the terrain's position
 		public float SampleHeight(Vector3 worldPosition)
 		{
@@ -126,14 +98,5 @@ namespace UnityEngine
 			return m_TerrainData.HeightAtLocal(worldPosition.x - p.x, worldPosition.z - p.z);
 		}
 		public Vector3 GetPosition() => transform.position;
-		public void Flush() { }
-		public void SetNeighbors(Terrain left, Terrain top, Terrain right, Terrain bottom) { }
-		public static GameObject CreateTerrainGameObject(TerrainData assignTerrain)
-		{
-			var go = new GameObject("Terrain");
-			go.AddComponent<Terrain>().terrainData = assignTerrain;
-			go.AddComponent<TerrainCollider>().terrainData = assignTerrain;
-			return go;
-		}
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		internal byte[] m_bytes;
 
 		public string text { get { return m_text ?? (m_bytes == null ? "" : Encoding.UTF8.GetString(m_bytes)); } }
-		public byte[] bytes { get { return m_bytes ?? Encoding.UTF8.GetBytes(m_text ?? ""); } }
 
 		public override string ToString() { return text; }
 	}

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
-		public static float smoothDeltaTime { get { return s_smoothDelta; } }
-		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static float realtimeSinceStartup { get { return s_unscaledTime; } }
 		public static int frameCount { get { return s_frameCount; } }
 

@@ -42,7 +42,6 @@ namespace UnityEngine
 			return w;
 		}
 
-		public string url { get { return m_url; } }
 		public bool isDone { get { return true; } }
 		bool IAsyncWait.Done { get { return true; } }
 		public float progress { get { return 1f; } }
@@ -73,10 +72,7 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		public Object mainAsset { get { return null; } }
-		public Object Load(string name) { return null; }
 		public Object Load(string name, Type type) { return null; }
-		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type type) { return Object.ToTypedArray(new System.Collections.Generic.List<Object>(), type); }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
