@@ -942,7 +942,7 @@ public class SkaterAnim : AnimBase
 			}
 			if (animStateLookup[mUnturnRight].enabled)
 			{
-				v += (Mathf.Min(animStateLookup[mUnturnRight].normalizedTime, 1)-1) * animStateLookup[mUnturnRight].weight;
+				v += (1-Mathf.Min(animStateLookup[mUnturnRight].normalizedTime, 1)) * animStateLookup[mUnturnRight].weight;
 			}
 			if (animStateLookup[mLeftIdle].enabled)
 			{
