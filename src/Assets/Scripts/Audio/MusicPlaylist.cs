@@ -322,8 +322,14 @@ public class MusicPlaylist : MonoBehaviour {
                     }
 
                     AudioClip streamedClip = musicStream.GetAudioClip(false, true);
-                    while (!streamedClip.isReadyToPlay)
+                    while (streamedClip == null || !streamedClip.isReadyToPlay)
                     {
+                        if (!string.IsNullOrEmpty(musicStream.error))
+                        {
+                            Util.DebugLogError("Failed to stream music for " + curCue + ": " + musicStream.error);
+                            isPlayNewCueCoroutine = false;
+                            yield break;
+                        }
                         yield return 0;
                     }
                     musicManager.LoadNewCue(streamedClip, curCue);
