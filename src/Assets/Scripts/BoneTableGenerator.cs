@@ -39,7 +39,7 @@ public static class BoneTableGenerator {
                    }
 
                    Transform closestBone = FindBestNameMatchBone(bone, parentBonePairChildren, 2);
-                   if (closestBone != null) {
+                   if (closestBone != null && !bonePairLookup.ContainsKey(closestBone)) {
                        bonePairLookup.Add(bone, closestBone);
                        bonePairLookup.Add(closestBone, bone);
                        int boneIndex = Array.IndexOf(bindingPoseBones, bone);
@@ -57,7 +57,7 @@ public static class BoneTableGenerator {
                    }
 
                    Transform closestBone = FindBestNameMatchBone(bone, boneChildren, 2);
-                   if (closestBone != null) {
+                   if (closestBone != null && !bonePairLookup.ContainsKey(closestBone)) {
                        bonePairLookup.Add(bone, closestBone);
                        bonePairLookup.Add(closestBone, bone);
                        int boneIndex = Array.IndexOf(bindingPoseBones, bone);
