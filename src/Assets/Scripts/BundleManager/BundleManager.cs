@@ -95,7 +95,7 @@ public class BundleManager : MonoBehaviour
 		{
 			if (clearCache)
 			{
-				string[] list = Directory.GetFiles(localCachePath);
+				string[] list = Directory.Exists(GetLocalCachePath()) ? Directory.GetFiles(GetLocalCachePath()) : new string[0];
 				foreach (string s in list)
 				{
 					Util.DebugLog("deleting " + s);
@@ -417,7 +417,7 @@ public class BundleManager : MonoBehaviour
 			Util.DebugLogWarning("loading level before all loads are complete");
 		}
 
-		if (unloadLevelBundles && !String.IsNullOrEmpty(loadedLevelName))
+		if (unloadLevelBundles && !String.IsNullOrEmpty(loadedLevelName) && loadedLevelName != levelname)
 		{
 			UnloadBundle(loadedLevelName);
 		}
