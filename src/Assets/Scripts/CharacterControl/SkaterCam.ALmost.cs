@@ -436,7 +436,7 @@ class SkaterCam : MonoBehaviour {
 
   void SetPositionAndRotation() {
 
-    if (skater.lState == Skater.Loco.Bailing) {
+    if (skater != null && skater.lState == Skater.Loco.Bailing) {
       return;
     }
     // ++++++++ start position ++++++++
