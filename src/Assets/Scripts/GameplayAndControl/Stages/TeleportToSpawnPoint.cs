@@ -30,7 +30,11 @@ public class TeleportToSpawnPoint : MonoBehaviour
 	void OnTriggerExit()
 	{
         if (hasEntered)
+        {
             isOutOfBounds = false;
+            if (skater != null && skater.resetFX != null)
+                skater.resetFX.Deactivate(ResetFXTypes.OutOfBounds);
+        }
         hasEntered = false;
         skater = null;
 	}
