@@ -247,7 +247,7 @@ public class SnowTrailRenderer : MonoBehaviour
 
 					System.Array.Sort( currentPointsProj );
 
-					float width = currentPointsProj[3] - currentPointsProj[0] * 0.5f;
+					float width = (currentPointsProj[3] - currentPointsProj[0]) * 0.5f;
 
 					for( int i = 0; i < 4; ++i )
 					{
