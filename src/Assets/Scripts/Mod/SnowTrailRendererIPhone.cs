@@ -149,7 +149,7 @@ public class SnowTrailRendererIPhone : MonoBehaviour
 
 				System.Array.Sort( currentPointsProj );
 
-				float width = currentPointsProj[3] - currentPointsProj[0] * 0.5f;
+				float width = (currentPointsProj[3] - currentPointsProj[0]) * 0.5f;
 
 				for( int i = 0; i < 4; ++i )
 				{
