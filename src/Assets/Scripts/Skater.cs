@@ -1432,7 +1432,7 @@ public class Skater : ActorBase
             else if (!this.iAir)
             {
                 this.lState = Skater.Loco.Coasting;
-                this.UpdateTransitions();
+                this.UpdateSkaterTransitions();
             }
 			else if(this.locoTimer > this.locoMinTime && !this.iWheelCollided && this.iVert)
 			{
@@ -1456,7 +1456,7 @@ public class Skater : ActorBase
 			else if(!this.iAir)
 			{
 		        this.lState = Skater.Loco.Coasting;
-	        	this.UpdateTransitions();
+	        	this.UpdateSkaterTransitions();
 			}
 		}
 		else if(this.iGrind && Mathf.Abs(boardEulerAngle) < 60)
@@ -1468,7 +1468,7 @@ public class Skater : ActorBase
 			if(this.iLocoLooped)
 			{
 				this.lState = Skater.Loco.Coasting;
-				this.UpdateTransitions();
+				this.UpdateSkaterTransitions();
 			}
 		}
 		else if(this.lState == Skater.Loco.VertLip)
@@ -3246,7 +3246,7 @@ public class Skater : ActorBase
     {
         if (Physics.Raycast(myTransform.position + (1 * myTransform.up), -myTransform.up, out this.hit, 1.75f, collisionMask))
         {
-            if(this.hit.normal.y < 0.01 && !TagComponent.IsNoRide(this.hit.collider.gameObject))
+            if(this.hit.normal.y > 0.01 && !TagComponent.IsNoRide(this.hit.collider.gameObject))
             {
                 if(this.hit.point.y > myTransform.position.y - 0.1f)
                 {
