@@ -60,5 +60,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
 
 		public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
 	}
 }

@@ -382,7 +382,8 @@ public class UIEditorPreviewHandler : MonoBehaviour {
 
 	public void DeactivateAnimationPreview(bool playAnim)
 	{
-		if(!animPreviewActive) return;
+		if(!animPreviewActive && animPreviewFromElem == null && animPreviewToElem == null) return;
+		CancelInvoke("ShowAnimPreviewElements");
 
 		RevertToOriginalAnimationData();
 		
