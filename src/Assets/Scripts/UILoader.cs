@@ -85,7 +85,7 @@ public class UILoader : MonoBehaviour
 
             UIElement element = null;
             if ( elementToLoad != "UI/PersistentMenus/DebugMenu" ||
-                  !UIMobileDebugMenu.instance.disabled )
+                  ( UIMobileDebugMenu.instance != null && !UIMobileDebugMenu.instance.disabled ) )
             {
                 element = UISystem.instance.Load( elementToLoad, bundle );
             }
