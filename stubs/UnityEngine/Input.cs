@@ -159,6 +159,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 ? GetMouseButtonDown(0) : s_down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return key == KeyCode.Mouse0 ? GetMouseButtonUp(0) : s_up.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
+		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 
 		static readonly Dictionary<string, KeyCode> s_names = new Dictionary<string, KeyCode>
 		{

@@ -236,7 +236,7 @@ public class DirectCameraControl : MonoBehaviour
 		{
 			targetOffset.x += Time.deltaTime;
 		}
-		if (Input.GetKey("p"))
+		if (Input.GetKeyDown("p"))
 		{
 			if (PersistentData.instance.magicSlowDownTimeMult == 1f)
 			{
@@ -322,8 +322,8 @@ public class DirectCameraControl : MonoBehaviour
 			transform.rotation*targetOffset - 
 			(transform.rotation * Vector3.forward * fixedDist);
 
-		if (Physics.Raycast(target.transform.position+targetOffset, (transform.position - target.transform.position+targetOffset).normalized, 
-			out hit, (transform.position - target.transform.position+targetOffset).magnitude, cameraCollisionMask))
+		if (Physics.Raycast(target.transform.position+transform.rotation*targetOffset, (transform.position - (target.transform.position+transform.rotation*targetOffset)).normalized, 
+			out hit, (transform.position - (target.transform.position+transform.rotation*targetOffset)).magnitude, cameraCollisionMask))
 		{
 			transform.position = hit.point;
 		}
