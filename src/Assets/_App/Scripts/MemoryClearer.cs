@@ -22,6 +22,8 @@ public class MemoryClearer : MonoBehaviour
             if (hasUnloaded == false)
             {
                 Util.DebugLog("MemoryClearer: GarbageCollecting/UnloadingUnusedAssets");
+                System.GC.Collect();
+                Resources.UnloadUnusedAssets();
                 hasUnloaded = true;
                 frameCount = 0;
             }
