@@ -260,6 +260,9 @@ public class Grinding : MonoBehaviour {
 			Vector3 initVel = velocity;
 			initVel.y = 0;
 			float horizSpeed = initVel.magnitude;
+			if (horizSpeed < minSpeed) {
+				return false;
+			}
 			delta.y = 0; // flatten it so we can get the distance to travel
 			initVel = delta.normalized*horizSpeed;
 			float timeToImpact = delta.magnitude/horizSpeed;
