@@ -45,6 +45,7 @@ public partial class Inventory {
 		location = loc;
 		this.slot = slot;
 		count = 0;
+		mods = new int[0];
 	}
 
 	public int GetLevelUp()
