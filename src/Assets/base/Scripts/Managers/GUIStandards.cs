@@ -316,7 +316,8 @@ public class GUIStandards : MonoBehaviour {
 	
 	private static int SortFont(Font a, Font b)
 	{
-		return String.Compare(a.name, b.name);
+		int lengthCompare = a.name.Length.CompareTo(b.name.Length);
+		return lengthCompare != 0 ? lengthCompare : String.Compare(a.name, b.name);
 	}
 
 	private static int SortBitmapFont(TextAsset a, TextAsset b)
