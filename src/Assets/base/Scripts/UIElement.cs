@@ -918,7 +918,7 @@ public partial class UIElement : ScriptableObject
 					}
 				}
 				
-				int pages = (storedData.numPages == 0) ? 1 : storedData.numPages;
+				int pages = (storedData == null || storedData.numPages == 0) ? 1 : storedData.numPages;
 				Texture2D[] ftex = new Texture2D[pages];
 				Texture2D[] fetex = new Texture2D[pages];
 				Rect[] tc = new Rect[pages];
@@ -926,7 +926,7 @@ public partial class UIElement : ScriptableObject
 				List<Texture2D> textures = new List<Texture2D>();
 				for (int i = 0; i < pages; i++) {
 					string curFontName = fontname;
-					if (storedData.numPages != 0) {
+					if (storedData != null && storedData.numPages != 0) {
 						curFontName += "_" + i;
 					}
 					LoadTexture (basename, curFontName, null, useTextureAtlas, true, out ftex [i], out texcoords);
@@ -2891,11 +2891,13 @@ public partial class UIElement : ScriptableObject
 										clampedSelStart = swap;
 									}
 									Text = Text.Remove(clampedSelStart, clampedSelEnd - clampedSelStart);
-									Text = Text.Insert(clampedSelStart, c.ToString());
+									if (c != '\b') {
+										Text = Text.Insert(clampedSelStart, c.ToString());
+									}
 									selectionStart = selectionEnd;
 									handledSelectionChange = true;
 									if (textFieldHasCursor) {
-										textFieldCursorPosition = clampedSelStart + 1;
+										textFieldCursorPosition = clampedSelStart + (c != '\b' ? 1 : 0);
 										SetCursorHidden(false);
 									}
 								}
@@ -4702,7 +4704,7 @@ public partial class UIElement : ScriptableObject
 		if (obj == null ) {
 			Util.DebugLog ("attaching element '" + this.name + "' to null object");
 		}
-		if (this.listInfo == null || this.listInfo.elemwidth == 0) {
+		if (this.listInfo == null || this.listInfo.elemcount == 0) {
 			MakeWorldCopies (8, Vector3.zero, Vector2.zero);
 		}
 		for (int i = 0; i < this.listInfo.elemcount; i++) {
@@ -5160,6 +5162,9 @@ public partial class UIElement : ScriptableObject
 			}
 		}
 		
+		if (this.showFullscreen) {
+			UISystem.instance.OnResolutionChanged -= instance_OnResolutionChanged;
+		}
 		this.uiStates = null;
 		this.enableCallback = null;
 		this.listInfo = null;
@@ -5168,7 +5173,10 @@ public partial class UIElement : ScriptableObject
 			this.callbacks.Clear();
 		}
 		if (this.allElements != null) {
-			this.allElements.Clear();
+			List<UIElement> namedElements;
+			if (this.allElements.TryGetValue (this.name, out namedElements)) {
+				namedElements.Remove (this);
+			}
 		}
 		this.tex = null;
 		this.overrideTex = null;
