@@ -193,6 +193,11 @@ public class TrainingManager : MonoBehaviour
 		{
 			timer = trainingData.timeBeforeDisplayingTip;
 			isDisplayed = false;
+			if (screenEffect != null)
+			{
+				ScreenEffect.DestroyEffect(screenEffect);
+				screenEffect = null;
+			}
 			if (gameplay)
 			{
 				if (skater == null && MainStage.instance != null)
