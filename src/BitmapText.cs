@@ -369,7 +369,7 @@ public class BitmapText
 		}
 
 		actualHeight *= lineScalerSpace;
-		actualHeight *= lineScalerSpace;
+		actualHeight *= scalerSpace;
 
 		LineDesc.ClearMemoryPool();
 	}
@@ -827,7 +827,7 @@ public class BitmapText
 					}
 					else if ( numLinesRemaining > 1 )
 					{
-						currentLineIndex -= ( numLinesRemaining + 1 );
+						currentLineIndex -= ( numLinesRemaining - 1 );
 					}
 
 					break;
@@ -886,12 +886,16 @@ public class BitmapText
 
 		string result = stringBuilder.ToString();
 
+		LineDesc.ClearMemoryPool();
+
 		return result;
 	}
 
 	public int GetNumLines( string text )
 	{
-		return GetLines( text, width * fontScale, height * fontScale, false );
+		int numLines = GetLines( text, width * fontScale, height * fontScale, false );
+		LineDesc.ClearMemoryPool();
+		return numLines;
 	}
 
 	public static int GetHeightOfFirstLine( string text, BitmapFontDesc font )
