@@ -64,6 +64,7 @@ public class LightmapDynamically : MonoBehaviour
 					{
 						uv2[i] = terrainCoord;
 					}			
+					lightmappedMesh.uv2 = uv2;
 				}
 			}
 		}
