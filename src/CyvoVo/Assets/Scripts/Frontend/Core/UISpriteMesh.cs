@@ -576,7 +576,7 @@ Category {
         MeshRenderer spriteRenderer = (MeshRenderer)GetComponent(typeof(MeshRenderer));
         spriteRenderer.receiveShadows = false;
         spriteRenderer.castShadows = false;
-        renderer.material = materials[0];
+        renderer.materials = materials;
         mesh = spriteFilter.mesh;
         if (uiSystem.isPersistent)
         {
@@ -2319,9 +2319,11 @@ Category {
                         percRight = (initialRectRight - currentRectRight) / sprite.spriteSize.x;
                     }
                 }
-                updated = percLeft != 0 || percRight != 1 || percTop != 0 || percBot != 0;
+                updated = percLeft != 0 || percRight != 1 || percTop != 0 || percBot != 1;
                 if (!updated)
                 {
+                    UpdateSpriteVertices();
+                    UpdateSpriteUVs();
                     return;
                 }
                 vertices[3] = new Vector3(currentRectLeft - curTransform.position.x, currentRectTop - curTransform.position.y, 0);
@@ -2503,7 +2505,7 @@ Category {
         {
             UISprite newSprite = UISpriteMesh.CreatePieSprite(newParent, name, sprite.owner.curTextures[0], sprite.color,
                                                         curTransform.localPosition.x,
-                                                        curTransform.localPosition.y,
+                                                        -curTransform.localPosition.y,
                                                         (int)sprite.spriteSize.x,
                                                         (int)sprite.spriteSize.y,
                                                         sprite.depth, sprite.owner.renderInMainCamera);
@@ -2537,7 +2539,7 @@ Category {
             UIScale9GridSprite scaleSprite = (UIScale9GridSprite)sprite;
             UIScale9GridSprite newSprite = UISpriteMesh.CreateScale9GridSprite(newParent, name, sprite.owner.curTextures[0], sprite.color,
                                                        (int)curTransform.localPosition.x,
-                                                      (int)curTransform.localPosition.y,
+                                                      (int)-curTransform.localPosition.y,
                                                        (int)sprite.spriteSize.x,
                                                        (int)sprite.spriteSize.y,
                                                        sprite.depth, scaleSprite.borderLeft, scaleSprite.borderRight, scaleSprite.borderTop, scaleSprite.borderBottom, sprite.owner.renderInMainCamera)
@@ -2549,7 +2551,7 @@ Category {
         {
             UIImageSprite newSprite = UISpriteMesh.CreateSprite(newParent, name, sprite.owner.curTextures[0], sprite.color,
                                                         (int)curTransform.localPosition.x,
-                                                        (int)curTransform.localPosition.y,
+                                                        (int)-curTransform.localPosition.y,
                                                         (int)sprite.spriteSize.x,
                                                         (int)sprite.spriteSize.y,
                                                         sprite.depth, sprite.owner.renderInMainCamera) as UIImageSprite;            
@@ -2567,7 +2569,12 @@ Category {
         data.vertices = (Vector3[])vertices.Clone();
         data.uvs = (Vector2[])UVs.Clone();
         data.colors = (Color[])colors.Clone();
-        data.triangles = (int[])tris.Clone();
+        List<int> allTris = new List<int>();
+        for (int i = 0; i < tris.Length; i++)
+        {
+            allTris.AddRange(tris[i]);
+        }
+        data.triangles = allTris.ToArray();
 
         data.spriteNumVertices = GetNumVertices();
         data.spriteNumTriangles = GetNumTriangles();
