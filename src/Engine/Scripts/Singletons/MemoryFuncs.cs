@@ -397,6 +397,7 @@ public class MemoryFuncs
 				if (lines[i] == findString)
 				{
 					foundIndex = i;
+					break;
 				}
 			}
 			
