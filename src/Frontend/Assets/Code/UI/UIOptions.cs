@@ -203,7 +203,7 @@ public class UIOptions : ScriptableObject
 		{
 			Util.DebugLogWarning ("Cannot find font in UIOptions. Using default font instead. Please add font " + fontName + ", size " + size + " to the Font manager.");
 		}
-        return testFont + closestSize.ToString("00");
+        return fontDesc.fontName.ToLowerInvariant() + closestSize.ToString("00");
 	}
 
 	public bool BitmapFontExists(String fontName, float size)
