@@ -1161,17 +1161,8 @@ public class Jumping : MonoBehaviour {
 			
 			if(Vector3.Dot(targetVel, velocity) >= 0)
 			{
-				Vector3 xzComponent = velocity;
-				xzComponent.y = 0;
-				float xMag = xzComponent.magnitude;
-				
-				float topY = transferTime - timeInTransfer;
-				float totalX = topY * xMag;
-				
-				float velMod = 1.1f * (targetVel.magnitude / totalX);
-				
-				targetVel.Normalize();
-				targetVel *= (xMag * velMod);
+				float topY = Mathf.Max(.1f, transferTime - timeInTransfer);
+				targetVel *= 1.1f / topY;
 				
 				Vector3 v = velocity;
 				v.x = targetVel.x;
