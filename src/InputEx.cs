@@ -388,11 +388,12 @@ public class InputEx : MonoBehaviour
 	}
 
 	public static bool GetKeyDown(KeyCode key) {
-		if (overrideKeysPressed.Contains(key)) return true;
+		if (overrideKeysDown.Contains(key)) return true;
 		return Input.GetKeyDown(key);
 	}
 	
 	public static bool GetKeyUp(KeyCode key) {
+		if (overrideKeysUp.Contains(key)) return true;
 		return Input.GetKeyUp(key);
 	}
 
