@@ -157,12 +157,13 @@ public class ProgressionInterface : MonoBehaviour
 						levelSaveData.medal = aLevelSaveData[levelSaveDataIndex].medal;
 						levelSaveData.score = aLevelSaveData[levelSaveDataIndex].score;
 						levelSaveData.isNewlyUnlocked = aLevelSaveData[levelSaveDataIndex].isNewlyUnlocked;
+						levelSaveData.medalPoints = aLevelSaveData[levelSaveDataIndex].medalPoints;
 						aLevelSaveDataCopy.Add(levelSaveData);
 					}
 				}
 			}
 			
-			if(SaveDataInterface.curSaveData.levelSaveData == null)
+			if(isVersionUpgrade || SaveDataInterface.curSaveData.levelSaveData == null)
 			{
 				List<ProgressionLevelSaveData> levelSaveData = new List<ProgressionLevelSaveData>();
 				for(int areaIndex=0; areaIndex < aAreaData.Count; ++areaIndex)
@@ -192,6 +193,7 @@ public class ProgressionInterface : MonoBehaviour
 						newLevelSaveData.medal = aLevelSaveDataCopy[oldLevelSaveDataIndex].medal;
 						newLevelSaveData.score = aLevelSaveDataCopy[oldLevelSaveDataIndex].score;
 						newLevelSaveData.isNewlyUnlocked = aLevelSaveDataCopy[oldLevelSaveDataIndex].isNewlyUnlocked;
+						newLevelSaveData.medalPoints = aLevelSaveDataCopy[oldLevelSaveDataIndex].medalPoints;
 					}
 				}
 			}
