@@ -22,6 +22,8 @@ public class SplineManager : MonoBehaviour
 
     bool init = false;
 
+    Mesh editorMesh;
+
 
 
     // Use this for initialization
@@ -82,7 +84,7 @@ public class SplineManager : MonoBehaviour
         float u = 0f;
 
         float splineValue = value * (float)((float)(mNodes.Length) - 1f);
-        if (splineValue == mNodes.Length - 1) { prevIndex = mNodes.Length - 2; u = 0f; }
+        if (splineValue == mNodes.Length - 1) { prevIndex = mNodes.Length - 2; u = 1f; }
         else
         {
             prevIndex = (int)(splineValue);
@@ -154,7 +156,8 @@ public class SplineManager : MonoBehaviour
 
             if (Application.isEditor && !Application.isPlaying)
             {
-                m = new Mesh();
+                if (editorMesh == null) { editorMesh = new Mesh(); }
+                m = editorMesh;
                 this.GetComponent<MeshFilter>().mesh = m;
                 m.Clear();
 
