@@ -309,7 +309,7 @@ public class BoardSoundMachine: MonoBehaviour {
 				{
 					if(skater.lState == Skater.Loco.ChestBouncing || skater.lState == Skater.Loco.ToeBouncing)
 					{
-						if(skater.lastFrameLstate != Skater.Loco.ChestBouncing || skater.lastFrameLstate != Skater.Loco.ToeBouncing)
+						if(skater.lastFrameLstate != Skater.Loco.ChestBouncing && skater.lastFrameLstate != Skater.Loco.ToeBouncing)
 						{
 							boardSoundEvents.BoardBounceConstant();
 						}	
