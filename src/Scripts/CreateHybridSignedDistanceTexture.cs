@@ -32,7 +32,7 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour {
 		
 		Color[] pixels = null;
 		
-		for (int i = 0; i < 8; ++i)
+		for (int i = 0; i < controlTex.mipmapCount; ++i)
 		{
 			pixels = controlTex.GetPixels(i);
 			for (int pix_i = 0; pix_i < pixels.Length; ++pix_i)
