@@ -187,8 +187,8 @@ public class DecalSystem : MonoBehaviour
         Vector3 CA = C - A;
         Vector3 DA = D - A;
         Vector3 Normal = Vector3.Cross(CA, DA);
-        float Dot = Vector3.Dot(BA, Normal);
-        if (Mathf.Approximately(Dot, 0))
+        float Dot = Vector3.Dot(BA.normalized, Normal.normalized);
+        if (Mathf.Abs(Dot) < Vector3.kEpsilon)
         {
             return true;
         }
