@@ -198,7 +198,7 @@ public class TutorialItem : StageItem
 				}
 				
 				// process success
-				if ( actionPerformed && skater.InGroundContact() )
+				if ( !isFailed && actionPerformed && skater.InGroundContact() )
 				{
 					isDelayingEndOfRun = true;
 					ClearFX();
