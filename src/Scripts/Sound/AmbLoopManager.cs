@@ -90,6 +90,7 @@ public class AmbLoopManager : MonoBehaviour
 		}
 		
 		initialVolume = Random.Range(minVolume,maxVolume);
+		Init();
 	}
 	
 	private void Awake()
@@ -243,7 +244,7 @@ public class AmbLoopManager : MonoBehaviour
 				    (((skater.transform.position.y)-(this.gameObject.transform.position.y) <= maxDistance && (skater.transform.position.y)-this.gameObject.transform.position.y > 0) || ((skater.transform.position.y)-(this.gameObject.transform.position.y) >= -maxDistance && (skater.transform.position.y)-this.gameObject.transform.position.y < 0)) &&
 				    (((skater.transform.position.z)-(this.gameObject.transform.position.z) <= maxDistance && (skater.transform.position.z)-this.gameObject.transform.position.z > 0) || ((skater.transform.position.z)-(this.gameObject.transform.position.z) >= -maxDistance && (skater.transform.position.z)-this.gameObject.transform.position.z < 0)))
 				{
-					if(!audio.isPlaying && !PersistentData.IsGameStatePaused())
+					if((!audio.isPlaying || fadeIn) && !PersistentData.IsGameStatePaused())
 					{
 							if(fadeIn && PlayerPrefs.GetFloat("SFX Volume") > 0)
 							{
