@@ -108,7 +108,7 @@ public class SoundManager : MonoBehaviour
 	
 	void Start ()
 	{
-		if( sInstance != this )	//If there's already an instance...
+		if( instance != this )	//If there's already an instance...
 		{
 			return;	//Get outta here!
 		}
