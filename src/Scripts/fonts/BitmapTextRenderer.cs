@@ -255,7 +255,22 @@ public class BitmapTextRenderer : MonoBehaviour {
 
 				materials[i] = material;
 			}
-			mr.sharedMaterial = materials[0];
+			SetSubmeshMaterials();
+		}
+
+		// One material a submesh, the pages in the order that BitmapText.GetNumTrianglesPerSubmesh meets them in the text.
+		private void SetSubmeshMaterials() {
+			System.Collections.Generic.List<int> pages = new System.Collections.Generic.List<int>();
+			System.Collections.Generic.List<Material> pageMaterials = new System.Collections.Generic.List<Material>();
+			for (int i = 0; i < text.Length; ++i) {
+				BitmapCharInfo charInfo = font.GetCharInfo(text[i]);
+				int page = (charInfo != null) ? charInfo.Page : 0;
+				if (!pages.Contains(page) && page < materials.Length) {
+					pages.Add(page);
+					pageMaterials.Add(materials[page]);
+				}
+			}
+			mr.sharedMaterials = (pageMaterials.Count > 0) ? pageMaterials.ToArray() : new Material[] { materials[0] };
 		}
 
 
@@ -441,6 +456,7 @@ public class BitmapTextRenderer : MonoBehaviour {
 			} else {
 				textMesh.triangles = bitmapText.triangles[0];
 			}
+			SetSubmeshMaterials();
 		}
 
 		void LateUpdate()
