@@ -155,7 +155,7 @@ public class UIAtlas {
 				Util.DebugLogError("failed to create atlas");
 			}
 			
-			if (useCompression) {
+			if (useCompression && skipAlphaZeroOptimization) {
 				tmp.Compress(true);
 			}
 			
@@ -199,6 +199,9 @@ public class UIAtlas {
 				}
 				atlasesArray[i].SetPixels(colorData);
 				atlasesArray[i].Apply(false, false);
+				if (useCompression) {
+					atlasesArray[i].Compress(true);
+				}
 			}
 		}
 		
