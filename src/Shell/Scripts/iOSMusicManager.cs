@@ -627,6 +627,8 @@ public class iOSMusicManager : MonoBehaviour
 	
 	public IEnumerator ChangeMusicNoStream(AudioClip newCue, float fadeOutTime, float fadeInTime, float newVol, bool loop)
 	{
+		this.fadeInTime = fadeInTime;
+		this.fadeOutTime = fadeOutTime;
 		
 		if (gameObject.audio.isPlaying)
 		{
