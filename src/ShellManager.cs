@@ -331,7 +331,7 @@ public class ShellManager : MonoBehaviour
 			depth = currentPage.ScreenElement.depth;
 			foreach(ShellPage shellPage in currentOverlays) {
 				shellPage.ScreenElement.SetDisabled(true);
-				depth = shellPage.ScreenElement.depth;
+				if(shellPage == currentOverlays.Peek()) depth = shellPage.ScreenElement.depth;
 			}
 		}
 
