@@ -379,7 +379,7 @@ public class BoardAnimationSoundEvents : MonoBehaviour
 			powerSlideBunny = SoundManager.PlayOneShot(powerSlideClip, snowBoard.myTransform.position, Random.Range(.8f, .95f), Random.Range(.8f, 1.2f), snowBoard.transform, SoundCategories.Board, highPriority, minSnowboardRolloff, maxSnowboardRolloff);
 			curSpeed = skater.speed;
 		}
-		else if(boardSounds.powerSlideLong == null && boardSounds.powerSlide != null && boardSounds.powerSlide.Length > 0)
+		else if((boardSounds.powerSlideLong == null || boardSounds.powerSlideLong.Length == 0) && boardSounds.powerSlide != null && boardSounds.powerSlide.Length > 0)
 		{
 			powerSlideClip = boardSounds.powerSlide[Random.Range(0, boardSounds.powerSlide.Length)];
 
@@ -634,7 +634,7 @@ public class BoardAnimationSoundEvents : MonoBehaviour
 				vol = .6f;
 			}
 
-			AudioClip clip = boardSounds.deckLand[Random.Range(0, boardSounds.deckLand.Length)];
+			AudioClip clip = boardSounds.boardBailDeck[Random.Range(0, boardSounds.boardBailDeck.Length)];
 
 			SoundManager.PlayOneShot(clip, snowBoard.myTransform.position, vol, pitch, snowBoard.myTransform, SoundCategories.Board, higherPriority, minSnowboardRolloff, maxSnowboardRolloff + 5f);
 		}
