@@ -33,13 +33,13 @@ public class Animating_Texture_Script : MonoBehaviour
 		//add starting frame value
 		index = (index + startFrame) % (uvAnimationTileX*uvAnimationTileY);
 		//make certain that we have no value below 0 or above the allowed range
-		index = Mathf.Max(0.0f, Mathf.Min((uvAnimationTileX*uvAnimationTileY)-1, index));
+		index = Mathf.Floor(Mathf.Max(0.0f, Mathf.Min((uvAnimationTileX*uvAnimationTileY)-1, index)));
 		
 		// Size of every tile (increment)
 		Vector2 size = new Vector2(1.0f / uvAnimationTileX, 1.0f / uvAnimationTileY);
 		// Calculate current column and row
 		float uIndex = index % uvAnimationTileX;
-		float vIndex = index / uvAnimationTileX;
+		float vIndex = Mathf.Floor(index / uvAnimationTileX);
 
 		//switch from top to bottom left to right
 		Vector2 offset = new Vector2((uIndex * size.x), 1.0f - size.y - (vIndex * size.y));
