@@ -301,8 +301,8 @@ public class TrickTracker : MonoBehaviour {
                 && fastestEver * 2.23693f >= 100.0f )
             {
                 AchievementManager.ReportAchievement( "SpeedBurn", 1.0f );
-                SaveDataInterface.SetFloatStat( "SpeedBest", fastestEver );
             }
+            SaveDataInterface.SetFloatStat( "SpeedBest", fastestEver );
         }
 
         //this count could get skewed if player upgrades flip/grab
@@ -942,19 +942,16 @@ public class TrickTracker : MonoBehaviour {
 
     private void UpdateTalleys()
     {
-        if( comboState != ComboState.Inactive )
+        if( skater.AirState( state ) && !skater.AirState( skater.lastFrameLstate ) )
         {
-            if( skater.AirState( state ) && !skater.AirState( skater.lastFrameLstate ) )
-            {
-                trackedValues[(int)eTrackValue.eTrackLastVertHeight] = 0;
-                trackedValues[(int)eTrackValue.eTrackLastFallHeight] = 0;
-                trackedValues[(int)eTrackValue.eTrackLastSurfaceDistance] = 0;
-                trackedValues[(int)eTrackValue.eTrackLastFlatDistance] = 0;
-                
-                takeOffPos = skater.myTransform.position;  
-            }
+            trackedValues[(int)eTrackValue.eTrackLastVertHeight] = 0;
+            trackedValues[(int)eTrackValue.eTrackLastFallHeight] = 0;
+            trackedValues[(int)eTrackValue.eTrackLastSurfaceDistance] = 0;
+            trackedValues[(int)eTrackValue.eTrackLastFlatDistance] = 0;
+            
+            takeOffPos = skater.myTransform.position;  
         }
-        if( lastFrameComboState == ComboState.Inactive && comboState != ComboState.Inactive )
+        if( !skater.AirState( state ) && skater.AirState( skater.lastFrameLstate ) )
         {
             trackedValues[(int)eTrackValue.eTrackTotalVertHeight] += trackedValues[(int)eTrackValue.eTrackLastVertHeight];
             if( trackedValues[(int)eTrackValue.eTrackLastVertHeight] > trackedValues[(int)eTrackValue.eTrackBestVertHeight] )
