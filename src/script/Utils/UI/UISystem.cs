@@ -940,6 +940,7 @@ public class UISystem : MonoBehaviour
 
             loadedUINames.RemoveAt(uiIndex);
             elements.RemoveAt(uiIndex);
+            uiDepths.RemoveAt(uiIndex);
             element.Destroy();
         }
 
