@@ -91,6 +91,9 @@ public class Item : System.IComparable
         storeposition = copy.storeposition;
         modslots = copy.modslots;
 
+        is_male = copy.is_male;
+        board = copy.board;
+        trick = copy.trick;
         weapon = copy.weapon;
         equip = copy.equip;
         shippart = copy.shippart;
