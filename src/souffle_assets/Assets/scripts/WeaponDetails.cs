@@ -92,6 +92,9 @@ public class WeaponDetails {
         blastRadius = src.blastRadius;
         arc = src.arc;
         range = src.range;
+        rangeDmgScale = src.rangeDmgScale;
+        rangeKBScale = src.rangeKBScale;
+        numHits = src.numHits;
         minRange = src.minRange;
         flatRange = src.flatRange;
         cancelable = src.cancelable;
