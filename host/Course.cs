@@ -1,5 +1,5 @@
-// [tricks] (issue 9): what tricks, the tutorial and the training tips need in a level beyond the course of Levels.cs
-// (../shared/notes/stages.md §1.5-1.6, J12-J14, §4.1): in every level the TrainingManager and a tricks lane in the park (a rail
+// What tricks, the tutorial and the training tips need in a level beyond the course of Levels.cs
+// in every level the TrainingManager and a tricks lane in the park (a rail
 // and a big kicker, left of the straight line); the tutorial level "Trick School" (Tutorial_New03): its steps (TutorialItems)
 // and its closing run (TutorialRunItem), with the instruction cards the steps show. Levels.Build calls Build.
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ public static class Course
 			if (prefabs.TryGetValue("Progression_Tutorial03", out progression)) Tutorial(progression);
 		}
 		// the tricks lane, left of the straight line in the park: a rail level with the end of slope A, starting past its edge
-		// (an ollie off the edge lands on it; skater.md §4), then a big kicker for grabs and spins with a red gate at its lip
+		// (an ollie off the edge lands on it), then a big kicker for grabs and spins with a red gate at its lip
 		Transform level = GameObject.Find("Level").transform;
 		GameObject rail = Box("GrindRail", level, ParkStart() + new Vector3(Lane, StepDrop - 0.5f, RailStart + RailLength / 2f), Quaternion.identity, new Vector3(0.1f, 1f, RailLength));
 		rail.AddComponent<TagComponent>().tagName = TagComponent.TagNames.Rail;

@@ -59,7 +59,7 @@ public static class Game
 			case "press": Input.SetKey(Key(a[1]), true); EngineLoop.Frame(); Input.SetKey(Key(a[1]), false); EngineLoop.Frame(); break;
 			case "tilt": Input.SetAcceleration(new Vector3(F(a[1]), F(a[2]), F(a[3]))); break;
 			case "click": Click(line.Substring(5).Trim()); break;
-			case "screen": Print(Screens.Text() + Sound.Drawn()); break;   // [sound-fix] and what is drawn
+			case "screen": Print(Screens.Text() + Sound.Drawn()); break;   // and what is drawn
 			case "state": Print(Screens.State()); break;
 			case "audio": Print(Screens.Audio()); break;
 			case "tool": Print(Tools.Run(a[1..])); break;

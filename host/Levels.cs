@@ -1,5 +1,5 @@
-// The gameplay levels and the prefabs a run uses, built in code the way Unity's editor held them (../shared/notes/stages.md §1
-// and §4.1, skater.md §1.1 and §4, shell.md J9, boot.md §1.1). One plain course serves every level that the progression data
+// The gameplay levels and the prefabs a run uses, built in code the way Unity's editor held them.
+// One plain course serves every level that the progression data
 // (Resources/mobileprogression.json.txt) names: a slope, a park with a kicker and a rail, a second slope with bonus gates, the
 // finish line and a run-out, boundary triggers on both sides, the camera with SkaterCam and the ProgressionSpawner.
 // The prefabs (each progression, "Start Run Stage", "End Run Stage", "skaterman" and its board, the screen effects) go into
@@ -27,7 +27,7 @@ public static class Levels
 	const int SkaterLayer = 8;          // the rider's own colliders: left out of every ground ray (-16645)
 	const int Default = 0;
 
-	// the run's rules (RunItem's inspector values; stages.md §1.4): the time, and medal thresholds that rise along the
+	// the run's rules (RunItem's inspector values): the time, and medal thresholds that rise along the
 	// progression (a straight ride through the gates earns gold on the first run, later runs ask for more)
 	const float RunTime = 60f;
 	const int BronzePoints = 1000, SilverPoints = 3000, GoldPoints = 5000, SilverStep = 500, GoldStep = 1000;
@@ -44,8 +44,8 @@ public static class Levels
 		MakePrefabs();
 		Register();
 		Course(Prefab(progression));
-		global::Course.Build(prefabs);   // [tricks]: the tricks lane, training tips, the tutorial level (Course.cs)
-		Sound.AddToLevel();   // [sound-fx]: playlist, ambience, surfaces, triggers, rendering helpers
+		global::Course.Build(prefabs);   // the tricks lane, training tips, the tutorial level (Course.cs)
+		Sound.AddToLevel();   // playlist, ambience, surfaces, triggers, rendering helpers
 		return true;
 	}
 
@@ -75,7 +75,7 @@ public static class Levels
 
 	static void Course(GameObject progression)
 	{
-		// the direct-into-level debug boot (no PersistentData yet, boot.md §1.4 end): a registry of the prefabs that starts
+		// the direct-into-level debug boot (no PersistentData yet): a registry of the prefabs that starts
 		// before the spawner, which then makes the persistent objects from its prefabs
 		bool debugBoot = PersistentData.instance == null;
 		if (debugBoot)
@@ -128,7 +128,7 @@ public static class Levels
 		Gate("Gate_Blue2", root, bStart + down * new Vector3(0f, 0f, 70f), down, GateType.Blue);
 		Gate("Gate_Black", root, bStart + down * new Vector3(-8f, 0f, 100f), down, GateType.Black);
 
-		// out of bounds: both sides and past the run-out (SplineCollisionCreator's boxes, stages.md J10)
+		// out of bounds: both sides and past the run-out (SplineCollisionCreator's boxes)
 		// (wide and deep, so that a rider who rides or falls off stays inside one box for the 2 s before the teleport)
 		// the sides meet the course's edges as a spline's generated boxes meet the spline (SplineCollisionCreator.cs:94), on
 		// Ignore Raycast so that the board's rays do not take them for a wall
@@ -270,7 +270,7 @@ public static class Levels
 	}
 
 	// The progression: MainStage with one level stage (spawn point and the timed run with its finish line) as a direct child.
-	// "Start Run Stage" goes before it and "End Run Stage" after it when MainStage starts (stages.md §1.2).
+	// "Start Run Stage" goes before it and "End Run Stage" after it when MainStage starts.
 	static void ProgressionPrefab(string name, int index)
 	{
 		GameObject root = NewPrefab(name);
@@ -336,7 +336,7 @@ public static class Levels
 
 	// ---- the rider ----
 
-	// "skaterman" (skater.md §1.1): the Skater root with its helpers, the doll with its named bones and the Animation of every
+	// "skaterman": the Skater root with its helpers, the doll with its named bones and the Animation of every
 	// clip SkaterAnim plays, a skinned mesh for ActorStats to fill, the board prefab with four wheels.
 	static void Rider()
 	{
@@ -396,7 +396,7 @@ public static class Levels
 		root.AddComponent<AudioDistortionFilter>();
 		root.AddComponent<ActorStats>();
 		root.AddComponent<BoardSoundMachine>();
-		Sound.AddToRider(root);   // [sound-fx]: animation-event sounds, effect names, snow trail
+		Sound.AddToRider(root);   // animation-event sounds, effect names, snow trail
 	}
 
 	// Skater.Awake's paths (Skater.cs:514-527) and SkaterAnim's spine.
@@ -418,7 +418,7 @@ public static class Levels
 		}
 	}
 
-	// The board (SkateBoard + BoardStats) with wheels 1..4: front-left, front-right, back-right, back-left (skater.md §1.1).
+	// The board (SkateBoard + BoardStats) with wheels 1..4: front-left, front-right, back-right, back-left.
 	static GameObject Board()
 	{
 		GameObject root = new GameObject("snowboard_rig");

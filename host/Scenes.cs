@@ -1,5 +1,5 @@
 // The scenes and prefabs that Unity's editor held, built in code with the fewest objects and inspector values that the
-// game's jobs need (../shared/notes/boot.md §1, shell.md §1 and §5). EngineLoop.SceneBuilder calls Build with the name of
+// game's jobs need. EngineLoop.SceneBuilder calls Build with the name of
 // the level being loaded, after the old level's objects are gone.
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using UnityEngine;
 
 static class Scenes
 {
-	// Shell pages: GameObject name (the page's key), component, UI view path (Resources), load type (shell.md §1.1-1.2).
+	// Shell pages: GameObject name (the page's key), component, UI view path (Resources), load type.
 	public static readonly Page[] Pages =
 	{
 		new Page("LoadingScreen", typeof(LoadingScreenPage), "UI/Shell/LoadingScreen", ShellPageType.InGameOnly),
@@ -53,7 +53,7 @@ static class Scenes
 		case "Shell":
 		case "Shell_3gs": Shell(); break;
 		default:
-			// gameplay levels ([run], issue 8): Levels.cs builds the level of each that the progression data names
+			// gameplay levels: Levels.cs builds the level of each that the progression data names
 			if (!Levels.Build(scene))
 				Debug.LogError("Level '" + scene + "' couldn't be loaded because it has not been added to the build settings.");
 			break;
@@ -63,7 +63,7 @@ static class Scenes
 	// ---- scenes ----
 
 	// The boot scene. Creation order is Start order: ResourceReferencer registers the prefabs before UILoader.Start,
-	// PersistentData.Start and ThirdSplashScreen.Start use them (boot.md §1.5).
+	// PersistentData.Start and ThirdSplashScreen.Start use them.
 	static void PreShell()
 	{
 		MainCamera();
@@ -87,7 +87,7 @@ static class Scenes
 		s.iphoneTexture1 = Blank("splash_iphone", 480, 320);
 	}
 
-	// Between levels: its MemoryClearer tells the loading screen that memory is clear (boot.md §1.1).
+	// Between levels: its MemoryClearer tells the loading screen that memory is clear.
 	static void Empty()
 	{
 		new GameObject("MemoryClearer").AddComponent<MemoryClearer>();
@@ -97,8 +97,8 @@ static class Scenes
 	static void Shell()
 	{
 		MainCamera();
-		ShellScene.Build();   // [shell]: ShellCameraManager, ShellCharacterManager, the boarder and model prefabs
-		Sound.AddToShell();   // [sound-fx]: menu playlist, ambient loop
+		ShellScene.Build();   // ShellCameraManager, ShellCharacterManager, the boarder and model prefabs
+		Sound.AddToShell();   // menu playlist, ambient loop
 	}
 
 	static void MainCamera()
@@ -114,7 +114,7 @@ static class Scenes
 		ui.AddComponent<UISystem>().isPersistent = true;
 		ui.AddComponent<GUIStandards>().otherFonts = new Font[0];
 		ui.AddComponent<UIMobilePersistentMenu>();
-		if (withSound) Sound.AddToPreShell(ui);   // [sound-fx]: SoundManager, music channel, one-shot pool, UI sounds
+		if (withSound) Sound.AddToPreShell(ui);   // SoundManager, music channel, one-shot pool, UI sounds
 		ui.AddComponent<UIMobileDebugMenu>();
 		UILoader loader = ui.AddComponent<UILoader>();
 		loader.elementsToLoad = new string[] { "UI/PersistentMenus/PersistentMenu", "UI/PersistentMenus/Dialogs", "UI/PersistentMenus/DebugMenu" };
@@ -151,7 +151,7 @@ static class Scenes
 		prefabs.Clear();
 		ShellManagerPrefab();
 		PersistentDataSpawnedPrefab();
-		ShellScene.MakePrefabs();   // [shell]: "skatermanshell" and the item models, handed out from boot as ResourceReferencer does
+		ShellScene.MakePrefabs();   // "skatermanshell" and the item models, handed out from boot as ResourceReferencer does
 	}
 
 	public static GameObject Prefab(string name)
@@ -200,7 +200,7 @@ static class Scenes
 	static void PersistentDataSpawnedPrefab()
 	{
 		GameObject root = Prefab("PersistentDataSpawned");
-		root.AddComponent<PersistentDataSpawned>().allTerrainSounds = Sound.TerrainSounds(root);   // [sound-fx]
+		root.AddComponent<PersistentDataSpawned>().allTerrainSounds = Sound.TerrainSounds(root);
 	}
 
 	// ---- textures and materials ----

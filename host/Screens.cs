@@ -54,12 +54,12 @@ static class Screens
 		StringBuilder sb = new StringBuilder();
 		foreach (UIElement e in VisibleElements())
 		{
-			ShellScene.Bar(e, sb);   // [shell] stat bars
+			ShellScene.Bar(e, sb);   // stat bars
 			if (!e.isFont) continue;
 			string t = Shown(e);
 			if (t.Length > 0) sb.Append(e.name).Append(": ").Append(t).Append('\n');
 		}
-		GuiTexts(sb);   // [tools-fix] the immediate-mode GUI
+		GuiTexts(sb);   // the immediate-mode GUI
 		foreach (BitmapTextRenderer r in (BitmapTextRenderer[])UnityEngine.Object.FindObjectsOfType(typeof(BitmapTextRenderer)))
 		{
 			if (string.IsNullOrEmpty(r.text)) continue;
@@ -119,7 +119,7 @@ static class Screens
 		sb.Append(" page=").Append(shell != null && shell.currentPage != null ? shell.currentPage.name : "-");
 		sb.Append(" game=").Append(PersistentData.instance != null ? PersistentData.gameState.ToString() : "-");
 		Rider(sb);
-		ShellScene.State(sb);   // [shell] camera spot, boarder
+		ShellScene.State(sb);   // camera spot, boarder
 		SaveData save = SaveDataInterface.curSaveData;
 		sb.Append(" money=").Append(save != null ? save.money.ToString(Inv) : "-");
 		sb.Append(" medals=").Append(save != null ? save.medals.ToString(Inv) : "-");
@@ -156,7 +156,7 @@ static class Screens
 			if (!a.isPlaying) continue;
 			sb.Append(Path(a.transform)).Append(": ").Append(a.clip != null ? a.clip.name : "-");
 			sb.Append(string.Format(Inv, " volume={0:F2} pitch={1:F2}", a.volume, a.pitch));
-			sb.Append(a.loop ? " loop" : "").Append(Sound.Filters(a)).Append('\n');   // [sound-fx] filters
+			sb.Append(a.loop ? " loop" : "").Append(Sound.Filters(a)).Append('\n');   // filters
 		}
 		string s = sb.ToString().TrimEnd('\n');
 		return s.Length > 0 ? s : "(no sound playing)";

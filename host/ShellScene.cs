@@ -1,4 +1,4 @@
-// The shell's 3D scene, as Unity's editor held it (../shared/notes/shell.md J14 and §5): ShellCameraManager with a camera
+// The shell's 3D scene, as Unity's editor held it: ShellCameraManager with a camera
 // position for each ShellCameraPosition, ShellCharacterManager with its spawn points, and the prefabs the shell pages ask
 // AssetManager for: "skatermanshell" (the boarder: ActorStats, an Animation with every clip ShellCharacterAnimManager
 // plays, a skinned mesh that ActorStats fills) and the models the item data names (heads, torsos, pants, the board), which

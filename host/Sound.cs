@@ -1,4 +1,4 @@
-// The game's sound and effects objects as Unity's editor held them (../shared/notes/audiofx.md §1 and §4), built in code:
+// The game's sound and effects objects as Unity's editor held them, built in code:
 // the persistent SoundManager (music channel, one-shot pool, UI sounds), the music playlists of the shell and the levels,
 // ambient loops and sound triggers, the rider's sound and effect parts, the level's rendering helpers, and the prefabs and
 // clips that AssetManager hands out by name. Clips are named placeholders with a length (nothing is heard; `audio` lists

@@ -1,5 +1,5 @@
 // The game's editor tools and debug helpers, which have no caller in the game's flow, joined to the start by the host script
-// command `tool NAME [args]` (../shared/notes/ui.md §2 jobs 24, 25, 31-33; audiofx.md §5; stages.md J16, J19). Each tool
+// command `tool NAME [args]`. Each tool
 // builds only the objects and inputs its tool needs, calls the tool's own code (directly, or through the player loop for
 // components), and returns what it computed. Objects that a tool places go far from the course (Site) and are removed after.
 using System;

@@ -1,4 +1,4 @@
-// The jobs of [run] (issue 8) through the host's scenes (Game.Boot/Game.Run), then the run's rules: medal thresholds,
+// The jobs of a run through the host's scenes (Game.Boot/Game.Run), then the run's rules: medal thresholds,
 // the final score with the time left, SetLevelComplete keeping the best result and unlocking runs by medal points.
 using UnityEngine;
 using Xunit;
@@ -212,7 +212,7 @@ public class RunJobsTests : TestGame
 	[Fact]
 	public void ALevelLoadedStraightAwayStartsItsOwnPersistentObjectsAndRuns()
 	{
-		Game.Boot("Tutorial_New");   // ProgressionSpawner's debug start (boot.md §1.4 end)
+		Game.Boot("Tutorial_New");   // ProgressionSpawner's debug start
 		string output = Game.Run("seconds 10\nstate\nscreen");
 		Assert.Contains("Loading progression prefab \"Progression_Tutorial01\"", output);
 		Assert.Contains("scene=Tutorial_New page=InGameHud game=Active rider=Coasting", output);

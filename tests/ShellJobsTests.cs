@@ -1,4 +1,4 @@
-// The jobs of [shell] (issue 7), each through the host's scenes from the Start screen, then the rules the pages rest on.
+// The jobs of the shell, each through the host's scenes from the Start screen, then the rules the pages rest on.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;

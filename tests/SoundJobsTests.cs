@@ -1,4 +1,4 @@
-// The jobs of [sound-fx] (issue 10), each through the host's scenes (Game.Boot/Game.Run and what `audio`/`screen` print),
+// The jobs of sound and effects, each through the host's scenes (Game.Boot/Game.Run and what `audio`/`screen` print),
 // then the rules: roll pitch and volume from speed, the one-shot pool's category limits, the playlist not repeating a track.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// The jobs of [start] (issue 6), each through the host's scenes: boot to the Landing screen, the main menu, a second start.
+// The jobs of the start, each through the host's scenes: boot to the Landing screen, the main menu, a second start.
 using UnityEngine;
 using Xunit;
 

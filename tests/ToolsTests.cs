@@ -1,6 +1,6 @@
-// The game's tools that compute something ([tools], issue 11), each through its own code on input made here:
+// The game's tools that compute something, each through its own code on input made here:
 // the atlas packer, the bone table generator, the filter-width and hybrid distance-field textures, the cubemap alpha ramp,
-// the terrain splat sampler and the decal builder. Then the tools run by the host's `tool` command ([tools-fix], issue 17):
+// the terrain splat sampler and the decal builder. Then the tools run by the host's `tool` command:
 // what the OnGUI tools drew and pressed, the preview's pick, the debug menu's DebugSkater key and the free camera.
 using System;
 using System.Collections.Generic;
