@@ -1,6 +1,7 @@
 // The jobs of sound and effects, each through the host's scenes (Game.Boot/Game.Run and what `audio`/`screen` print),
 // then the rules: roll pitch and volume from speed, the one-shot pool's category limits, the playlist not repeating a track.
 using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -93,6 +94,23 @@ public class SoundJobsTests : TestGame
 		// paused, the music player shows in the pause menu; its pause button stops and resumes the music
 		Assert.Null(Music(Game.Run("click PauseButton\nframes 3\nclick PauseTrackButton\nframes 2\naudio")));
 		Assert.Equal(first, Music(Game.Run("seconds 1\nclick PauseTrackButton\nframes 2\naudio")));
+	}
+
+	[Fact]
+	public void ATrackThatFailsToStreamIsLoggedAndTheNextTrackStillPlays()
+	{
+		// the cached song files gone, the run's track fails to stream: logged, no exception, nothing plays
+		Game.Boot();
+		string dir = Path.Combine(Application.persistentDataPath, "Website", "cache");
+		foreach (string f in Directory.GetFiles(dir, "*.mp3")) File.Move(f, f + ".away");
+		string o = Game.Run(FirstRun + "seconds 5\naudio");
+		Assert.Contains("Failed to stream music for ", o);
+		Assert.DoesNotContain("NullReferenceException", o);
+		Assert.Null(Music(o));
+
+		// the files back, the next-track button plays a track
+		foreach (string f in Directory.GetFiles(dir, "*.away")) File.Move(f, f.Substring(0, f.Length - 5));
+		Assert.Contains(Music(Game.Run("seconds 1\nclick NextTrackButton\nframes 2\naudio")), Sound.Tracks);
 	}
 
 	[Fact]

@@ -56,4 +56,24 @@ public class StartJobsTests : TestGame
 		Assert.Equal(first.selectedBoard, second.selectedBoard);
 		Assert.Equal(1, second.selectedCharacter);
 	}
+
+	[Fact]
+	public void ASaveFromAGameWithFewerLevelsGetsAnEntryForEveryLevelAndKeepsItsMedals()
+	{
+		// a save from a game whose progression had only its first level: the start rebuilds the list and keeps level 1's result
+		Game.Boot();
+		Game.Run("seconds 2\nclick PlayButton\nframes 5\nclick CharacterSelectButton\nframes 10\nclick BackButton\nframes 5");
+		P31Prefs.setString("levelSaveData", "1:1:2345:0:2");
+
+		Game.Boot();
+		Game.Run("seconds 2");
+		ProgressionLevelSaveData first = ProgressionInterface.GetLevelSaveDataById(1);
+		ProgressionInterface.SetLevelComplete(ProgressionInterface.GetLevelDataById(2), Medal.Bronze, 100);
+
+		Assert.Equal(ProgressionInterface.numLevels, SaveDataInterface.curSaveData.levelSaveData.Count);
+		Assert.Equal(Medal.Silver, first.medal);
+		Assert.Equal(2345, first.score);
+		Assert.Equal(2, first.medalPoints);
+		Assert.True(ProgressionInterface.IsLevelComplete(2));
+	}
 }

@@ -67,6 +67,20 @@ public class TrickJobsTests : TestGame
 		Assert.Contains("rider=LandingBad", Until("rider=LandingBad", 6f));
 	}
 
+	// Touching ground again in PreFalling coasts with the coasting state's ground snapping, not the air state's flags left on.
+	[Fact]
+	public void BackOnTheGroundFromPreFallingCoastsWithGroundSnapping()
+	{
+		Ride(1);
+		Put(ParkStart + new Vector3(8f, 0.5f, 5f), 10f);   // the park's kicker: its lip throws him into PreFalling
+		for (int i = 0; i < 300 && Rider().lState != Skater.Loco.PreFalling; i++) Game.Run("frames 1");
+		Assert.False(Rider().groundSnapping);
+		Put(ParkStart + new Vector3(8f, 0.5f, 25f), 10f);   // on the snow again
+		for (int i = 0; i < 10 && Rider().lState == Skater.Loco.PreFalling; i++) Game.Run("frames 1");
+		Assert.Equal(Skater.Loco.Coasting, Rider().lState);
+		Assert.True(Rider().groundSnapping, "the coasting state snaps to the ground");
+	}
+
 	[Fact]
 	public void AGrabFromTheHudOffTheKickerIsNamedScoredAndItsComboClosesIntoTheTotal()
 	{
@@ -188,6 +202,20 @@ public class TrickJobsTests : TestGame
 		Until("rider=Falling", 5f);
 		Game.Run("frames 40\n" + GrabL1);
 		Assert.True(Rider().GrabTrick(Rider().trickType));   // the grab button held in the air grabs
+	}
+
+	// Quitting a run from the pause menu while the training tip is up takes the tip away; the next run shows it again.
+	[Fact]
+	public void QuittingARunWithTheTrainingTipUpTakesTheTipAway()
+	{
+		Ride(1);
+		Assert.Contains("TIP: CARVING", Until("TIP: CARVING", 15f));
+		string o = Game.Run("click PauseButton\nframes 3\nclick QuitButton\nframes 5\nstate\nscreen\nseconds 4\nstate\nscreen");
+		Assert.Contains("page=LoadingScreen", o);
+		Assert.Contains("scene=Shell", o);
+		Assert.DoesNotContain("TIP: CARVING", o);
+		Game.Run(FirstRun);
+		Assert.Contains("TIP: CARVING", Until("TIP: CARVING", 20f));
 	}
 
 	// ---- rules: TrickTracker (TrickTracker.cs:765-1184) and BonusGate (BonusGate.cs:20-160) ----
