@@ -250,6 +250,20 @@ public class ShellJobsTests : TestGame
 		Assert.True(ProgressionInterface.IsAreaUnlocked(peak));
 	}
 
+	// a text whose box is lower than one line of its font shows only its first line
+	[Fact]
+	public void ATextInABoxLowerThanItsFontShowsItsFirstLine()
+	{
+		Start();
+		UIElement bank = UISystem.instance.GetElementByName("BankButtonText");	// Arial 24: a line is 20 px high
+		bank.SetMaxHeight(10);
+		bank.SetText("A\nB");
+		string o = Game.Run("frames 1\nscreen");
+		Assert.DoesNotContain("Exception", o);
+		Assert.Contains("BankButtonText: A\\nB", o);
+		Assert.Equal(1, bank.GetTextNumLines(bank.Text));
+	}
+
 	[Fact]
 	public void AnUnpaidPurchaseLeavesTheMoneyAsItWas()
 	{
