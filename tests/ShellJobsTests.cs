@@ -1,4 +1,4 @@
-// The jobs of [shell] (issue 7), each through the host's scenes from the Start screen, then the rules the pages rest on.
+// The jobs of the shell, each through the host's scenes from the Start screen, then the rules the pages rest on.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -248,6 +248,20 @@ public class ShellJobsTests : TestGame
 		Assert.Equal(3, ProgressionInterface.GetMedalPointsToUnlockArea(peak));
 		SaveDataInterface.curSaveData.medals = 3;
 		Assert.True(ProgressionInterface.IsAreaUnlocked(peak));
+	}
+
+	// a text whose box is lower than one line of its font shows only its first line
+	[Fact]
+	public void ATextInABoxLowerThanItsFontShowsItsFirstLine()
+	{
+		Start();
+		UIElement bank = UISystem.instance.GetElementByName("BankButtonText");	// Arial 24: a line is 20 px high
+		bank.SetMaxHeight(10);
+		bank.SetText("A\nB");
+		string o = Game.Run("frames 1\nscreen");
+		Assert.DoesNotContain("Exception", o);
+		Assert.Contains("BankButtonText: A\\nB", o);
+		Assert.Equal(1, bank.GetTextNumLines(bank.Text));
 	}
 
 	[Fact]
