@@ -130,7 +130,7 @@ namespace UnityEngine
 		internal override void OnEngineAdded() { if (!s_live.Contains(this)) s_live.Add(this); }
 		internal override void OnEngineRemoved() { s_live.Remove(this); }
 
-		public AnimationClip clip { get => m_Animation; set { m_Animation = value; if (value != null && GetStateRaw2(value.name) == null) AddClip(value, value.name); } }
+		public AnimationClip clip { get => m_Animation; set { m_Animation = value; if (value != null && FindStateNoAutoPlay(value.name) == null) AddClip(value, value.name); } }
 		public bool playAutomatically { get => m_PlayAutomatically; set => m_PlayAutomatically = value; }
 
 		internal List<AnimationState> States
@@ -163,12 +163,12 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null) return;
-			AnimationState old = GetStateRaw2(newName);
+			AnimationState old = FindStateNoAutoPlay(newName);
 			if (old != null) { old.m_Clip = clip; int i = m_AnimationNames.IndexOf(newName); if (i >= 0) m_Animations[i] = clip; return; }
 			m_Animations.Add(clip); m_AnimationNames.Add(newName);
 			if (m_States != null) m_States.Add(NewState(clip, newName));
 		}
-		AnimationState GetStateRaw2(string n) { foreach (var s in States) if (s.m_Name == n) return s; return null; }
+		AnimationState FindStateNoAutoPlay(string n) { foreach (var s in States) if (s.m_Name == n) return s; return null; }
 
 		public bool IsPlaying(string name) { AnimationState s = GetState(name); return s != null && s.m_Enabled; }
 

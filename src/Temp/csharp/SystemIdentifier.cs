@@ -91,27 +91,27 @@ public class SystemIdentifier
 	
 	public static bool IsIpadResolution()
 	{
-		float num1 = Camera.mainCamera.pixelWidth;
-		float num2 = Camera.mainCamera.pixelHeight;
-		if (num1 == 1024 && num2 == 768) return true;
+		float width = Camera.mainCamera.pixelWidth;
+		float height = Camera.mainCamera.pixelHeight;
+		if (width == 1024 && height == 768) return true;
 
 		return false;
 	}
 	
 	public static bool IsRetinaResolution()
 	{
-		float num1 = Camera.mainCamera.pixelWidth;
-		float num2 = Camera.mainCamera.pixelHeight;
-		if (num1 == 960 && num2 == 640) return true;
+		float width = Camera.mainCamera.pixelWidth;
+		float height = Camera.mainCamera.pixelHeight;
+		if (width == 960 && height == 640) return true;
 
 		return false;
 	}
 	
 	public static bool Is3GSResolution()
 	{
-		float num = Camera.mainCamera.pixelWidth;
-		float num2 = Camera.mainCamera.pixelHeight;
-		if (num == 480 && num2 == 320)
+		float width = Camera.mainCamera.pixelWidth;
+		float height = Camera.mainCamera.pixelHeight;
+		if (width == 480 && height == 320)
 		{
 			return true;
 		}

@@ -254,9 +254,9 @@ public class UIEditorPreviewHandler : MonoBehaviour {
 				if(this.mouseoverElem != null)
 				{
 					Rect elemRect = this.mouseoverElem.CalculateBounds();
-					float gui2df_to_unityScale = elemRect.height;
-					elemRect.yMin = Screen.height - elemRect.yMin - gui2df_to_unityScale; //2df ui y pos = 0 at the top and up is positive, unity ui = 0 at the bottom and up is positive
-					elemRect.height = gui2df_to_unityScale;
+					float elemHeight = elemRect.height;
+					elemRect.yMin = Screen.height - elemRect.yMin - elemHeight; //2df ui y pos = 0 at the top and up is positive, unity ui = 0 at the bottom and up is positive
+					elemRect.height = elemHeight;
 					mouseoverElemOverlay.SetScreenCoords(elemRect);
 					mouseoverElemOverlay.SetDepth(this.mouseoverElem.depth - 0.05f); //make this element on top, such that it's easily possible to right-click on it. This is just a preview
 				}

@@ -171,10 +171,10 @@ public class ShellCharacterManager : MonoBehaviour
                 snowboardeffects.enabled = false;
             }
             
-            SimpleCharacterShadow cstscript = go.GetComponent<SimpleCharacterShadow>();
-            if(cstscript != null)
+            SimpleCharacterShadow shadowScript = go.GetComponent<SimpleCharacterShadow>();
+            if(shadowScript != null)
             {
-                cstscript.enabled = false;
+                shadowScript.enabled = false;
             }
             
             actorStats = go.GetComponent<ActorStats>();

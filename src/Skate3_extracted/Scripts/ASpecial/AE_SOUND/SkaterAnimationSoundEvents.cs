@@ -122,13 +122,13 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		}
 		if (this.grabBoard != null)
 		{
-			float num = Random.Range(0.8f, 1f);
-			float num2 = Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
+			float volume = Random.Range(0.8f, 1f);
+			float pitch = Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
 			AudioClip clip = null;
 			if (this.grabBoardArray.soundCue != null && this.grabBoardArray.soundCue.Length > 0)
 			{
 				clip = this.grabBoardArray.soundCue[Random.Range(0, this.grabBoardArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 			}
 		}
 	}
@@ -141,12 +141,12 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		}
 		if (this.grabBoard != null)
 		{
-			float num = Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
+			float pitch = Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
 			AudioClip clip = null;
 			if (this.grabBoardArray.soundCue != null && this.grabBoardArray.soundCue.Length > 0)
 			{
 				clip = this.grabBoardArray.soundCue[Random.Range(0, this.grabBoardArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, num, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 			}
 		}
 	}
@@ -164,9 +164,9 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		this.terrainSounds = PersistentDataSpawned.instance.GetTerrainSounds(this.skater.board.bodyTerrain);
 		if (this.boardSoundMachine != null && this.terrainSounds.handslap != null && this.terrainSounds.handslap.Length > 0)
 		{
-			float num = Random.Range(0.35f, 0.5f);
-			float num2 = this.skater.board.terrainPitch * Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
-			SoundManager.PlayOneShot(this.terrainSounds.handslap[Random.Range(0, this.terrainSounds.handslap.Length)], base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+			float volume = Random.Range(0.35f, 0.5f);
+			float pitch = this.skater.board.terrainPitch * Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
+			SoundManager.PlayOneShot(this.terrainSounds.handslap[Random.Range(0, this.terrainSounds.handslap.Length)], base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 			if (this.playDelayedHandslap)
 			{
 				this.handSlapTimer = 0f;
@@ -184,9 +184,9 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		this.terrainSounds = PersistentDataSpawned.instance.GetTerrainSounds(this.skater.board.wheelTerrain);
 		if (this.boardSoundMachine != null && this.terrainSounds.handslap != null && this.terrainSounds.handslap.Length > 0)
 		{
-			float num = Random.Range(0.5f, 0.7f);
-			float num2 = this.skater.board.terrainPitch * Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
-			SoundManager.PlayOneShot(this.terrainSounds.handslap[Random.Range(0, this.terrainSounds.handslap.Length)], base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+			float volume = Random.Range(0.5f, 0.7f);
+			float pitch = this.skater.board.terrainPitch * Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.2f);
+			SoundManager.PlayOneShot(this.terrainSounds.handslap[Random.Range(0, this.terrainSounds.handslap.Length)], base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -199,9 +199,9 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		this.terrainSounds = PersistentDataSpawned.instance.GetTerrainSounds(this.skater.board.bodyTerrain);
 		if (this.boardSoundMachine != null && this.terrainSounds.bodyfallHeavy != null && this.terrainSounds.bodyfallHeavy.Length > 0)
 		{
-			float num = Random.Range(0.7f, 1f);
-			float num2 = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
-			SoundManager.PlayOneShot(this.terrainSounds.bodyfallHeavy[Random.Range(0, this.terrainSounds.bodyfallHeavy.Length)], base.gameObject.transform.position, num, num2, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
+			float volume = Random.Range(0.7f, 1f);
+			float pitch = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
+			SoundManager.PlayOneShot(this.terrainSounds.bodyfallHeavy[Random.Range(0, this.terrainSounds.bodyfallHeavy.Length)], base.gameObject.transform.position, volume, pitch, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -214,8 +214,8 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		this.terrainSounds = PersistentDataSpawned.instance.GetTerrainSounds(this.skater.board.bodyTerrain);
 		if (this.boardSoundMachine != null && this.terrainSounds.bodyfallHeavy != null && this.terrainSounds.bodyfallHeavy.Length > 0)
 		{
-			float num = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
-			SoundManager.PlayOneShot(this.terrainSounds.bodyfallHeavy[Random.Range(0, this.terrainSounds.bodyfallHeavy.Length)], base.gameObject.transform.position, vol, num, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
+			float pitch = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
+			SoundManager.PlayOneShot(this.terrainSounds.bodyfallHeavy[Random.Range(0, this.terrainSounds.bodyfallHeavy.Length)], base.gameObject.transform.position, vol, pitch, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -228,9 +228,9 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		this.terrainSounds = PersistentDataSpawned.instance.GetTerrainSounds(this.skater.board.bodyTerrain);
 		if (this.boardSoundMachine != null && this.terrainSounds.bodyfallLight != null && this.terrainSounds.bodyfallLight.Length > 0)
 		{
-			float num = Random.Range(0.7f, 1f);
-			float num2 = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
-			SoundManager.PlayOneShot(this.terrainSounds.bodyfallLight[Random.Range(0, this.terrainSounds.bodyfallLight.Length)], base.gameObject.transform.position, num, num2, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
+			float volume = Random.Range(0.7f, 1f);
+			float pitch = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
+			SoundManager.PlayOneShot(this.terrainSounds.bodyfallLight[Random.Range(0, this.terrainSounds.bodyfallLight.Length)], base.gameObject.transform.position, volume, pitch, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -243,8 +243,8 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		this.terrainSounds = PersistentDataSpawned.instance.GetTerrainSounds(this.skater.board.bodyTerrain);
 		if (this.boardSoundMachine != null && this.terrainSounds.bodyfallLight != null && this.terrainSounds.bodyfallLight.Length > 0)
 		{
-			float num = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
-			SoundManager.PlayOneShot(this.terrainSounds.bodyfallLight[Random.Range(0, this.terrainSounds.bodyfallLight.Length)], base.gameObject.transform.position, volume, num, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
+			float pitch = Random.Range(this.skater.characterPitch - 0.3f, this.skater.characterPitch + 0.3f);
+			SoundManager.PlayOneShot(this.terrainSounds.bodyfallLight[Random.Range(0, this.terrainSounds.bodyfallLight.Length)], base.gameObject.transform.position, volume, pitch, SoundCategories.Skater, this.higherPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -268,12 +268,12 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		}
 		if (this.bodyMovement != null && this.bodyMovementArray != null)
 		{
-			float num = Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.1f);
-			float num2 = vol;
+			float pitch = Random.Range(this.skater.characterPitch - 0.15f, this.skater.characterPitch + 0.1f);
+			float volume = vol;
 			if (this.bodyMovementArray.soundCue != null && this.bodyMovementArray.soundCue.Length > 0)
 			{
 				AudioClip clip = this.bodyMovementArray.soundCue[Random.Range(0, this.bodyMovementArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num2, num, SoundCategories.Skater, this.lowPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, SoundCategories.Skater, this.lowPriority, this.minSkaterRolloff, this.maxSkaterRolloff);
 			}
 		}
 	}
@@ -333,21 +333,21 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		{
 			return;
 		}
-		float num = Random.Range(0.4f, 0.6f);
-		float num2 = Random.Range(this.skater.characterPitch - 0.05f, this.skater.characterPitch + 0.05f);
+		float volume = Random.Range(0.4f, 0.6f);
+		float pitch = Random.Range(this.skater.characterPitch - 0.05f, this.skater.characterPitch + 0.05f);
 		if (PersistentData.isMale && this.voiceEffortMale != null && this.voiceEffortMaleArray != null && this.skater.speed >= 7f)
 		{
 			if (this.voiceEffortMaleArray.soundCue != null && this.voiceEffortMaleArray.soundCue.Length > 0)
 			{
 				AudioClip clip = this.voiceEffortMaleArray.soundCue[Random.Range(0, this.voiceEffortMaleArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f);
 				return;
 			}
 		}
 		else if (!PersistentData.isMale && this.voiceEffortFemale != null && this.voiceEffortFemaleArray != null && this.skater.speed >= 7f && this.voiceEffortFemaleArray.soundCue != null && this.voiceEffortFemaleArray.soundCue.Length > 0)
 		{
 			AudioClip clip = this.voiceEffortFemaleArray.soundCue[Random.Range(0, this.voiceEffortFemaleArray.soundCue.Length)];
-			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f);
+			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f);
 		}
 	}
 
@@ -357,23 +357,23 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		{
 			return;
 		}
-		float num = (float)Random.Range(0, 10);
-		float num2 = 10f * playPct;
-		float num3 = Random.Range(0.4f, 0.6f);
-		float num4 = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
-		if (PersistentData.isMale && this.voiceEffortMale != null && this.voiceEffortMaleArray != null && this.skater.speed >= 7f && num2 >= num)
+		float randomProb = (float)Random.Range(0, 10);
+		float variableProb = 10f * playPct;
+		float volume = Random.Range(0.4f, 0.6f);
+		float pitch = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
+		if (PersistentData.isMale && this.voiceEffortMale != null && this.voiceEffortMaleArray != null && this.skater.speed >= 7f && variableProb >= randomProb)
 		{
 			if (this.voiceEffortMaleArray.soundCue != null && this.voiceEffortMaleArray.soundCue.Length > 0)
 			{
 				AudioClip clip = this.voiceEffortMaleArray.soundCue[Random.Range(0, this.voiceEffortMaleArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num3, num4, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f, Random.Range(4000f, 8000f));
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f, Random.Range(4000f, 8000f));
 				return;
 			}
 		}
-		else if (!PersistentData.isMale && this.voiceEffortFemale != null && this.voiceEffortFemaleArray != null && this.skater.speed >= 7f && num2 >= num && this.voiceEffortFemaleArray.soundCue != null && this.voiceEffortFemaleArray.soundCue.Length > 0)
+		else if (!PersistentData.isMale && this.voiceEffortFemale != null && this.voiceEffortFemaleArray != null && this.skater.speed >= 7f && variableProb >= randomProb && this.voiceEffortFemaleArray.soundCue != null && this.voiceEffortFemaleArray.soundCue.Length > 0)
 		{
 			AudioClip clip = this.voiceEffortFemaleArray.soundCue[Random.Range(0, this.voiceEffortFemaleArray.soundCue.Length)];
-			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num3, num4, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f, Random.Range(4000f, 8000f));
+			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, base.gameObject.transform, this.soundDetails, this.minSkaterRolloff - 4f, this.maxSkaterRolloff - 5f, Random.Range(4000f, 8000f));
 		}
 	}
 
@@ -383,21 +383,21 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		{
 			return;
 		}
-		float num = Random.Range(0.8f, 1f);
-		float num2 = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
+		float volume = Random.Range(0.8f, 1f);
+		float pitch = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
 		if (PersistentData.isMale && this.painLightMale != null && this.painLightMaleArray != null)
 		{
 			if (this.painLightMaleArray.soundCue != null && this.painLightMaleArray.soundCue.Length > 0)
 			{
 				AudioClip clip = this.painLightMaleArray.soundCue[Random.Range(0, this.painLightMaleArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 				return;
 			}
 		}
 		else if (!PersistentData.isMale && this.painLightFemale != null && this.painLightFemaleArray != null && this.painLightFemaleArray.soundCue != null && this.painLightFemaleArray.soundCue.Length > 0)
 		{
 			AudioClip clip = this.painLightFemaleArray.soundCue[Random.Range(0, this.painLightFemaleArray.soundCue.Length)];
-			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -407,23 +407,23 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		{
 			return;
 		}
-		float num = (float)Random.Range(0, 10);
-		float num2 = 10f * playPct;
-		float num3 = Random.Range(0.8f, 1f);
-		float num4 = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
-		if (PersistentData.isMale && this.painLightMale != null && this.painLightMaleArray != null && num2 >= num)
+		float randomProb = (float)Random.Range(0, 10);
+		float variableProb = 10f * playPct;
+		float volume = Random.Range(0.8f, 1f);
+		float pitch = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
+		if (PersistentData.isMale && this.painLightMale != null && this.painLightMaleArray != null && variableProb >= randomProb)
 		{
 			if (this.painLightMaleArray.soundCue != null && this.painLightMaleArray.soundCue.Length > 0)
 			{
 				AudioClip clip = this.painLightMaleArray.soundCue[Random.Range(0, this.painLightMaleArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num3, num4, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 				return;
 			}
 		}
-		else if (!PersistentData.isMale && this.painLightFemale != null && this.painLightFemaleArray != null && num2 >= num && this.painLightFemaleArray.soundCue != null && this.painLightFemaleArray.soundCue.Length > 0)
+		else if (!PersistentData.isMale && this.painLightFemale != null && this.painLightFemaleArray != null && variableProb >= randomProb && this.painLightFemaleArray.soundCue != null && this.painLightFemaleArray.soundCue.Length > 0)
 		{
 			AudioClip clip = this.painLightFemaleArray.soundCue[Random.Range(0, this.painLightFemaleArray.soundCue.Length)];
-			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num3, num4, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
@@ -433,21 +433,21 @@ public class SkaterAnimationSoundEvents : MonoBehaviour
 		{
 			return;
 		}
-		float num = Random.Range(0.8f, 1f);
-		float num2 = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
+		float volume = Random.Range(0.8f, 1f);
+		float pitch = Random.Range(this.skater.characterPitch - 0.1f, this.skater.characterPitch + 0.05f);
 		if (PersistentData.isMale && this.painHeavyMale != null && this.painHeavyMaleArray != null)
 		{
 			if (this.painHeavyMaleArray.soundCue != null && this.painHeavyMaleArray.soundCue.Length > 0)
 			{
 				AudioClip clip = this.painHeavyMaleArray.soundCue[Random.Range(0, this.painHeavyMaleArray.soundCue.Length)];
-				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+				SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 				return;
 			}
 		}
 		else if (!PersistentData.isMale && this.painHeavyFemale != null && this.painHeavyFemaleArray != null && this.painHeavyFemaleArray.soundCue != null && this.painHeavyFemaleArray.soundCue.Length > 0)
 		{
 			AudioClip clip = this.painHeavyFemaleArray.soundCue[Random.Range(0, this.painHeavyFemaleArray.soundCue.Length)];
-			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, num, num2, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
+			SoundManager.PlayOneShot(clip, base.gameObject.transform.position, volume, pitch, this.soundDetails, this.minSkaterRolloff, this.maxSkaterRolloff);
 		}
 	}
 
