@@ -913,7 +913,7 @@ public class BitmapText
 
 			font.GetOffsets( text[i], out int xOffset, out int yOffset, out _ );
 
-			int h = ( int )( ( int )rect.height + yOffset );
+			int h = ( int )rect.height + yOffset;
 
 			if ( h > maxHeight )
 			{

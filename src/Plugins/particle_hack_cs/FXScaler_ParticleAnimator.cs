@@ -22,7 +22,7 @@ public class FXScaler_ParticleAnimator : FXScaler_Base
 
 	// Use this for initialization
 	void Start () {
-		pa = (ParticleAnimator)GetComponent<ParticleAnimator>();
+		pa = GetComponent<ParticleAnimator>();
 		
 		if (pa == null)
 		{
@@ -36,7 +36,7 @@ public class FXScaler_ParticleAnimator : FXScaler_Base
 	public override void UpdateScale(float pct)
 	{
 		if (!Application.isPlaying && pa == null)
-			pa = (ParticleAnimator)GetComponent<ParticleAnimator>();
+			pa = GetComponent<ParticleAnimator>();
 		if (pa == null)
 			return;
 		

@@ -18,7 +18,7 @@ public class FXScaler_ParticleRenderer : FXScaler_Base
 	// Use this for initialization
 	void Start () 
 	{
-		pr = (ParticleRenderer)GetComponent<ParticleRenderer>();
+		pr = GetComponent<ParticleRenderer>();
 		
 		if (pr == null)
 		{
@@ -30,7 +30,7 @@ public class FXScaler_ParticleRenderer : FXScaler_Base
 	public override void UpdateScale(float pct)
 	{
 		if (!Application.isPlaying && pr == null)
-			pr = (ParticleRenderer)GetComponent<ParticleRenderer>();
+			pr = GetComponent<ParticleRenderer>();
 		if (pr == null)
 			return;
 		

@@ -1456,8 +1456,8 @@ public class UISystem : MonoBehaviour
     public Vector2 ScreenToGUIPoint(Vector2 screenCoords) {
         Rect uiCameraRect = UISpriteMesh.uiCamera.rect;
 
-        float screenGuiRatio = (float)Screen.width / (float)guiWidth;
-        float screenRatio2 = (float)Screen.height / (float)guiHeight;
+        float screenGuiRatio = (float)Screen.width / guiWidth;
+        float screenRatio2 = (float)Screen.height / guiHeight;
         
         float scaledScreenWidth = screenGuiRatio * guiWidth;
         float scaledScreenHeight = screenGuiRatio * guiHeight;
@@ -1489,8 +1489,8 @@ public class UISystem : MonoBehaviour
 
     public Vector2 GUIToScreenCoords(Vector2 guiCoords)
     {
-        float screenGuiRatio = (float)Screen.width / (float)guiWidth;
-        float screenRatio2 = (float)Screen.height / (float)guiHeight;
+        float screenGuiRatio = (float)Screen.width / guiWidth;
+        float screenRatio2 = (float)Screen.height / guiHeight;
 
         float scaledScreenWidth = screenGuiRatio * guiWidth;
         float scaledScreenHeight = screenGuiRatio * guiHeight;

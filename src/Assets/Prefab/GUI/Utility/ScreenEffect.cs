@@ -58,7 +58,7 @@ public class ScreenEffect : MonoBehaviour
 
     private void Awake()
     {
-        screenEffectText = GetComponent<ScreenEffectText>() as ScreenEffectText;
+        screenEffectText = GetComponent<ScreenEffectText>();
     }
 
     private void Start()
@@ -109,7 +109,7 @@ public class ScreenEffect : MonoBehaviour
         //We want to destroy the asset and decrement its reference count.
         if (se.prefab != null)
         {
-            Pool.Destroy((se.gameObject) as GameObject, se.prefab as Transform);
+            Pool.Destroy(se.gameObject, se.prefab);
         }
         else
         {

@@ -263,7 +263,7 @@ public class Stage : MonoBehaviour
 		if (spawnsValidated == false && spawnPointObject != null)
 		{
 
-			spawnPoint = (SpawnPoint) spawnPointObject.GetComponent<SpawnPoint>();
+			spawnPoint = spawnPointObject.GetComponent<SpawnPoint>();
 			if (spawnPoint == null && spawnPointObject != null)
 			{
 				spawnPoint = FindChildSpawnPoint(spawnPointObject);

@@ -164,7 +164,7 @@ public class StageItem : MonoBehaviour
             // we add the sub items into the list so they become part of this... do nothing if there are no items
             foreach (Transform t in transform)
             {
-                StageItem item = (StageItem)t.GetComponent<StageItem>();
+                StageItem item = t.GetComponent<StageItem>();
                 if (item != null)
                 {
                     stage.DelayedAddItem(item);

@@ -1520,7 +1520,7 @@ Category {
     {
 		if(sprite.GetType() == typeof(UIBitmapTextSprite))
 		{
-			UIBitmapTextSprite textSprite = (UIBitmapTextSprite)(sprite as UIBitmapTextSprite);
+			UIBitmapTextSprite textSprite = sprite as UIBitmapTextSprite;
 	    	Rect[] rect = textSprite.textDesc.GetSelectionRectangles(textSprite.plainText, start, end, vertices, 0);
 	    	return rect;
 		}
@@ -1529,7 +1529,7 @@ Category {
 
     internal int GetCharacterAtCoords(Vector2 coords)
     {
-	    UIBitmapTextSprite textSprite = (UIBitmapTextSprite)(sprite as UIBitmapTextSprite);
+	    UIBitmapTextSprite textSprite = sprite as UIBitmapTextSprite;
 		if(textSprite != null) 
 		{
 			coords.x -= curTransform.position.x;
@@ -1567,7 +1567,7 @@ Category {
 
     internal int GetSpaceBetweenCharsAtCoords(Vector2 coords, int ignoreCharStart, int ignoreCharLength)
     {
-	    UIBitmapTextSprite textSprite = (UIBitmapTextSprite)(sprite as UIBitmapTextSprite);
+	    UIBitmapTextSprite textSprite = sprite as UIBitmapTextSprite;
 	    if(textSprite != null) 
 	    {
 	        coords.x -= curTransform.position.x;
@@ -1619,7 +1619,7 @@ Category {
     //returns left or right if the current column is (partially) clipped horizontally.
     public UiCharClippedSide IsCharClipped(int charIndex)
     {
-	    UIBitmapTextSprite textSprite = (UIBitmapTextSprite)(sprite as UIBitmapTextSprite);
+	    UIBitmapTextSprite textSprite = sprite as UIBitmapTextSprite;
 	    if(textSprite != null) 
 	    {
 	        int vertIndexStart = charIndex * 4;
@@ -2480,7 +2480,7 @@ Category {
             Util.DebugLog("This method is supported only on basic image sprites.");
             return;
         }
-        UIImageSprite spr = (UIImageSprite)sprite;
+        UIImageSprite spr = sprite;
         Rect texCoords = spr.texCoords;
         Texture2D t = curTextures[0];
 
