@@ -50,18 +50,18 @@ public partial class Inventory {
 
 	public int GetLevelUp()
 	{
-		int levelup = flags & 0xF;
+		int levelup = flags & (int)InventoryFlags.LevelUpMask;
 		return levelup;
 	}
 
 	public void SetLevelUp(int levelup)
 	{
 		if (levelup > 15)
-			flags |= 0xF;
+			flags |= (int)InventoryFlags.LevelUpMask;
 		else
 		{
-			flags &= ~0xF;
-			flags |= levelup & 0xF;
+			flags &= ~(int)InventoryFlags.LevelUpMask;
+			flags |= levelup & (int)InventoryFlags.LevelUpMask;
 		}
 	}
 

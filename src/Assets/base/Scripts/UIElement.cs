@@ -999,7 +999,7 @@ public partial class UIElement : ScriptableObject
 					}
 					if (this.textw > 0) {
 						switch ((TextAnchor)this.anchor) {
-						case (TextAnchor)0:
+						case TextAnchor.UpperLeft:
 						default:
 							pos.x = (int)this.textx;
 							pos.y = (int)this.texty;
@@ -1023,7 +1023,7 @@ public partial class UIElement : ScriptableObject
 							this.x = (int)this.textx;
 							this.y = (int)this.texty;
 							break;
-						case (TextAnchor)1:
+						case TextAnchor.UpperCenter:
 							pos.x = (int)(this.textx + this.textw * 0.5f);
 							pos.y = (int)this.texty;
 							if (storedData != null) {
@@ -1045,7 +1045,7 @@ public partial class UIElement : ScriptableObject
 							this.x = (int)(this.textx + this.textw * 0.5f);
 							this.y = (int)this.texty;
 							break;
-						case (TextAnchor)2:
+						case TextAnchor.UpperRight:
 							pos.x = (int)(this.textx + this.textw);
 							pos.y = (int)this.texty;
 							if (storedData != null) {
@@ -3292,13 +3292,13 @@ public partial class UIElement : ScriptableObject
 				} else {
 					centerOffset.y -= this.styles [0].size * 0.8F;
 					switch (this.style.alignment) {
-					case (TextAnchor)0:
+					case TextAnchor.UpperLeft:
 						r = new Rect (this.textx + drawx + centerOffset.x, this.texty + drawy + centerOffset.y, this.w, this.h);
 						break;
-					case (TextAnchor)1:
+					case TextAnchor.UpperCenter:
 						r = new Rect (this.textx + drawx + centerOffset.x - w / 2, this.texty + drawy + centerOffset.y, this.w, this.h);
 						break;
-					case (TextAnchor)2:
+					case TextAnchor.UpperRight:
 						r = new Rect (this.textx + drawx + centerOffset.x - w, this.texty + drawy + centerOffset.y, this.w, this.h);
 						break;
 					}
