@@ -1030,28 +1030,23 @@ public class PlayerInput : MonoBehaviour
 	}
 	
 	public float GetGlideTouchOffset() {
-		float val = carveHandleMaxY/2f;
-		return val;
+		return carveHandleMaxY/2f;
 	}
 	
 	public float GetCrouchTouchOffset() {
-		float val = carveHandleMaxY/2f;
-		return val;
+		return carveHandleMaxY/2f;
 	}
 	
 	public float GetSlideTouchOffset() {
-		float val = carveHandleMaxY * slideTrigger * 2;
-		return val;
+		return carveHandleMaxY * slideTrigger * 2;
 	}
 	
 	public float GetCarveTouchOffset() {
-		float val = carveHandleMaxY * carveTrigger * 2;
-		return val;
+		return carveHandleMaxY * carveTrigger * 2;
 	}
 	
 	public float GetTurnTouchOffset() {
-		float val = carveHandleMaxY * turnTrigger * 2;
-		return val;
+		return carveHandleMaxY * turnTrigger * 2;
 	}
 	
 	public float GetTweakOffset() {

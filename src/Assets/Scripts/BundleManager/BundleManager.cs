@@ -282,8 +282,7 @@ public class BundleManager : MonoBehaviour
 	public WWW MakeCacheLoader(string filename, int version)
 	{
 		string url = "file://"+GetLocalCachePath() + filename;
-		WWW w = new WWW(url);
-		return w;
+		return new WWW(url);
 	}
 
 	public WWW MakeLoader(string filename, int version)

@@ -860,9 +860,8 @@ class SkaterCam : MonoBehaviour {
     } else {
       idealBase += qrot * currentBaseOffset;
     }
-    Vector3 actualBase = idealBase;
 
-    return actualBase;
+    return idealBase;
   }
 
   Vector3 CalculateGrindBasePos(Vector3 idealTarget) {
@@ -871,9 +870,7 @@ class SkaterCam : MonoBehaviour {
     oldPullbackRot = grindRot;
     Vector3 idealBase = idealTarget + grindRot * currentBaseOffset;
     Vector3 idealBaseBasedOnLast = myTransform.position + deltaSkater;
-    Vector3 actualBase = Vector3.Lerp(idealBaseBasedOnLast, idealBase, 2 * dT);
-
-    return actualBase;
+    return Vector3.Lerp(idealBaseBasedOnLast, idealBase, 2 * dT);
   }
 
 
