@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mem.Extensions;
 
 public class SnowboardEffects : MonoBehaviour
 {
