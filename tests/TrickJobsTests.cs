@@ -126,6 +126,21 @@ public class TrickJobsTests : TestGame
 		Assert.Contains("rider=Coasting", Until("rider=Coasting", 5f));
 	}
 
+	// A bail on the snow leaves the rider on the ground, not flagged in the air, while he is down.
+	[Fact]
+	public void ABailOnTheSlopeKeepsTheRiderOnTheGround()
+	{
+		Ride(1);
+		Game.Run("seconds 3");
+		Rider().iBail = true;   // as a crash on the board flags it
+		Assert.Contains("rider=Bailing", Game.Run("frames 2\nstate"));
+		for (int i = 0; i < 30; i++)
+		{
+			Game.Run("frames 1");
+			Assert.True(Rider().InGroundContact(), "bailing on the snow, not in the air");
+		}
+	}
+
 	[Fact]
 	public void LeavingTheCourseShowsOutOfBoundsAndTeleportsBackUp()
 	{
@@ -202,6 +217,25 @@ public class TrickJobsTests : TestGame
 		Until("rider=Falling", 5f);
 		Game.Run("frames 40\n" + GrabL1);
 		Assert.True(Rider().GrabTrick(Rider().trickType));   // the grab button held in the air grabs
+	}
+
+	// The jump step's time running out while he is in the air fails it as he lands, though the jump was done: TRY AGAIN, not GOOD JOB.
+	[Fact]
+	public void ALandingAfterTheTutorialStepsTimeRanOutFailsTheStep()
+	{
+		const string CarveLeft = "touch 2 down 1080 342\nframes 30\ntouch 2 up 1080 342\n", CarveRight = "touch 1 down 200 342\nframes 30\ntouch 1 up 200 342\n";
+		Ride(3, "TRY IT NOW");
+		Until("rider=Coasting", 3f);
+		Game.Run(CarveLeft);
+		Until("TURN RIGHT", 5f);
+		While("TURN RIGHT", 3f);
+		Game.Run(CarveRight);
+		Until("JUMP", 5f);
+		While("JUMP", 3f);                                   // the jump step's 10 s start
+		string o = Game.Run("seconds 9.5\n" + Ollie) + Until("JUMP:", 6f);
+		Assert.Contains("TRY AGAIN", o);
+		Assert.DoesNotContain("GOOD JOB", o);
+		Assert.DoesNotContain("GRAB:", o);
 	}
 
 	// Quitting a run from the pause menu while the training tip is up takes the tip away; the next run shows it again.
