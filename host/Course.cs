@@ -1,4 +1,4 @@
-// What tricks, the tutorial and the training tips need in a level beyond the course of Levels.cs
+// What tricks, the tutorial and the training tips need in a level beyond the course of Levels.cs:
 // in every level the TrainingManager and a tricks lane in the park (a rail
 // and a big kicker, left of the straight line); the tutorial level "Trick School" (Tutorial_New03): its steps (TutorialItems)
 // and its closing run (TutorialRunItem), with the instruction cards the steps show. Levels.Build calls Build.
