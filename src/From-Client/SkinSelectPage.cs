@@ -69,14 +69,14 @@ public class SkinSelectPage : ShellPage {
     }
 	
 	public override void OnScreenDisable() {
-		SaveDataInterface.Save();
-		
 		base.OnScreenDisable();
 		if (selectedItem != null) {
 			SaveDataInterface.curSaveData.selectedSkin = selectedItem.item;
 			PersistentData.instance.SetBoardSkin(selectedItem.item);
 			ShellCharacterManager.instance.RefreshInventory();
 		}
+		SaveDataInterface.Save();
+		
 		scrollInterface.Deactivate();
 		
 		UIMobilePersistentMenu.buyButtonClicked -= BuyButtonClicked;
