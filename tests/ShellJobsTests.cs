@@ -72,6 +72,10 @@ public class ShellJobsTests : TestGame
 		Assert.Contains("page=SkinSelect game=Normal camera=SkinMenu boarderAnim=BoardSelect boarder=male_head+male_torso+male_pants+skin_40002", o);
 		Assert.Contains("page=BoardSelect game=Normal camera=BoardMenu boarderAnim=BoardSelect boarder=male_head+male_torso+male_pants+skin_40001", o);
 		Assert.Equal(40001, SaveDataInterface.curSaveData.selectedSkin);
+
+		Game.Boot();   // the save holds the selected skin, not the one browsed to last
+		Game.Run("seconds 2");
+		Assert.Equal(40001, SaveDataInterface.curSaveData.selectedSkin);
 	}
 
 	[Fact]
