@@ -268,6 +268,18 @@ public class ShellJobsTests : TestGame
 		Assert.Equal(1, bank.GetTextNumLines(bank.Text));
 	}
 
+	// With no template group of its own the UI loads group zero, and a font mesh made from one texture has no
+	// control texture to give the distance-field material.
+	[Fact]
+	public void ATemplateGroupOutOfRangeLoadsGroupZeroAndAOneTextureFontMeshBuilds()
+	{
+		Start();
+		Assert.True(UIInstanceManager.InitRuntimeTemplateManager(-1));
+		UIOptions.instance.useDistanceFieldFonts = true;
+		Assert.NotNull(UISpriteMesh.Create(null, "Label", new Texture2D(8, 8), "Arial", false));
+		UIOptions.instance.useDistanceFieldFonts = false;
+	}
+
 	[Fact]
 	public void AnUnpaidPurchaseLeavesTheMoneyAsItWas()
 	{

@@ -19,15 +19,15 @@ public static class UIInstanceManager {
 			}
 		}
 
-		if (templateRoots [templateGroupIdx] != null) {
-			return true;//do not reinit if there already is one.
-		}
-
 		string templateUIToLoad = TEMPLATE_UI_NAME;
 		if (templateGroupIdx >= 0 && templateGroupIdx < UIOptions.instance.templateUIs.Count) {
 			templateUIToLoad = TEMPLATE_UI_FOLDER + "/" + UIOptions.instance.templateUIs [templateGroupIdx];
 		} else {
 			templateGroupIdx = 0;
+		}
+
+		if (templateRoots [templateGroupIdx] != null) {
+			return true;//do not reinit if there already is one.
 		}
 
 		if (UIOptions.instance.useAssetUILoading) {

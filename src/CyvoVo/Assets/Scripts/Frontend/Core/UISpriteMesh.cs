@@ -460,7 +460,7 @@ Category {
                         
 						if(isFont && usingDistFieldFont) 
 						{
-							mat.SetTexture("_ControlTex", controlTextures[i]);
+							if (controlTextures != null) mat.SetTexture("_ControlTex", controlTextures[i]);
 
                             if (hasTextEffect)
                             {
@@ -548,7 +548,7 @@ Category {
                     
 					if(isFont && usingDistFieldFont) 
 					{
-						mat.SetTexture("_ControlTex", controlTextures[i]);
+						if (controlTextures != null) mat.SetTexture("_ControlTex", controlTextures[i]);
                         if (hasTextEffect)
                         {
                             mat.SetFloat("_AlphaMin", fontFaceDesc.distFieldAlphaMin);
