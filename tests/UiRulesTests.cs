@@ -70,6 +70,19 @@ public class UiRulesTests
 		Assert.True (unused.IsFinished ());
 	}
 
+	// An upper anchor hangs the text down from its top whichever way it runs: it turns about the same height.
+	[Fact]
+	public void UpperAnchoredTextTurnsAboutTheSameHeight () {
+		UIBitmapTextSprite sprite = new UIBitmapTextSprite ();
+		sprite.textDesc.font = new BitmapFontDesc ("Arial", 24, null, null, null, null, 0, 0, null, 5, 1f, 1);
+		sprite.textDesc.width = 120;
+		sprite.textDesc.height = 40;
+		sprite.textDesc.anchor = TextAnchor.UpperCenter;
+		float height = sprite.GetCenter ().y;
+		sprite.textDesc.anchor = TextAnchor.UpperRight;
+		Assert.Equal (new Vector2 (-120f, height), sprite.GetCenter ());
+	}
+
 	[Fact]
 	public void ARadioGroupSwitchesTheOthersOffFirst () {
 		UIElement[] buttons = new UIElement[3];

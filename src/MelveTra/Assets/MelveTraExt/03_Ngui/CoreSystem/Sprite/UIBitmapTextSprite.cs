@@ -43,7 +43,7 @@ public class UIBitmapTextSprite : UIImageSprite
                 case TextAnchor.UpperCenter:
                     return new Vector2(-textDesc.width / 2f, -textDesc.height / 2f + textDesc.font.capToBaselineHeight);
                 case TextAnchor.UpperRight:
-                    return new Vector2(-textDesc.width / 1f, -textDesc.height / 1f + textDesc.font.capToBaselineHeight);
+                    return new Vector2(-textDesc.width / 1f, -textDesc.height / 2f + textDesc.font.capToBaselineHeight);
             }
         }
         else
