@@ -136,8 +136,8 @@ public static class Game
 	static KeyCode Key(string s)
 	{
 		KeyCode k;
-		if (Enum.TryParse(s, true, out k)) return k;
 		if (s.Length == 1 && Enum.TryParse("Alpha" + s, out k)) return k;
+		if (Enum.TryParse(s, true, out k)) return k;
 		throw new FormatException();
 	}
 

@@ -252,6 +252,15 @@ public class TrickJobsTests : TestGame
 		Assert.Contains("TIP: CARVING", Until("TIP: CARVING", 20f));
 	}
 
+	// A script's `key 1` holds the number key 1, the first grab button without multi-touch.
+	[Fact]
+	public void AScriptsKeyOneHoldsTheFirstGrabKey()
+	{
+		Game.Boot();
+		Game.Run("key 1 down\nframes 1");
+		Assert.True(InputEx.GetKey(KeyCode.Alpha1));
+	}
+
 	// ---- rules: TrickTracker (TrickTracker.cs:765-1184) and BonusGate (BonusGate.cs:20-160) ----
 
 	static TrickTracker Tracker()
