@@ -1,6 +1,6 @@
 // The jobs of tricks through the host (Game.Boot/Game.Run): ollie and landing, a HUD grab in the tricks lane's
 // kicker, the combo closing into the run's total, the rail grind, bail and recovery, out of bounds, a blue gate, the tutorial
-// steps and the training tip; then TrickTracker's and BonusGate's rules.
+// steps, the training tip and a script's number key for a grab; then TrickTracker's and BonusGate's rules.
 using UnityEngine;
 using Xunit;
 

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Rules the UI framework's small classes carry: list scroll percent, {Key} substitution, an animation's end, radio groups.
+// Rules the UI framework's small classes carry: list scroll percent, {Key} substitution, an animation's end, an
+// upper-anchored text's turning centre, radio groups.
 public class UiRulesTests
 {
 	// a list of 20 items without rows: scrolling only moves listscroll/extrascroll
